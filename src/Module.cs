@@ -8,6 +8,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetVersionExA(_OSVERSIONINFOA* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int InterlockedExchange(int* p0, int p1);
@@ -28,18 +29,22 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void AtlTraceVA(uint p0, sbyte* p1, int p2, uint p3, uint p4, sbyte* p5, sbyte* p6);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint SysStringByteLen(ushort* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern ushort* SysAllocStringByteLen(sbyte* p0, uint p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
@@ -48,6 +53,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int bgx(ATL._ATL_WIN_MODULE70* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* memset(void* p0, int p1, uint p2);
@@ -56,14 +62,17 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bgy();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int UnregisterClassA(sbyte* p0, HINSTANCE__* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint GetVersion();
@@ -80,6 +89,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int CompareStringA(uint p0, uint p1, sbyte* p2, int p3, sbyte* p4, int p5);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int lstrlenW(ushort* p0);
@@ -88,6 +98,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int _resetstkoflw();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int WideCharToMultiByte(uint p0, uint p1, ushort* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
@@ -96,6 +107,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetStringTypeExA(uint p0, uint p1, sbyte* p2, int p3, ushort* p4);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int lstrcmpiA(sbyte* p0, sbyte* p1);
@@ -124,22 +136,27 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern D3DXMATRIX* D3DXMatrixScaling(D3DXMATRIX* p0, float p1, float p2, float p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern D3DXMATRIX* D3DXMatrixMultiply(D3DXMATRIX* p0, D3DXMATRIX* p1, D3DXMATRIX* p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* malloc(uint p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void free(void* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void RaiseException(uint p0, uint p1, uint p2, uint* p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint GetLastError();
@@ -156,18 +173,22 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern _iobuf* fopen(sbyte* p0, sbyte* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int time(int* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void srand(uint p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* @new(uint p0, int p1, sbyte* p2, int p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void delete(void* p0);
@@ -180,10 +201,12 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetCursorPos(tagPOINT* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void bha(CGameScene* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern short GetAsyncKeyState(int p0);
@@ -192,6 +215,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhb();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double sqrt(double p0);
@@ -204,6 +228,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhc();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void Sleep(uint p0);
@@ -212,6 +237,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetKeyboardState(byte* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint timeGetTime();
@@ -332,34 +358,42 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern D3DXMATRIX* D3DXMatrixRotationX(D3DXMATRIX* p0, float p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint mmioAscend(HMMIO__* p0, _MMCKINFO* p1, uint p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* memcpy(void* p0, void* p1, uint p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* @new(uint p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int mmioRead(HMMIO__* p0, sbyte* p1, int p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint mmioDescend(HMMIO__* p0, _MMCKINFO* p1, _MMCKINFO* p2, uint p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint mmioClose(HMMIO__* p0, uint p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern HMMIO__* mmioOpenA(sbyte* p0, _MMIOINFO* p1, uint p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int mmioSeek(HMMIO__* p0, int p1, int p2);
@@ -392,6 +426,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhh(CBillBoard* p0, _D3DXMATRIXA16* p1, float p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern D3DXMATRIX* D3DXMatrixRotationZ(D3DXMATRIX* p0, float p1);
@@ -412,6 +447,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int D3DXCreateSprite(IDirect3DDevice9* p0, ID3DXSprite** p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int MessageBoxA(HWND__* p0, sbyte* p1, sbyte* p2, uint p3);
@@ -444,6 +480,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhm(CDirectGraphics* p0, D3DXVECTOR3* p1, D3DXVECTOR3* p2, uint p3, _D3DXMATRIXA16* p4);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void avr(CDirectGraphics* p0, D3DXVECTOR3* p1, int p2, int p3, _D3DXMATRIXA16* p4, _D3DXMATRIXA16* p5, _D3DXMATRIXA16* p6);
@@ -464,6 +501,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int DirectInput8Create(HINSTANCE__* p0, uint p1, _GUID* p2, void** p3, IUnknown* p4);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* CreateFileA(sbyte* p0, uint p1, uint p2, _SECURITY_ATTRIBUTES* p3, uint p4, uint p5, void* p6);
@@ -476,6 +514,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int WriteFile(void* p0, void* p1, uint p2, uint* p3, _OVERLAPPED* p4);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int CloseHandle(void* p0);
@@ -489,6 +528,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern CHierarchyObject* bhp(CHierarchyObject* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhq(CHierarchyObject* p0, CTreeNode* p1, _D3DXMATRIXA16* p2);
@@ -525,6 +565,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhr(CHierarchyObject* p0, CTreeNode* p1, CFile* p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhs(void* p0);
@@ -549,22 +590,27 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int DeleteDC(HDC__* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern HIMC__* ImmGetContext(HWND__* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* SelectObject(HDC__* p0, void* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern HFONT__* CreateFontA(int p0, int p1, int p2, int p3, int p4, uint p5, uint p6, uint p7, uint p8, uint p9, uint p10, uint p11, uint p12, sbyte* p13);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int DeleteObject(void* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int ImmReleaseContext(HWND__* p0, HIMC__* p1);
@@ -573,34 +619,42 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetTextExtentPoint32A(HDC__* p0, sbyte* p1, int p2, tagSIZE* p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int ImmGetCompositionStringA(HIMC__* p0, uint p1, void* p2, uint p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* bhu(uint p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint strlen(sbyte* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void* memmove(void* p0, void* p1, uint p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int IsBadStringPtrA(sbyte* p0, uint p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int InterlockedDecrement(int* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int _vscprintf(sbyte* p0, sbyte* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int vsprintf(sbyte* p0, sbyte* p1, sbyte* p2);
@@ -613,6 +667,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern D3DXMATRIX* D3DXMatrixRotationAxis(D3DXMATRIX* p0, D3DXVECTOR3* p1, float p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double acos(double p0);
@@ -633,6 +688,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int D3DXComputeNormals(ID3DXBaseMesh* p0, uint* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern _D3DXFRAME* D3DXFrameFind(_D3DXFRAME* p0, sbyte* p1);
@@ -641,10 +697,12 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int D3DXLoadMeshHierarchyFromXA(sbyte* p0, uint p1, IDirect3DDevice9* p2, ID3DXAllocateHierarchy* p3, ID3DXLoadUserData* p4, _D3DXFRAME** p5, ID3DXAnimationController** p6);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int D3DXFrameDestroy(_D3DXFRAME* p0, ID3DXAllocateHierarchy* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void bhz(CSkinXFile* p0, D3DXMESHCONTAINER_DERIVED* p1, D3DXFRAME_DERIVED* p2);
@@ -653,6 +711,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bia();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int SetRect(tagRECT* p0, int p1, int p2, int p3, int p4);
@@ -665,18 +724,22 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bib();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern HWND__* GetDlgItem(HWND__* p0, int p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int SendMessageA(HWND__* p0, uint p1, uint p2, int p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetWindowTextA(HWND__* p0, sbyte* p1, int p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int SetWindowTextA(HWND__* p0, sbyte* p1);
@@ -685,6 +748,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void bic();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern double tan(double p0);
@@ -753,34 +817,42 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int GetWindowRect(HWND__* p0, tagRECT* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int WSAGetLastError();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int send(uint p0, sbyte* p1, int p2, int p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int closesocket(uint p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int recv(uint p0, sbyte* p1, int p2, int p3);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int shutdown(uint p0, int p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint inet_addr(sbyte* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern ushort htons(ushort p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void InitializeCriticalSection(_RTL_CRITICAL_SECTION* p0);
@@ -789,14 +861,17 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern void OutputDebugStringA(sbyte* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int WSAStartup(ushort p0, WSAData* p1);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int WSACleanup();
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int WSAAsyncSelect(uint p0, HWND__* p1, uint p2, int p3);
@@ -809,18 +884,22 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern int bind(uint p0, sockaddr* p1, int p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern uint socket(int p0, int p1, int p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void LeaveCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void EnterCriticalSection(_RTL_CRITICAL_SECTION* p0);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern void _endthread();
@@ -829,6 +908,7 @@ internal unsafe partial class Module {
     [SuppressUnmanagedCodeSecurity]
     public static extern uint accept(uint p0, sockaddr* p1, int* p2);
 
+    [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     public static extern int connect(uint p0, sockaddr* p1, int p2);
@@ -917,6 +997,31 @@ internal unsafe partial class Module {
         RaiseException(dwExceptionCode, dwExceptionFlags, 0, null);
     }
 
+    /// <summary>
+    /// AtlThrow: raises hr as a COMException that carries it. It never returns.
+    /// </summary>
+    public static void apt(int hr) {
+        throw new COMException(null, hr);
+    }
+
+    /// <summary>
+    /// AddRef through slot 1 of the COM object's table, when there is an object.
+    /// </summary>
+    public static void ComAddRef(nint unknown) {
+        if (unknown != 0) {
+            ((delegate* unmanaged[Stdcall]<nint, uint>)(*(void***)unknown)[1])(unknown);
+        }
+    }
+
+    /// <summary>
+    /// Release through slot 2 of the COM object's table, when there is an object.
+    /// </summary>
+    public static void ComRelease(nint unknown) {
+        if (unknown != 0) {
+            ((delegate* unmanaged[Stdcall]<nint, uint>)(*(void***)unknown)[2])(unknown);
+        }
+    }
+
     [SpecialName]
     public static ATL.CAtlException* aps(ATL.CAtlException* self, int hr) {
         *(int*)self = hr;
@@ -989,6 +1094,18 @@ internal unsafe partial class Module {
         return self;
     }
 
+    /// <summary>
+    /// Copies the BSTR with its byte length. A null BSTR gives null.
+    /// </summary>
+    public static ushort* aqc(ATL.CComBSTR* self) {
+        if (*(int*)self == 0) {
+            return null;
+        }
+
+        ushort* copy = SysAllocStringByteLen((sbyte*)*(int*)self, SysStringByteLen((ushort*)*(int*)self));
+        return copy;
+    }
+
     [return: MarshalAs(UnmanagedType.U1)]
     public static bool aqd(ATL.CComBSTR* self) {
         byte comparisonResult = (byte)((*(int*)self == 0) ? 1 : 0);
@@ -1027,6 +1144,10 @@ internal unsafe partial class Module {
         return self;
     }
 
+    public static void aqi(ATL.CHandle* self, void* h) {
+        *(int*)self = (int)h;
+    }
+
     /// <summary>
     /// Hands ownership of the handle to the caller, clearing the field so that it is not closed
     /// twice.
@@ -1053,6 +1174,10 @@ internal unsafe partial class Module {
         *(int*)self = 0;
         aqs(self, aqr(key));
         return self;
+    }
+
+    public static void aqs(ATL.CRegKey* self, HKEY__* hKey) {
+        *(int*)self = (int)hKey;
     }
 
     public static HKEY__* aqr(ATL.CRegKey* self) {
@@ -1088,6 +1213,10 @@ internal unsafe partial class Module {
 
         return result;
     }
+
+    public static bool fc;
+
+    public static int fd;
 
     /// <summary>
     /// Stores the function pointer for the current OS in the thunk. GetVersion's high bit is set on
@@ -1147,10 +1276,24 @@ internal unsafe partial class Module {
         return self;
     }
 
+    /// <summary>
+    /// CComPtr from a raw pointer: keeps lp at +0 and AddRefs it when it is not null.
+    /// </summary>
+    [SpecialName]
+    public static ATL.ax* arq(ATL.ax* self, int lp) {
+        *(int*)self = lp;
+        ComAddRef(lp);
+        return self;
+    }
+
     [SpecialName]
     public static ATL.ac* ars(ATL.ac* self, IUnknown* lp) {
         asg((ATL.ay*)self, lp);
         return self;
+    }
+
+    public static void art(ATL.ay* self) {
+        ComRelease(*(int*)self);
     }
 
     [SpecialName]
@@ -1202,10 +1345,18 @@ internal unsafe partial class Module {
         *(int*)((nint)self + 8) = 0;
     }
 
+    /// <summary>
+    /// The address of atom i. The array keeps its data pointer at +0, count at +4, capacity at +8.
+    /// </summary>
+    public static ushort* asc(ATL.ba* self, int i) {
+        nint atom = *(int*)self + i * 2;
+        return (ushort*)atom;
+    }
+
     [SpecialName]
     public static ATL.aw* asd(ATL.aw* self, ushort* psz) {
         *(int*)self = (int)((nint)self + 4);
-        asj(self, psz, apn());
+        asj(self, psz, apl());
         return self;
     }
 
@@ -1222,6 +1373,28 @@ internal unsafe partial class Module {
     public static sbyte* asf(ATL.aw* self) {
         int text = *(int*)self;
         return (sbyte*)text;
+    }
+
+    [SpecialName]
+    public static ATL.ay* asg(ATL.ay* self, IUnknown* lp) {
+        *(int*)self = (int)lp;
+        ComAddRef((nint)lp);
+        return self;
+    }
+
+    /// <summary>
+    /// CTempBuffer&lt;char, 128&gt;::Allocate. Up to 128 bytes use the inline buffer at +4, and more go
+    /// to the heap through asl, which arv frees.
+    /// </summary>
+    public static sbyte* ash(ATL.ad* self, uint nElements) {
+        if (nElements > 128) {
+            asl(self, nElements);
+        } else {
+            *(int*)self = (int)((nint)self + 4);
+        }
+
+        int buffer = *(int*)self;
+        return (sbyte*)buffer;
     }
 
     public static void asi(ATL.ad* self) {
@@ -1294,6 +1467,16 @@ internal unsafe partial class Module {
             bha(self);
         }
     }
+
+    /// <summary>
+    /// The scene's "set up" flag at +0, which bha sets.
+    /// </summary>
+    public static int asv(CGameScene* self) {
+        int setUp = *(int*)self;
+        return setUp;
+    }
+
+    public static bool lw;
 
     /// <summary>
     /// Edge detection for the left mouse button. It returns 1 on the press frame, 2 while the
@@ -1407,6 +1590,29 @@ internal unsafe partial class Module {
         }
 
         return hit != 0;
+    }
+
+    /// <summary>
+    /// Moves Pos1 towards Pos2 by speed, but never nearer than kyori. A Pos1 that is already nearer
+    /// is put back out along the line from Pos2 to exactly kyori. Pos1 on Pos2 is left as it is.
+    /// </summary>
+    public static void atf(LIBRARY2* self, D3DXVECTOR3* Pos1, float speed, D3DXVECTOR3* Pos2, float kyori) {
+        float* offset = stackalloc float[3];
+        asy(Pos1, (D3DXVECTOR3*)offset, Pos2);
+        float distance = D3DXVec3Length((D3DXVECTOR3*)offset);
+
+        if (distance == 0.0f) {
+            return;
+        }
+
+        float newDistance = distance - speed;
+
+        if (newDistance < kyori) {
+            newDistance = kyori;
+        }
+
+        beu((D3DXVECTOR3*)offset, (D3DXVECTOR3*)offset, newDistance / distance);
+        aub(Pos2, Pos1, (D3DXVECTOR3*)offset);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1544,6 +1750,15 @@ internal unsafe partial class Module {
 
     }
 
+    public static int aui(CTitleScene* self) {
+        int setUp = *(int*)self;
+        return setUp;
+    }
+
+    public static void auj(CTitleScene* self) {
+        *(int*)self = 1;
+    }
+
     /// <summary>
     /// Opens a WAVE file for buffered reading and parses its RIFF header and format. On success the
     /// open handle is written to phmmioIn. On failure the handle is closed here, so the caller owns
@@ -1569,7 +1784,7 @@ internal unsafe partial class Module {
             return hr;
         }
 
-        *phmmioIn = handle;
+        *(int*)phmmioIn = (int)handle;
         return 0;
     }
 
@@ -1584,18 +1799,80 @@ internal unsafe partial class Module {
         // The seek target is the RIFF chunk's data offset (dwDataOffset at +12) plus 4, which
         // skips the 4-byte form type that follows the chunk header. A return of -1 from mmioSeek
         // means the seek failed.
-        if (-1 == mmioSeek(*phmmioIn, *(int*)((nint)pckInRIFF + 12) + 4, 0)) {
+        if (-1 == mmioSeek((HMMIO__*)*(int*)phmmioIn, *(int*)((nint)pckInRIFF + 12) + 4, 0)) {
             hr = -2147467259;
         } else {
             *(int*)pckIn = 1635017060;
 
-            if (0 != mmioDescend(*phmmioIn, pckIn, pckInRIFF, 0x10)) {
+            if (0 != mmioDescend((HMMIO__*)*(int*)phmmioIn, pckIn, pckInRIFF, 0x10)) {
                 hr = -2147467259;
             } else {
                 hr = 0;
             }
         }
         return hr;
+    }
+
+    /// <summary>
+    /// Descends into the file's first chunk, which must be 'RIFF' of form 'WAVE', and reads the
+    /// 'fmt ' chunk inside it into a WAVEFORMATEX made with new: 18 bytes with cbSize 0 for PCM
+    /// (format tag 1), otherwise 18 + cbSize bytes holding the extra bytes that follow. Any failure
+    /// gives E_FAIL with *ppwfxInfo null and nothing left allocated.
+    /// </summary>
+    public static int ReadMMIO(HMMIO__* hmmioIn, _MMCKINFO* pckInRIFF, tWAVEFORMATEX** ppwfxInfo) {
+        byte* ckIn = stackalloc byte[20];
+        byte* pcmWaveFormat = stackalloc byte[16];
+        ushort cbExtraBytes = 0;
+        *(int*)ppwfxInfo = 0;
+
+        // 1179011410 is 'RIFF', 1163280727 is 'WAVE' and 544501094 is 'fmt '.
+        if (mmioDescend(hmmioIn, pckInRIFF, null, 0) != 0 || *(int*)pckInRIFF != 1179011410 || *(int*)((nint)pckInRIFF + 8) != 1163280727) {
+            return -2147467259;
+        }
+
+        *(int*)ckIn = 544501094;
+
+        if (mmioDescend(hmmioIn, (_MMCKINFO*)ckIn, pckInRIFF, 0x10) != 0 || mmioRead(hmmioIn, (sbyte*)pcmWaveFormat, 16) != 16) {
+            return -2147467259;
+        }
+
+        if (*(ushort*)pcmWaveFormat != 1 && mmioRead(hmmioIn, (sbyte*)&cbExtraBytes, 2) != 2) {
+            return -2147467259;
+        }
+
+        byte* format = (byte*)@new((uint)(18 + cbExtraBytes));
+        memcpy(format, pcmWaveFormat, 16);
+        *(ushort*)(format + 16) = cbExtraBytes;
+
+        if ((cbExtraBytes != 0 && mmioRead(hmmioIn, (sbyte*)(format + 18), cbExtraBytes) != cbExtraBytes) || mmioAscend(hmmioIn, (_MMCKINFO*)ckIn, 0) != 0) {
+            delete(format);
+            return -2147467259;
+        }
+
+        *(int*)ppwfxInfo = (int)format;
+        return 0;
+    }
+
+    /// <summary>
+    /// Reads cbRead bytes of the data chunk, but never more than it has left (its cksize at +4),
+    /// which is lowered by what was read. E_FAIL on a read error.
+    /// </summary>
+    public static int WaveReadFile(HMMIO__* hmmioIn, uint cbRead, byte* pbDest, _MMCKINFO* pckIn, uint* cbActualRead) {
+        *cbActualRead = 0;
+
+        if (cbRead > *(uint*)((nint)pckIn + 4)) {
+            cbRead = *(uint*)((nint)pckIn + 4);
+        }
+
+        int read = mmioRead(hmmioIn, (sbyte*)pbDest, (int)cbRead);
+
+        if (read == -1) {
+            return -2147467259;
+        }
+
+        *(uint*)((nint)pckIn + 4) = *(uint*)((nint)pckIn + 4) - (uint)read;
+        *cbActualRead = (uint)read;
+        return 0;
     }
 
     [SpecialName]
@@ -1927,19 +2204,57 @@ internal unsafe partial class Module {
     }
 
     public static void axb(CHierarchyObject* self) {
-        bhq(self, *(CTreeNode**)((nint)self + 216), (_D3DXMATRIXA16*)((nint)self + 80));
+        bhq(self, (CTreeNode*)*(int*)((nint)self + 216), (_D3DXMATRIXA16*)((nint)self + 80));
     }
 
     public static void axf(CHierarchyObject* self) {
-        axg(self, *(CTreeNode**)((nint)self + 216));
+        axg(self, (CTreeNode*)*(int*)((nint)self + 216));
+    }
+
+    /// <summary>
+    /// Frees a subtree: the children first, then the node's keys and animation tables (their
+    /// number at +504), then the node.
+    /// </summary>
+    public static void axg(CHierarchyObject* self, CTreeNode* lpNode) {
+        for (int i = 0; i < 10; i++) {
+            if (*(int*)((nint)lpNode + i * 4) != 0) {
+                axg(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
+            }
+        }
+
+        for (int i = 0; i < *(int*)((nint)lpNode + 504); i++) {
+            bhs((void*)*(int*)(*(int*)((nint)lpNode + 500) + i * 8 + 4));
+        }
+
+        bhs((void*)*(int*)((nint)lpNode + 500));
+        delete(lpNode);
     }
 
     public static void axj(CHierarchyObject* self) {
-        axk(self, *(CTreeNode**)((nint)self + 216));
+        axk(self, (CTreeNode*)*(int*)((nint)self + 216));
+    }
+
+    /// <summary>
+    /// Frees the keys of every animation of a node and its children, leaving each table with a
+    /// count of 0. The nodes are kept.
+    /// </summary>
+    public static void axk(CHierarchyObject* self, CTreeNode* lpNode) {
+        for (int i = 0; i < *(int*)((nint)lpNode + 504); i++) {
+            int table = *(int*)((nint)lpNode + 500) + i * 8;
+            bhs((void*)*(int*)(table + 4));
+            *(int*)(table + 4) = 0;
+            *(int*)table = 0;
+        }
+
+        for (int i = 0; i < 10; i++) {
+            if (*(int*)((nint)lpNode + i * 4) != 0) {
+                axk(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
+            }
+        }
     }
 
     public static void axl(CHierarchyObject* self, int AnimeIndex, int Cnt) {
-        axm(self, *(CTreeNode**)((nint)self + 216), AnimeIndex, Cnt);
+        axm(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
     }
 
     /// <summary>
@@ -1951,13 +2266,13 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axm(self, *(CTreeNode**)((nint)lpNode + i * 4), AnimeIndex, Cnt);
+                axm(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
             }
         }
     }
 
     public static void axn(CHierarchyObject* self, int AnimeIndex, int Cnt) {
-        axo(self, *(CTreeNode**)((nint)self + 216), AnimeIndex, Cnt);
+        axo(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
     }
 
     public static void axo(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Cnt) {
@@ -1965,13 +2280,13 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axo(self, *(CTreeNode**)((nint)lpNode + i * 4), AnimeIndex, Cnt);
+                axo(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
             }
         }
     }
 
     public static void axp(CHierarchyObject* self, int AnimeIndex, int Index) {
-        axq(self, *(CTreeNode**)((nint)self + 216), AnimeIndex, Index);
+        axq(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
     }
 
     /// <summary>
@@ -1985,13 +2300,13 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axq(self, *(CTreeNode**)((nint)lpNode + i * 4), AnimeIndex, Index);
+                axq(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
             }
         }
     }
 
     public static void axr(CHierarchyObject* self, int AnimeIndex, int Index) {
-        axs(self, *(CTreeNode**)((nint)self + 216), AnimeIndex, Index);
+        axs(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
     }
 
     public static void axs(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Index) {
@@ -2001,7 +2316,7 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axs(self, *(CTreeNode**)((nint)lpNode + i * 4), AnimeIndex, Index);
+                axs(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
             }
         }
     }
@@ -2011,7 +2326,7 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axt(*(CTreeNode**)((nint)lpNode + i * 4), Cnt);
+                axt((CTreeNode*)*(int*)((nint)lpNode + i * 4), Cnt);
             }
         }
     }
@@ -2028,8 +2343,29 @@ internal unsafe partial class Module {
     }
 
     public static CTreeNode* ayl(CHierarchyObject* self, sbyte* FileName) {
-        CTreeNode* node = aym(self, *(CTreeNode**)((nint)self + 216), FileName);
+        CTreeNode* node = aym(self, (CTreeNode*)*(int*)((nint)self + 216), FileName);
         return node;
+    }
+
+    /// <summary>
+    /// The first node in pre-order whose file name at +52 equals FileName, ignoring case, or null.
+    /// </summary>
+    public static CTreeNode* aym(CHierarchyObject* self, CTreeNode* lpNode, sbyte* FileName) {
+        if (lstrcmpiA((sbyte*)((nint)lpNode + 52), FileName) == 0) {
+            return lpNode;
+        }
+
+        for (int i = 0; i < 10; i++) {
+            if (*(int*)((nint)lpNode + i * 4) != 0) {
+                CTreeNode* node = aym(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), FileName);
+
+                if (node != null) {
+                    return node;
+                }
+            }
+        }
+
+        return null;
     }
 
     /// <summary>
@@ -2042,7 +2378,7 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                ayo(self, *(CTreeNode**)((nint)lpNode + i * 4), lpTN_array, nC);
+                ayo(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), lpTN_array, nC);
             }
         }
     }
@@ -2080,6 +2416,16 @@ internal unsafe partial class Module {
         return comparisonResult != 0;
     }
 
+    /// <summary>
+    /// Releases one reference, and frees the block when the count falls to 0 or below. The nil
+    /// string is never freed, since every string that holds it has added a reference (bak).
+    /// </summary>
+    public static void azg(ATL.CStringData* self) {
+        if (InterlockedDecrement((int*)((nint)self + 12)) <= 0) {
+            free(self);
+        }
+    }
+
     public static void azj(CIme* self, HWND__* hWnd) {
         *(int*)self = (int)ImmGetContext(hWnd);
     }
@@ -2094,15 +2440,15 @@ internal unsafe partial class Module {
         // 0x190 is weight 400 (FW_NORMAL) and 0x80 is SHIFTJIS_CHARSET, which matches the
         // double-byte handling used in the text routines.
         void* font = (void*)CreateFontA(Size, 0, 0, 0, 0x190, 0, 0, 0, 0x80, 0, 0, 0x2, 0x1, FontName);
-        *(void**)((nint)self + 12) = font;
-        void* oldFont = SelectObject(*(HDC__**)((nint)self + 8), font);
-        *(void**)((nint)self + 16) = oldFont;
+        *(int*)((nint)self + 12) = (int)font;
+        void* oldFont = SelectObject((HDC__*)*(int*)((nint)self + 8), font);
+        *(int*)((nint)self + 16) = (int)oldFont;
         int result = 1;
         return result;
     }
 
     public static void azl(CIme* self, HDC__* hdcFont) {
-        *(HDC__**)((nint)self + 8) = hdcFont;
+        *(int*)((nint)self + 8) = (int)hdcFont;
     }
 
     /// <summary>
@@ -2111,15 +2457,15 @@ internal unsafe partial class Module {
     /// </summary>
     public static void azm(CIme* self) {
         if (*(int*)((nint)self + 12) != 0) {
-            SelectObject(*(HDC__**)((nint)self + 8), *(void**)((nint)self + 16));
-            DeleteObject(*(void**)((nint)self + 12));
+            SelectObject((HDC__*)*(int*)((nint)self + 8), (void*)*(int*)((nint)self + 16));
+            DeleteObject((void*)*(int*)((nint)self + 12));
             *(int*)((nint)self + 16) = 0;
             *(int*)((nint)self + 12) = 0;
         }
     }
 
     public static void azn(CIme* self) {
-        ImmReleaseContext(*(HWND__**)((nint)self + 4), *(HIMC__**)self);
+        ImmReleaseContext((HWND__*)*(int*)((nint)self + 4), (HIMC__*)*(int*)self);
     }
 
     /// <summary>
@@ -2489,6 +2835,17 @@ internal unsafe partial class Module {
         bap(self, nLength);
     }
 
+    /// <summary>
+    /// Constructor: attaches the manager's nil string, adding a reference to it as a manager does
+    /// when it hands the nil string out.
+    /// </summary>
+    [SpecialName]
+    public static ATL.bm* bak(ATL.bm* self, void* pStringMgr) {
+        System.Threading.Interlocked.Increment(ref *(int*)((nint)pStringMgr + 12));
+        baw(self, (ATL.CStringData*)pStringMgr);
+        return self;
+    }
+
     public static void bal(ATL.bm* self) {
         ATL.CStringData* data = bas(self);
         azg(data);
@@ -2497,6 +2854,26 @@ internal unsafe partial class Module {
     public static ATL.bm* bam(ATL.bm* self, sbyte* pszSrc) {
         bai(self, pszSrc);
         return self;
+    }
+
+    /// <summary>
+    /// Empties the string. Locked data keeps its buffer and is cut to length 0; otherwise the data
+    /// is released and the manager's nil string attached.
+    /// </summary>
+    public static void ban(ATL.bm* self) {
+        ATL.CStringData* data = bas(self);
+
+        if (*(int*)((nint)data + 4) == 0) {
+            return;
+        }
+
+        if (aze(data)) {
+            bap(self, 0);
+        } else {
+            void* manager = (void*)*(int*)data;
+            azg(data);
+            bak(self, manager);
+        }
     }
 
     public static sbyte* bag(ATL.bm* self) {
@@ -2513,6 +2890,11 @@ internal unsafe partial class Module {
     public static sbyte* bao(ATL.bm* self) {
         int text = *(int*)self;
         return (sbyte*)text;
+    }
+
+    public static void bap(ATL.bm* self, int nLength) {
+        *(int*)((nint)bas(self) + 4) = nLength;
+        *(sbyte*)(*(int*)self + nLength) = 0;
     }
 
     public static void baq(sbyte* pchDest, sbyte* pchSrc, int nChars) {
@@ -2551,6 +2933,28 @@ internal unsafe partial class Module {
         return (sbyte*)buffer;
     }
 
+    public static int StringManager;
+
+    /// <summary>
+    /// The module's one string manager, made once in the low heap. Its nil string is the manager
+    /// itself: a CStringData whose +0 points back at the manager, with length 0, allocated length 0
+    /// and a reference count of 2 that every holder adds to, so it is never written or freed. The
+    /// characters at +16 are "\0".
+    /// </summary>
+    public static void* bau() {
+        if (StringManager == 0) {
+            int manager = (int)malloc(20);
+            *(int*)manager = manager;
+            *(int*)(manager + 4) = 0;
+            *(int*)(manager + 8) = 0;
+            *(int*)(manager + 12) = 2;
+            *(int*)(manager + 16) = 0;
+            StringManager = manager;
+        }
+
+        return (void*)StringManager;
+    }
+
     public static int bav(sbyte* psz) {
         uint length;
 
@@ -2570,6 +2974,28 @@ internal unsafe partial class Module {
 
     public static void baw(ATL.bm* self, ATL.CStringData* pData) {
         *(int*)self = (int)azd(pData);
+    }
+
+    /// <summary>
+    /// Fork: copies the data out into a new block of nLength characters with a reference count of
+    /// 1, keeping the old length, and releases the old data.
+    /// </summary>
+    public static void bax(ATL.bm* self, int nLength) {
+        ATL.CStringData* oldData = bas(self);
+        int oldLength = *(int*)((nint)oldData + 4);
+        int newData = (int)malloc((uint)(16 + nLength + 1));
+
+        if (newData == 0) {
+            bbd();
+        }
+
+        *(int*)newData = *(int*)oldData;
+        *(int*)(newData + 4) = oldLength;
+        *(int*)(newData + 8) = nLength;
+        *(int*)(newData + 12) = 1;
+        memcpy((void*)(newData + 16), azd(oldData), (uint)((oldLength < nLength ? oldLength : nLength) + 1));
+        azg(oldData);
+        baw(self, (ATL.CStringData*)newData);
     }
 
     /// <summary>
@@ -2629,6 +3055,23 @@ internal unsafe partial class Module {
         apt(-2147024882);
     }
 
+    /// <summary>
+    /// Moves this unshared data into a block of nLength characters, keeping its contents.
+    /// </summary>
+    public static void bbe(ATL.bm* self, int nLength) {
+        ATL.CStringData* oldData = bas(self);
+        int newData = (int)malloc((uint)(16 + nLength + 1));
+
+        if (newData == 0) {
+            bbd();
+        }
+
+        memcpy((void*)newData, oldData, (uint)(16 + *(int*)((nint)oldData + 4) + 1));
+        *(int*)(newData + 8) = nLength;
+        free(oldData);
+        baw(self, (ATL.CStringData*)newData);
+    }
+
     public static float acosf(float _X) {
         float result = (float)acos((double)_X);
         return result;
@@ -2679,8 +3122,28 @@ internal unsafe partial class Module {
 
     public static void bbt(CSkinObject* self) {
         *(int*)((nint)self + 208) = 0;
-        _D3DXFRAME* lpNode = bbo(*(CSkinXFile**)((nint)self + 212));
+        _D3DXFRAME* lpNode = bbo((CSkinXFile*)*(int*)((nint)self + 212));
         bbu(self, lpNode, (D3DXMATRIX*)((nint)self + 80));
+    }
+
+    /// <summary>
+    /// Walks the frames as bcs does (siblings get pParentMatrix, children this frame's matrix),
+    /// storing at index +208 of the frame array at +216 the frame and its transformation matrix
+    /// times pParentMatrix, then counting +208 up.
+    /// </summary>
+    public static void bbu(CSkinObject* self, _D3DXFRAME* pFrame, D3DXMATRIX* pParentMatrix) {
+        int entry = *(int*)((nint)self + 216) + *(int*)((nint)self + 208) * 80;
+        *(int*)((nint)self + 208) = *(int*)((nint)self + 208) + 1;
+        *(int*)entry = (int)pFrame;
+        D3DXMatrixMultiply((D3DXMATRIX*)(entry + 16), (D3DXMATRIX*)((nint)pFrame + 4), pParentMatrix);
+
+        if (*(int*)((nint)pFrame + 72) != 0) {
+            bbu(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72), pParentMatrix);
+        }
+
+        if (*(int*)((nint)pFrame + 76) != 0) {
+            bbu(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76), (D3DXMATRIX*)(entry + 16));
+        }
     }
 
     [SpecialName]
@@ -2785,6 +3248,29 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
+    /// Prepares a container for drawing. With skin information at +28, the mesh drawn (+8) is made
+    /// anew from the original mesh (+40) by ConvertToBlendedMesh (slot 25), releasing the one made
+    /// before. The bone combination table it also gives is released, as nothing here keeps it.
+    /// </summary>
+    public static void bcg(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
+        int skinInfo = *(int*)((nint)pMeshContainer + 28);
+
+        if (skinInfo == 0) {
+            return;
+        }
+
+        uint maxFaceInfluences;
+        uint boneCombinations;
+        nint boneCombinationTable = 0;
+        nint mesh = 0;
+        ComRelease(*(int*)((nint)pMeshContainer + 8));
+        // 0x4000220 is D3DXMESH_MANAGED with D3DXMESHOPT_VERTEXCACHE.
+        ((delegate* unmanaged[Stdcall]<nint, nint, uint, nint, nint, nint, nint, uint*, uint*, nint*, nint*, int>)(*(void***)skinInfo)[25])(skinInfo, *(int*)((nint)pMeshContainer + 40), 0x4000220, *(int*)((nint)pMeshContainer + 24), 0, 0, 0, &maxFaceInfluences, &boneCombinations, &boneCombinationTable, &mesh);
+        *(int*)((nint)pMeshContainer + 8) = (int)mesh;
+        ComRelease(boneCombinationTable);
+    }
+
+    /// <summary>
     /// Frees the frame's name first and then the frame itself. The name is read through
     /// pFrameToFree before the later null check, so a null frame is never handled safely here.
     /// </summary>
@@ -2818,6 +3304,39 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
+    /// Points each bone of a skinned container at the combined matrix (+80) of the frame of the same
+    /// name, found from the root with D3DXFrameFind. The skin information's GetNumBones (slot 9)
+    /// gives the count, kept at +44, and GetBoneName (slot 15) the names; the matrix pointers go into
+    /// an array made with new[] at +48. S_OK without skin information, E_FAIL for a bone with no
+    /// frame.
+    /// </summary>
+    public static int bcm(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
+        int skinInfo = *(int*)((nint)pMeshContainer + 28);
+
+        if (skinInfo == 0) {
+            return 0;
+        }
+
+        uint bones = ((delegate* unmanaged[Stdcall]<nint, uint>)(*(void***)skinInfo)[9])(skinInfo);
+        bhs((void*)*(int*)((nint)pMeshContainer + 48));
+        *(uint*)((nint)pMeshContainer + 44) = bones;
+        *(int*)((nint)pMeshContainer + 48) = (int)bhu(bones * 4);
+
+        for (uint i = 0; i < bones; i++) {
+            sbyte* name = ((delegate* unmanaged[Stdcall]<nint, uint, sbyte*>)(*(void***)skinInfo)[15])(skinInfo, i);
+            _D3DXFRAME* frame = D3DXFrameFind((_D3DXFRAME*)*(int*)((nint)self + 4), name);
+
+            if (frame == null) {
+                return -2147467259;
+            }
+
+            *(int*)(*(int*)((nint)pMeshContainer + 48) + i * 4) = (int)((nint)frame + 80);
+        }
+
+        return 0;
+    }
+
+    /// <summary>
     /// Visits the frame, then its siblings, then its children. It stops at the first mesh container
     /// that returns a failing HRESULT.
     /// </summary>
@@ -2825,21 +3344,21 @@ internal unsafe partial class Module {
         int hr;
 
         if (*(int*)((nint)pFrame + 68) != 0) {
-            hr = bcm(self, *(D3DXMESHCONTAINER_DERIVED**)((nint)pFrame + 68));
+            hr = bcm(self, (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)pFrame + 68));
             if (hr < 0) {
                 return hr;
             }
         }
 
         if (*(int*)((nint)pFrame + 72) != 0) {
-            hr = bcn(self, *(_D3DXFRAME**)((nint)pFrame + 72));
+            hr = bcn(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72));
             if (hr < 0) {
                 return hr;
             }
         }
 
         if (*(int*)((nint)pFrame + 76) != 0) {
-            hr = bcn(self, *(_D3DXFRAME**)((nint)pFrame + 76));
+            hr = bcn(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76));
             if (hr < 0) {
                 return hr;
             }
@@ -2848,26 +3367,85 @@ internal unsafe partial class Module {
         return 0;
     }
 
+    public delegate int DestroyFrameProc(CAllocateHierarchy* self, _D3DXFRAME* pFrameToFree);
+
+    public delegate int DestroyMeshContainerProc(CAllocateHierarchy* self, D3DXMESHCONTAINER_DERIVED* pMeshContainerToFree);
+
+    public static DestroyFrameProc DestroyFrame = bci;
+
+    public static DestroyMeshContainerProc DestroyMeshContainerCall = DestroyMeshContainer;
+
+    public static ID3DXAllocateHierarchy* SkinAllocator;
+
+    /// <summary>
+    /// The allocator's DestroyMeshContainer: frees the name, materials, adjacency, textures and bone
+    /// matrix pointers, releases the meshes and the skin information, then frees the container.
+    /// </summary>
+    public static int DestroyMeshContainer(CAllocateHierarchy* self, D3DXMESHCONTAINER_DERIVED* pMeshContainerToFree) {
+        nint container = (nint)pMeshContainerToFree;
+
+        for (int i = 0; *(int*)(container + 36) != 0 && i < *(int*)(container + 20); i++) {
+            ComRelease(*(int*)(*(int*)(container + 36) + i * 4));
+        }
+
+        bhs((void*)*(int*)container);
+        bhs((void*)*(int*)(container + 12));
+        bhs((void*)*(int*)(container + 24));
+        bhs((void*)*(int*)(container + 36));
+        bhs((void*)*(int*)(container + 48));
+        ComRelease(*(int*)(container + 8));
+        ComRelease(*(int*)(container + 40));
+        ComRelease(*(int*)(container + 28));
+        delete(pMeshContainerToFree);
+        return 0;
+    }
+
+    /// <summary>
+    /// Frees the frame tree through D3DXFrameDestroy with the module's allocator, whose table
+    /// (0 CreateFrame, 1 CreateMeshContainer, 2 DestroyFrame, 3 DestroyMeshContainer) is made here
+    /// once from bci and DestroyMeshContainer, then releases the animation controller. +4 and +8
+    /// become 0.
+    /// </summary>
+    public static void bcp(CSkinXFile* self) {
+        if (SkinAllocator == null) {
+            nint* table = (nint*)Marshal.AllocHGlobal(4 * sizeof(nint));
+            table[0] = 0;
+            table[1] = 0;
+            table[2] = Marshal.GetFunctionPointerForDelegate(DestroyFrame);
+            table[3] = Marshal.GetFunctionPointerForDelegate(DestroyMeshContainerCall);
+            SkinAllocator = (ID3DXAllocateHierarchy*)Marshal.AllocHGlobal(sizeof(nint));
+            *(nint**)SkinAllocator = table;
+        }
+
+        if (*(int*)((nint)self + 4) != 0) {
+            D3DXFrameDestroy((_D3DXFRAME*)*(int*)((nint)self + 4), SkinAllocator);
+            *(int*)((nint)self + 4) = 0;
+        }
+
+        ComRelease(*(int*)((nint)self + 8));
+        *(int*)((nint)self + 8) = 0;
+    }
+
     public static void bcq(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
-        D3DXMESHCONTAINER_DERIVED* container = *(D3DXMESHCONTAINER_DERIVED**)((nint)frame + 68);
+        D3DXMESHCONTAINER_DERIVED* container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)frame + 68);
 
         while (container != null) {
             bhz(self, container, frame);
-            container = *(D3DXMESHCONTAINER_DERIVED**)((nint)container + 32);
+            container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)container + 32);
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcq(self, *(_D3DXFRAME**)((nint)frame + 72));
+            bcq(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcq(self, *(_D3DXFRAME**)((nint)frame + 76));
+            bcq(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
         }
     }
 
     public static void bcr(CSkinXFile* self) {
-        bcq(self, *(_D3DXFRAME**)((nint)self + 4));
+        bcq(self, (_D3DXFRAME*)*(int*)((nint)self + 4));
     }
 
     /// <summary>
@@ -2885,33 +3463,33 @@ internal unsafe partial class Module {
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcs(self, *(_D3DXFRAME**)((nint)frame + 72), pParentMatrix);
+            bcs(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), pParentMatrix);
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcs(self, *(_D3DXFRAME**)((nint)frame + 76), (D3DXMATRIX*)((nint)frame + 80));
+            bcs(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), (D3DXMATRIX*)((nint)frame + 80));
         }
     }
 
     public static void bct(CSkinXFile* self, _D3DXMATRIXA16* lpParentMatrix) {
-        bcs(self, *(_D3DXFRAME**)((nint)self + 4), (D3DXMATRIX*)lpParentMatrix);
+        bcs(self, (_D3DXFRAME*)*(int*)((nint)self + 4), (D3DXMATRIX*)lpParentMatrix);
     }
 
     public static void bcu(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
-        D3DXMESHCONTAINER_DERIVED* container = *(D3DXMESHCONTAINER_DERIVED**)((nint)frame + 68);
+        D3DXMESHCONTAINER_DERIVED* container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)frame + 68);
 
         while (container != null) {
             bcg(self, container);
-            container = *(D3DXMESHCONTAINER_DERIVED**)((nint)container + 32);
+            container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)container + 32);
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcu(self, *(_D3DXFRAME**)((nint)frame + 72));
+            bcu(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcu(self, *(_D3DXFRAME**)((nint)frame + 76));
+            bcu(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
         }
     }
 
@@ -2920,11 +3498,11 @@ internal unsafe partial class Module {
         *Cnt = *Cnt + 1;
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcx(self, *(_D3DXFRAME**)((nint)frame + 72), Cnt);
+            bcx(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), Cnt);
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcx(self, *(_D3DXFRAME**)((nint)frame + 76), Cnt);
+            bcx(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), Cnt);
         }
     }
 
@@ -2990,11 +3568,71 @@ internal unsafe partial class Module {
         bdf(self);
     }
 
+    public static void bdf(CTexture* self) {
+        ComRelease(*(int*)self);
+        *(int*)self = 0;
+    }
+
     [SpecialName]
     public static MATRIXTABLE* bdi(MATRIXTABLE* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
         return self;
+    }
+
+    /// <summary>
+    /// Deletes key Index of the table, moving the later keys down. An index out of range changes
+    /// nothing.
+    /// </summary>
+    public static void bdj(TrackData* table, int Index) {
+        int count = *(int*)table;
+
+        if (Index < 0 || Index >= count) {
+            return;
+        }
+
+        int keys = *(int*)((nint)table + 4);
+        memmove((void*)(keys + Index * 128), (void*)(keys + (Index + 1) * 128), (uint)((count - Index - 1) * 128));
+        *(int*)table = count - 1;
+    }
+
+    /// <summary>
+    /// Inserts a key at Index, moving the later keys up: a copy of the key at Index, or of the last
+    /// key when Index is the count, or a new key when the table is empty. An index out of range
+    /// changes nothing.
+    /// </summary>
+    public static void bdl(TrackData* table, int Index) {
+        int count = *(int*)table;
+
+        if (Index < 0 || Index > count) {
+            return;
+        }
+
+        int keys = *(int*)((nint)table + 4);
+        int newKeys = (int)bhu((uint)((count + 1) * 128));
+        memcpy((void*)newKeys, (void*)keys, (uint)(Index * 128));
+        memcpy((void*)(newKeys + (Index + 1) * 128), (void*)(keys + Index * 128), (uint)((count - Index) * 128));
+
+        if (count == 0) {
+            NewKey((MatData*)newKeys);
+        } else {
+            memcpy((void*)(newKeys + Index * 128), (void*)(keys + (Index < count ? Index : count - 1) * 128), 128);
+        }
+
+        bhs((void*)keys);
+        *(int*)((nint)table + 4) = newKeys;
+        *(int*)table = count + 1;
+    }
+
+    /// <summary>
+    /// Makes a key as a new one is made: cleared, constructed with bdk, with an identity matrix and
+    /// rotation.
+    /// </summary>
+    public static void NewKey(MatData* key) {
+        memset(key, '\0', 128);
+        bdk(key);
+        D3DXMatrixIdentity((D3DXMATRIX*)((nint)key + 32));
+        D3DXQuaternionIdentity((D3DXQUATERNION*)((nint)key + 96));
     }
 
     [SpecialName]
@@ -3017,12 +3655,46 @@ internal unsafe partial class Module {
         return count;
     }
 
+    /// <summary>
+    /// Gives animation AnimeIndex Cnt new keys, freeing the keys it had. The node's tables at +500
+    /// hold 8 bytes per animation: +0 key count, +4 the keys, 128 bytes each.
+    /// </summary>
+    public static void bdr(CTreeNode* self, int AnimeIndex, int Cnt) {
+        int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
+        bhs((void*)*(int*)(table + 4));
+        *(int*)(table + 4) = (int)bhu((uint)(Cnt * 128));
+        *(int*)table = Cnt;
+
+        for (int i = 0; i < Cnt; i++) {
+            NewKey((MatData*)(*(int*)(table + 4) + i * 128));
+        }
+    }
+
+    /// <summary>
+    /// Sets the number of keys of animation AnimeIndex to Cnt, keeping the first ones and making the
+    /// rest new.
+    /// </summary>
+    public static void bds(CTreeNode* self, int AnimeIndex, int Cnt) {
+        int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
+        int kept = *(int*)table < Cnt ? *(int*)table : Cnt;
+        int keys = (int)bhu((uint)(Cnt * 128));
+        memcpy((void*)keys, (void*)*(int*)(table + 4), (uint)(kept * 128));
+
+        for (int i = kept; i < Cnt; i++) {
+            NewKey((MatData*)(keys + i * 128));
+        }
+
+        bhs((void*)*(int*)(table + 4));
+        *(int*)(table + 4) = keys;
+        *(int*)table = Cnt;
+    }
+
     public static void bdt(CTreeNode* self, CTreeNode* lpNode, byte flg) {
         *(byte*)((nint)lpNode + 48) = flg;
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                bdt(self, *(CTreeNode**)((nint)lpNode + i * 4), flg);
+                bdt(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), flg);
             }
         }
     }
@@ -3033,7 +3705,7 @@ internal unsafe partial class Module {
     }
 
     public static void bdy(CTreeView* self, _TREEITEM* hItem) {
-        // 4363 is TVM_SELECTITEM, and 9 is TVGN_DROPHILITE.
+        // 4363 is TVM_SELECTITEM, and 9 is TVGN_CARET, which selects the item.
         SendMessageA((HWND__*)*(int*)((nint)self + 4), 4363, 9, (int)hItem);
     }
 
@@ -3190,6 +3862,19 @@ internal unsafe partial class Module {
         bff(self);
     }
 
+    public static void bff(CXFile* self) {
+        ComRelease(*(int*)self);
+        *(int*)self = 0;
+    }
+
+    public static uint ajf;
+
+    public static uint ajg;
+
+    public static uint aji;
+
+    public static uint ajk;
+
     /// <summary>
     /// Counts calls over windows of at least 1000 ms each. It returns the count from the last
     /// completed window, so it reads 0 until the first second has passed.
@@ -3222,6 +3907,14 @@ internal unsafe partial class Module {
         return result;
     }
 
+    /// <summary>
+    /// The message that the socket's events are posted with, at +28.
+    /// </summary>
+    public static uint bft(CClient* self) {
+        uint message = *(uint*)((nint)self + 28);
+        return message;
+    }
+
     public static void* bfu(CClient* self) {
         int window = *(int*)((nint)self + 32);
         return (void*)window;
@@ -3241,6 +3934,15 @@ internal unsafe partial class Module {
 
     public static void DISPERROR(int ErrorNo) {
         bfw(ErrorNo);
+    }
+
+    /// <summary>
+    /// DISPERROR: shows the error number in a message box.
+    /// </summary>
+    public static void bfw(int ErrorNo) {
+        fixed (byte* text = System.Text.Encoding.ASCII.GetBytes("Error No." + ErrorNo + "\0"), caption = System.Text.Encoding.ASCII.GetBytes("DISPERROR\0")) {
+            MessageBoxA(null, (sbyte*)text, (sbyte*)caption, 0);
+        }
     }
 
     /// <summary>
@@ -3290,6 +3992,14 @@ internal unsafe partial class Module {
         }
 
         return *(ushort*)lpSendData - (int)remainSize;
+    }
+
+    /// <summary>
+    /// Shuts the socket down both ways (SD_BOTH 2) and closes it.
+    /// </summary>
+    public static void bfx(uint sock) {
+        shutdown(sock, 2);
+        closesocket(sock);
     }
 
     /// <summary>
@@ -3381,6 +4091,50 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
+    /// Opens the client's connection: WSAStartup 2.2, the send and receive locks, a TCP socket at +4
+    /// whose events go to hWnd as msg (FD_READ 1 | FD_CONNECT 16 | FD_CLOSE 32, which also makes
+    /// it non-blocking), and a connect to lpHost:port, for which WSAEWOULDBLOCK (10035) is the normal
+    /// answer. Returns 1, or 0 with the socket closed and -1 at +4.
+    /// </summary>
+    public static int bgh(CClient* self, sbyte* lpHost, ushort port, uint msg, void* hWnd) {
+        byte* wsaData = stackalloc byte[400];
+        byte* address = stackalloc byte[16];
+        InitializeCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
+        InitializeCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41064));
+
+        if (WSAStartup(514, (WSAData*)wsaData) != 0) {
+            return 0;
+        }
+
+        *(int*)((nint)self + 4) = (int)socket(2, 1, 6);
+
+        if (*(int*)((nint)self + 4) == -1) {
+            return 0;
+        }
+
+        if (WSAAsyncSelect((uint)*(int*)((nint)self + 4), (HWND__*)hWnd, msg, 49) == 0) {
+            ClientAddress(address, lpHost, port);
+
+            if (connect((uint)*(int*)((nint)self + 4), (sockaddr*)address, 16) == 0 || WSAGetLastError() == 10035) {
+                return 1;
+            }
+        }
+
+        bfx((uint)*(int*)((nint)self + 4));
+        *(int*)((nint)self + 4) = -1;
+        return 0;
+    }
+
+    /// <summary>
+    /// Fills a 16-byte sockaddr_in: AF_INET 2, the port in network order, the host's address.
+    /// </summary>
+    public static void ClientAddress(byte* address, sbyte* lpHost, ushort port) {
+        *(short*)address = 2;
+        *(ushort*)(address + 2) = htons(port);
+        *(uint*)(address + 4) = inet_addr(lpHost);
+    }
+
+    /// <summary>
     /// Closes the client socket and waits for the worker thread to see state 2 and reset the state
     /// to 0. It then waits while the connect thread state at +41352 is still 1, and only after that
     /// frees the buffers. This ordering keeps the threads from using buffers that have already been
@@ -3422,6 +4176,93 @@ internal unsafe partial class Module {
         *(int*)self = 0;
         int result = 1;
         return result;
+    }
+
+    /// <summary>
+    /// Starts the client's worker thread, which waits nWait ms between passes. +24 becomes 1.
+    /// Returns 0, or 1 when the thread cannot be started.
+    /// </summary>
+    public static int bgk(CClient* self, int nWait) {
+        nint client = (nint)self;
+        var worker = new System.Threading.Thread(() => ClientWorker((CClient*)client, nWait));
+        worker.IsBackground = true;
+        *(int*)((nint)self + 24) = 1;
+
+        try {
+            worker.Start();
+        } catch (OutOfMemoryException) {
+            *(int*)((nint)self + 24) = 0;
+            return 1;
+        }
+
+        return 0;
+    }
+
+    /// <summary>
+    /// The client's worker thread. Pass after pass, nWait ms apart, until +24 is 2: once the
+    /// connect has completed it sets bit 2 of +0; then, under the send lock, it sends each queued
+    /// packet with SendData2, and under the receive lock appends what has arrived to the buffer at
+    /// +40996. The peer closing or the socket failing clears bit 2 and ends its work on the socket.
+    /// At 2 it sets +24 to 0 and ends.
+    /// </summary>
+    public static void ClientWorker(CClient* self, int nWait) {
+        byte* address = stackalloc byte[16];
+        sbyte* received = stackalloc sbyte[4096];
+        bool failed = false;
+
+        while (*(int*)((nint)self + 24) != 2) {
+            uint sock = (uint)*(int*)((nint)self + 4);
+
+            if (sock != 0xFFFFFFFF && !failed && (*(int*)self & 2) == 0) {
+                // connect again tells how the first one went: 0 or WSAEISCONN (10056) once it has
+                // completed, WSAEWOULDBLOCK (10035) or WSAEALREADY (10037) while it is under way.
+                ClientAddress(address, (sbyte*)((nint)self + 41092), *(ushort*)((nint)self + 41348));
+                int error = connect(sock, (sockaddr*)address, 16) == 0 ? 10056 : WSAGetLastError();
+
+                if (error == 10056) {
+                    *(int*)self = *(int*)self | 2;
+                } else if (error != 10035 && error != 10037) {
+                    failed = true;
+                }
+            }
+
+            if (sock != 0xFFFFFFFF && (*(int*)self & 2) != 0) {
+                EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
+
+                while (*(int*)((nint)self + 41020) != 0) {
+                    int packet = *(int*)((nint)self + 41020);
+                    *(int*)((nint)self + 41020) = *(int*)packet;
+                    *(int*)((nint)self + 41028) = *(int*)((nint)self + 41028) - 1;
+
+                    if (*(int*)packet == 0) {
+                        *(int*)((nint)self + 41024) = 0;
+                    }
+
+                    SendData2(*(uint*)(packet + 4), (PACKET_DATA*)(packet + 8));
+                    free((void*)*(int*)(packet + 12));
+                    free((void*)packet);
+                }
+
+                LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
+                EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41064));
+                int size;
+
+                while ((size = recv(sock, received, 4096, 0)) > 0) {
+                    bgr((bo*)((nint)self + 40996), received, size);
+                }
+
+                if (size == 0 || WSAGetLastError() != 10035) {
+                    *(int*)self = *(int*)self & ~2;
+                    failed = true;
+                }
+
+                LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41064));
+            }
+
+            Sleep((uint)nWait);
+        }
+
+        *(int*)((nint)self + 24) = 0;
     }
 
     /// <summary>
@@ -3528,5 +4369,51 @@ internal unsafe partial class Module {
         *(int*)((nint)self + 20) = newSize;
         free((void*)buffer);
         return 0;
+    }
+
+    /// <summary>
+    /// Frees the buffer at +16 and sets its length at +20 to 0.
+    /// </summary>
+    public static void bgt(bo* self) {
+        free((void*)*(int*)((nint)self + 16));
+        *(int*)((nint)self + 16) = 0;
+        *(int*)((nint)self + 20) = 0;
+    }
+
+    /// <summary>
+    /// Appends a copy of the packet for sock to the queue (+0 head, +4 tail, +8 count). A waiting
+    /// packet is +0 next, +4 socket, then a PACKET_DATA at +8 with its own copy of the data.
+    /// </summary>
+    public static void bgu(bq* self, uint sock, PACKET_DATA* lpSendData) {
+        int packet = (int)malloc(16);
+        *(int*)packet = 0;
+        *(uint*)(packet + 4) = sock;
+        *(int*)(packet + 8) = *(ushort*)lpSendData;
+        *(int*)(packet + 12) = (int)malloc(*(ushort*)lpSendData);
+        memcpy((void*)*(int*)(packet + 12), (void*)*(int*)((nint)lpSendData + 4), *(ushort*)lpSendData);
+
+        if (*(int*)((nint)self + 4) != 0) {
+            *(int*)*(int*)((nint)self + 4) = packet;
+        } else {
+            *(int*)self = packet;
+        }
+
+        *(int*)((nint)self + 4) = packet;
+        *(int*)((nint)self + 8) = *(int*)((nint)self + 8) + 1;
+    }
+
+    /// <summary>
+    /// Frees every waiting packet and empties the queue.
+    /// </summary>
+    public static void bgv(bq* self) {
+        while (*(int*)self != 0) {
+            int packet = *(int*)self;
+            *(int*)self = *(int*)packet;
+            free((void*)*(int*)(packet + 12));
+            free((void*)packet);
+        }
+
+        *(int*)((nint)self + 4) = 0;
+        *(int*)((nint)self + 8) = 0;
     }
 }

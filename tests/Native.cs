@@ -1,0 +1,43 @@
+using System.Runtime.InteropServices;
+using System.Text;
+
+/// <summary>
+/// What the tests need besides the module: memory in the module's heap below 2 GB, text in it, and
+/// the Windows calls through which a test sets up what the module works on.
+/// </summary>
+internal static unsafe class Native {
+    public static byte* Alloc(int size) {
+        var block = (byte*)Module.malloc((uint)size);
+        Module.memset(block, 0, (uint)size);
+        return block;
+    }
+
+    /// <summary>NUL-terminated text in code page 932 in the low heap.</summary>
+    public static sbyte* Text(string text) {
+        byte[] bytes = Encoding.GetEncoding(932).GetBytes(text + "\0");
+        byte* block = Alloc(bytes.Length);
+        Marshal.Copy(bytes, 0, (System.IntPtr)block, bytes.Length);
+        return (sbyte*)block;
+    }
+
+    public static string Read(sbyte* text) => text == null ? null : Encoding.GetEncoding(932).GetString((byte*)text, (int)Module.strlen(text));
+
+    public static float F(void* at, int offset) => *(float*)((nint)at + offset);
+
+    public static int I(void* at, int offset) => *(int*)((nint)at + offset);
+
+    [DllImport("native")] public static extern void* CreateWindowExA(uint exStyle, sbyte* className, sbyte* name, uint style, int x, int y, int width, int height, void* parent, void* menu, void* instance, void* param);
+    [DllImport("native")] public static extern int SendMessageA(void* window, uint message, uint wParam, int lParam);
+    [DllImport("native")] public static extern void mouse_event(uint flags, uint x, uint y, uint data, nint extra);
+    [DllImport("native")] public static extern void* CreateCompatibleDC(void* dc);
+    [DllImport("native")] public static extern void* ImmGetContext(void* window);
+    [DllImport("native")] public static extern int ImmSetCompositionStringA(void* context, uint index, void* composition, uint length, void* reading, uint readingLength);
+    [DllImport("native")] public static extern void InitializeCriticalSection(void* section);
+    [DllImport("native")] public static extern ushort RegisterClassA(int* windowClass);
+    [DllImport("native")] public static extern int bhaCalls();
+    [DllImport("native")] public static extern int bhqCall(int index, nint* given);
+    [DllImport("native")] public static extern int bhzCall(int index, nint* given);
+    [DllImport("native")] public static extern int rand();
+    [DllImport("native")] public static extern int dup(int fd);
+    [DllImport("native")] public static extern int dup2(int fd, int to);
+}
