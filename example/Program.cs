@@ -21,7 +21,7 @@ internal static unsafe class Program {
                 int hr = Module.aum(reader, (sbyte*)name);
 
                 if (hr < 0) {
-                    Console.WriteLine("cannot open {0}: HRESULT 0x{1:X8}", args[0], hr);
+                    Console.WriteLine("cannot open {0}: HRESULT 0x{1:X8} ({1})", args[0], hr);
                     return 1;
                 }
             }
