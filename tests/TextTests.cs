@@ -1,0 +1,178 @@
+using System.Runtime.InteropServices;
+using Xunit;
+using static Native;
+
+/// <summary>Jobs 8 and 9: the module's ATL string, and IME text input in Shift-JIS.</summary>
+public unsafe class TextTests {
+    private static ATL.bh* String(string text = null) {
+        var s = (ATL.bh*)Alloc(4);
+        Module.baa(s);
+        if (text != null) Module.bac(s, Text(text));
+        return s;
+    }
+
+    private static string Of(ATL.bh* s) => Read(Module.baf((ATL.bm*)s));
+
+    private static int Length(ATL.bh* s) => Module.bah((ATL.bm*)s);
+
+    private static ATL.CStringData* Data(ATL.bh* s) => Module.bas((ATL.bm*)s);
+
+    [Fact]
+    public void StringHoldsAssignsInsertsAndDeletes() {
+        ATL.bh* s = String();
+        Assert.Equal("", Of(s));
+        Assert.Equal((long)Module.bau(), (long)Data(s));
+        Module.bac(s, Text("hello"));
+        Assert.Equal(7, Module.bae(s, 2, Text("XY")));
+        Assert.Equal("heXYllo", Of(s));
+        Assert.Equal(5, Module.bad(s, 2, 2));
+        Assert.Equal("hello", Of(s));
+        Module.bab(s);
+    }
+
+    [Fact]
+    public void InsertAndDeleteClampTheirRanges() {
+        ATL.bh* s = String("abc");
+        Module.bae(s, -5, Text("<"));
+        Module.bae(s, 100, Text(">"));
+        Assert.Equal("<abc>", Of(s));
+        Assert.Equal(5, Module.bae(s, 1, null));
+        Assert.Equal(5, Module.bae(s, 1, Text("")));
+        Assert.Equal(5, Module.bad(s, 1, -2));
+        Assert.Equal(3, Module.bad(s, -1, 2));
+        Assert.Equal("bc>", Of(s));
+        Assert.Equal(1, Module.bad(s, 1, 100));
+        Assert.Equal("b", Of(s));
+        Assert.Equal(1, Module.bad(s, 5, 1));
+    }
+
+    [Fact]
+    public void BufferGrowsByDoublingThenBy1024() {
+        ATL.bh* s = String(new string('a', 600));
+        Assert.Equal(600, I(Data(s), 8));
+        Module.bae(s, 0, Text(new string('b', 500)));
+        Assert.Equal(1200, I(Data(s), 8));
+        Assert.Equal(new string('b', 500) + new string('a', 600), Of(s));
+        Module.bae(s, 1100, Text(new string('c', 900)));
+        Assert.Equal(2224, I(Data(s), 8));
+        Assert.Equal(2000, Length(s));
+        Assert.Equal('c', (char)Module.baf((ATL.bm*)s)[1999]);
+    }
+
+    [Fact]
+    public void SharedDataForksOnWriteAndReleasesAreCounted() {
+        int nilReferences = I(Module.bau(), 12);
+        ATL.bh* empty = String();
+        Assert.Equal(nilReferences + 1, I(Module.bau(), 12));
+        Module.bab(empty);
+        Assert.Equal(nilReferences, I(Module.bau(), 12));
+
+        ATL.bh* s = String("shared");
+        var copy = (ATL.bh*)Alloc(4);
+        *(int*)copy = *(int*)s;
+        *(int*)((nint)Data(s) + 12) = 2;
+        Module.bae(s, 0, Text("un"));
+        Assert.Equal("unshared", Of(s));
+        Assert.Equal("shared", Of(copy));
+        Assert.Equal(1, I(Data(copy), 12));
+        Assert.Equal(1, I(Data(s), 12));
+
+        Module.bai((ATL.bm*)s, Module.baf((ATL.bm*)s), 0);
+        Assert.Equal((long)Module.bau(), (long)Data(s));
+        Module.bab(s);
+        Module.bab(copy);
+    }
+
+    [Fact]
+    public void AssigningFromItsOwnBufferAndFromNull() {
+        ATL.bh* s = String("hello world");
+        Module.bai((ATL.bm*)s, Module.baf((ATL.bm*)s) + 6, 5);
+        Assert.Equal("world", Of(s));
+        var error = Assert.Throws<COMException>(() => Module.bai((ATL.bm*)s, null, 3));
+        Assert.Equal(-2147024809, error.HResult);
+        Assert.Equal("world", Of(s));
+    }
+
+    private const string Typed = "a\u3042b";
+
+    /// <summary>A CIme on a window, its text "aあb" (4 bytes in code page 932).</summary>
+    private static CIme* Ime(out void* window) {
+        window = CreateWindowExA(0, Text("STATIC"), Text("game"), 0, 0, 0, 640, 480, null, null, null, null);
+        var ime = (CIme*)Alloc(36);
+        Module.azj(ime, (HWND__*)window);
+        *(int*)((nint)ime + 4) = (int)window;
+        Module.baa((ATL.bh*)((nint)ime + 20));
+        Module.baa((ATL.bh*)((nint)ime + 28));
+        Module.bac((ATL.bh*)((nint)ime + 20), Text(Typed));
+        return ime;
+    }
+
+    [Fact]
+    public void ImeMovesTheCursorOverDoubleByteCharactersAndDeletes() {
+        CIme* ime = Ime(out _);
+        Assert.Equal(3, Module.azo(ime));
+        Assert.Equal(4, Module.azp(ime));
+        int[] keys = { 36, 39, 39, 39, 39, 37, 37, 37, 35 };
+        int[] cursors = { 0, 1, 3, 4, 4, 3, 1, 0, 4 };
+
+        for (int i = 0; i < keys.Length; i++) {
+            Module.azz(ime, keys[i]);
+            Assert.Equal(cursors[i], Module.azs(ime));
+        }
+
+        Assert.Equal(3, Module.azt(ime));
+        Module.azz(ime, 46);
+        Assert.Equal(4, Module.azp(ime));
+        Module.azz(ime, 36);
+        Module.azz(ime, 39);
+        Module.azz(ime, 46);
+        Assert.Equal("ab", Read(Module.baf((ATL.bm*)((nint)ime + 20))));
+        Module.azn(ime);
+    }
+
+    [Fact]
+    public void ByteOffsetsAndCharacterIndexesConvertBothWays() {
+        CIme* ime = Ime(out _);
+        int[] characters = { 0, 1, 1, 2, 3 };
+
+        for (int offset = 0; offset <= 4; offset++) {
+            Assert.Equal(characters[offset], Module.azq(ime, offset));
+        }
+
+        Assert.Equal(1, Module.azr(ime, 1));
+        Assert.Equal(3, Module.azr(ime, 2));
+        Assert.Equal(4, Module.azr(ime, 3));
+        Assert.Equal(4, Module.azr(ime, 10));
+    }
+
+    [Fact]
+    public void CompositionIsFetchedAfterEachKey() {
+        CIme* ime = Ime(out void* window);
+        sbyte* kana = Text("\u304B\u306A");
+        Assert.Equal((long)ImmGetContext(window), I(ime, 0));
+        ImmSetCompositionStringA((void*)I(ime, 0), 9, kana, 4, null, 0);
+        Module.azz(ime, 0);
+        Assert.Equal("\u304B\u306A", Read(Module.baf((ATL.bm*)((nint)ime + 28))));
+        Assert.Equal(4, I(ime, 32));
+        Assert.Equal(4, Module.azw(ime));
+    }
+
+    [Fact]
+    public void FontIsSelectedAndTheOldOnePutBack() {
+        CIme* ime = Ime(out _);
+        void* dc = CreateCompatibleDC(null);
+        Module.azl(ime, (HDC__*)dc);
+        Assert.Equal(1, Module.azk(ime, 16, Text("MS Gothic")));
+        var font = (void*)I(ime, 12);
+        var old = (void*)I(ime, 16);
+        Assert.NotEqual(0L, (long)font);
+        Assert.Equal((long)font, (long)Module.SelectObject((HDC__*)dc, old));
+        Module.SelectObject((HDC__*)dc, font);
+        Assert.Equal(0, Module.DeleteObject(font));
+
+        Module.azm(ime);
+        Assert.Equal(0, I(ime, 12));
+        Assert.Equal((long)old, (long)Module.SelectObject((HDC__*)dc, old));
+        Assert.Equal(0, Module.DeleteObject(font));
+    }
+}
