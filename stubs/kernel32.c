@@ -104,7 +104,10 @@ void LeaveCriticalSection(int *section)
 void Sleep(unsigned milliseconds)
 {
     struct timespec wait = { milliseconds / 1000, (long)(milliseconds % 1000) * 1000000 };
-    nanosleep(&wait, 0);
+
+    /* A signal (the runtime's own) cuts nanosleep short: sleep the rest. */
+    while (nanosleep(&wait, &wait) && errno == EINTR)
+        ;
 }
 
 /* Every call in the module is the last thing its thread does, so returning ends the thread. */

@@ -1,0 +1,117 @@
+using Xunit;
+using static Native;
+
+/// <summary>Jobs 10, 11 and 15: the tree-view control, frame rate and mouse button, scenes.</summary>
+public unsafe class WindowTests {
+    /// <summary>Inserts an item through TVM_INSERTITEMA, as the last child of parent (0: a root).</summary>
+    private static _TREEITEM* Insert(void* tree, _TREEITEM* parent, string text) {
+        int* insert = (int*)Alloc(60);
+        insert[0] = parent == null ? -65536 : (int)parent;
+        insert[1] = -65534;
+        insert[2] = 1;
+        insert[6] = (int)Text(text);
+        return (_TREEITEM*)SendMessageA(tree, 0x1100, 0, (int)insert);
+    }
+
+    [Fact]
+    public void TreeViewWalksSelectsDeletesAndEditsLabels() {
+        void* dialog = CreateWindowExA(0, Text("#32770"), Text("tools"), 0, 0, 0, 300, 400, null, null, null, null);
+        void* tree = CreateWindowExA(0, Text("SysTreeView32"), Text(""), 0x50000000, 0, 0, 300, 400, dialog, (void*)1001, null, null);
+        _TREEITEM* a = Insert(tree, null, "A");
+        _TREEITEM* a1 = Insert(tree, a, "A1");
+        _TREEITEM* a2 = Insert(tree, a, "A2");
+        _TREEITEM* b = Insert(tree, null, "B");
+        var view = (CTreeView*)Alloc(12);
+        Module.bdw(view, (HWND__*)dialog, 1001);
+        Assert.Equal(1001, I(view, 0));
+        Assert.Equal((int)tree, I(view, 4));
+
+        Assert.Equal((long)a, (long)Module.beb(view));
+        Assert.Equal((long)a1, (long)Module.bee(view, a));
+        Assert.Equal((long)a2, (long)Module.bef(view, a1));
+        Assert.Equal((long)a1, (long)Module.beg(view, a2));
+        Assert.Equal((long)a, (long)Module.bed(view, a2));
+        Assert.Equal((long)b, (long)Module.bef(view, a));
+        Assert.Equal(0L, (long)Module.bef(view, b));
+        Assert.Equal(0L, (long)Module.bee(view, b));
+        Module.bdy(view, a2);
+        Assert.Equal((long)a2, (long)Module.bec(view));
+
+        Assert.Equal(1, Module.bdz(view, a));
+        Assert.Equal((long)b, (long)Module.beb(view));
+        Assert.Equal(0L, (long)Module.bec(view));
+        Assert.Equal(0L, (long)Module.beg(view, b));
+
+        SendMessageA(tree, 0x110E, 0, (int)b);
+        Module.bel(view);
+        Assert.NotEqual(0, I(view, 8));
+        sbyte* label = (sbyte*)Alloc(64);
+        Module.bem(view, label, 64);
+        Assert.Equal("B", Read(label));
+        Module.ben(view, Text("renamed"));
+        Module.bem(view, label, 64);
+        Assert.Equal("renamed", Read(label));
+
+        Module.bea(view);
+        Assert.Equal(0L, (long)Module.beb(view));
+    }
+
+    [Fact]
+    public void LeftButtonIsPressedHeldThenUp() {
+        Module.lw = false;
+        Assert.Equal(0, Module.asw(null));
+        mouse_event(2, 0, 0, 0, 0);
+        Assert.Equal(1, Module.asw(null));
+        Assert.Equal(2, Module.asw(null));
+        mouse_event(4, 0, 0, 0, 0);
+        Assert.Equal(0, Module.asw(null));
+        Assert.Equal(0, Module.asw(null));
+    }
+
+    [Fact]
+    public void FrameRateIsTheCountOfCallsInTheLastFullSecond() {
+        Module.ajf = Module.timeGetTime();
+        Module.aji = 0;
+        Module.ajk = 0;
+
+        for (int i = 0; i < 5; i++) {
+            Assert.Equal(0u, Module.FpsProc());
+        }
+
+        Module.Sleep(1050);
+        Assert.Equal(6u, Module.FpsProc());
+        Assert.Equal(6u, Module.FpsProc());
+    }
+
+    [Fact]
+    public void ScenesAreSetUpOnce() {
+        var game = (CGameScene*)Alloc(16);
+        int calls = bhaCalls();
+        Module.ass(game);
+        Assert.Equal(calls + 1, bhaCalls());
+        Assert.Equal(1, Module.asv(game));
+        Module.ass(game);
+        Assert.Equal(calls + 1, bhaCalls());
+
+        var title = (CTitleScene*)Alloc(16);
+        Module.auf(title);
+        Assert.Equal(1, Module.aui(title));
+        *(int*)title = 2;
+        Module.auf(title);
+        Assert.Equal(2, Module.aui(title));
+    }
+
+    [Fact]
+    public void TitleSeedsTheRandomGeneratorFromTheClock() {
+        int now, first;
+
+        do {
+            now = Module.time(null);
+            Module.aug(null);
+            first = rand();
+        } while (Module.time(null) != now);
+
+        Module.srand((uint)now);
+        Assert.Equal(first, rand());
+    }
+}
