@@ -4309,6 +4309,8 @@ internal unsafe partial class Module {
                 if (*(int*)((nint)client + 41352) == 3) {
                     bgi(client);
                     bgj(client);
+                    // bgi leaves the state idle (0); the attempt has failed, so 3 is put back.
+                    *(int*)((nint)client + 41352) = 3;
                     _endthread();
                     return;
                 }

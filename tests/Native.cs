@@ -40,4 +40,33 @@ internal static unsafe class Native {
     [DllImport("native")] public static extern int rand();
     [DllImport("native")] public static extern int dup(int fd);
     [DllImport("native")] public static extern int dup2(int fd, int to);
+    [DllImport("native")] public static extern int close(int fd);
+    [DllImport("native")] public static extern int socketpair(int domain, int type, int protocol, int* fds);
+    [DllImport("native")] public static extern int bind(uint sock, byte* address, int length);
+    [DllImport("native")] public static extern int listen(uint sock, int backlog);
+    [DllImport("native")] public static extern int getsockname(uint sock, byte* address, int* length);
+
+    private static readonly object StandardError = new object();
+
+    /// <summary>What the native side writes to standard error while action runs.</summary>
+    public static string CaptureStandardError(System.Action action) {
+        lock (StandardError) {
+            string path = System.IO.Path.GetTempFileName();
+            var file = System.IO.File.Open(path, System.IO.FileMode.Open, System.IO.FileAccess.Write, System.IO.FileShare.ReadWrite);
+            int saved = dup(2);
+            dup2((int)file.SafeFileHandle.DangerousGetHandle(), 2);
+
+            try {
+                action();
+            } finally {
+                dup2(saved, 2);
+                close(saved);
+                file.Dispose();
+            }
+
+            string written = System.IO.File.ReadAllText(path);
+            System.IO.File.Delete(path);
+            return written;
+        }
+    }
 }
