@@ -70,3 +70,33 @@ internal static unsafe class Native {
         }
     }
 }
+
+/// <summary>
+/// A COM object of the host made by a test: its first field points to a table of methods, slot 1
+/// AddRef and slot 2 Release counting references at +8, the other slots as the test gives them.
+/// </summary>
+internal static unsafe class Com {
+    public delegate uint Method(nint self);
+
+    private static readonly System.Collections.Generic.List<System.Delegate> Alive = new System.Collections.Generic.List<System.Delegate>();
+    private static readonly Method AddRef = self => (uint)++*(int*)(self + 8);
+    private static readonly Method Release = self => (uint)--*(int*)(self + 8);
+
+    public static nint Object(params (int slot, System.Delegate method)[] methods) {
+        var table = (nint*)Native.Alloc(27 * sizeof(nint));
+        table[1] = Marshal.GetFunctionPointerForDelegate(AddRef);
+        table[2] = Marshal.GetFunctionPointerForDelegate(Release);
+
+        foreach (var (slot, method) in methods) {
+            lock (Alive) Alive.Add(method);
+            table[slot] = Marshal.GetFunctionPointerForDelegate(method);
+        }
+
+        var unknown = (nint)Native.Alloc(16);
+        *(nint**)unknown = table;
+        *(int*)(unknown + 8) = 1;
+        return unknown;
+    }
+
+    public static int References(nint unknown) => *(int*)(unknown + 8);
+}
