@@ -3,7 +3,8 @@
    lays it out (each int and pointer 4 bytes, a double 8), for %d %i %u %x %X %c %s %f and %% with
    flags, width and precision; AtlTraceVA, which writes "file(line): " and the text to standard
    error; and RaiseException, which ends the process as an unhandled structured exception does.
-   stdio.h stays out, so that vsprintf here is this one. */
+   stdio.h stays out, so that vsprintf here is this one; within the library a call by that name
+   would reach the C library's, so this file calls format32 itself. */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -80,14 +81,14 @@ int _vscprintf(const char *format, const char *args) { return format ? format32(
 void AtlTraceVA(unsigned module, const char *file, int line, unsigned category, unsigned level,
                 const char *format, const char *args)
 {
-    int prefix = snprintf(0, 0, "%s(%d): ", file ? file : "", line), text = _vscprintf(format, args);
+    int prefix = snprintf(0, 0, "%s(%d): ", file ? file : "", line), text = format ? format32(0, format, args) : -1;
     char *message = malloc((size_t)(prefix + (text > 0 ? text : 0) + 2));
 
     if (!message)
         return;
     snprintf(message, (unsigned long)prefix + 1, "%s(%d): ", file ? file : "", line);
     if (text > 0)
-        vsprintf(message + prefix, format, args);
+        format32(message + prefix, format, args);
     else
         message[prefix] = 0;
     (void)!write(2, message, strlen(message));
