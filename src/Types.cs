@@ -33,13 +33,13 @@ struct CHierarchyObject { }
 struct CIme { }
 struct CMatrix { }
 struct CServer { }
-// Chosen layout: +216 frame array (FRAMEARRAYDATA, 80 bytes: +0 frame, +16 matrix).
+// Chosen layout: +216 pointer to the frame array (FRAMEARRAYDATA, 80 bytes: +0 frame, +16 matrix).
 struct CSkinObject { }
 struct CSkinXFile { }
 struct CTexture { }
 // Chosen layout: the "set up" flag at +0.
 struct CTitleScene { }
-// Chosen layout: the node's file name, char[256] at +52.
+// Chosen layout: the node's file name, char[256] at +52; the number of animation tables at +500, at +504.
 struct CTreeNode { }
 struct CTreeView { }
 struct CUSTOMVERTEX { }
