@@ -17,7 +17,8 @@ internal static unsafe class Program {
         Module.auk(reader);
 
         try {
-            fixed (byte* name = Encoding.Default.GetBytes(args[0] + "\0")) {
+            // The game's ANSI calls take names in code page 932.
+            fixed (byte* name = Encoding.GetEncoding(932).GetBytes(args[0] + "\0")) {
                 int hr = Module.aum(reader, (sbyte*)name);
 
                 if (hr < 0) {

@@ -1,7 +1,9 @@
 /* Stands in for kernel32: the last error, files (CreateFileA, CloseHandle) on the machine's real
-   files, interlocked operations, critical sections on their 24-byte block, Sleep, the C runtime's
-   _endthread, the OS version, and the string helpers lstrlenW, lstrcmpiA, IsBadStringPtrA and
-   WideCharToMultiByte (through iconv; code pages 0 and 3 are the game's, 932). */
+   files, their code-page-932 names taken to the machine's (host_path), interlocked operations,
+   critical sections on their 24-byte block, Sleep, the C runtime's _endthread, the OS version, and
+   the string helpers lstrlenW, lstrcmpiA, IsBadStringPtrA and WideCharToMultiByte (through iconv;
+   code pages 0 and 3 are the game's, 932; a character that it lacks becomes the default
+   character). */
 #define _GNU_SOURCE
 #include <errno.h>
 #include <fcntl.h>
@@ -9,7 +11,6 @@
 #include <sched.h>
 #include <stdio.h>
 #include <string.h>
-#include <strings.h>
 #include <sys/stat.h>
 #include <sys/syscall.h>
 #include <time.h>
@@ -23,6 +24,25 @@ static int file_fds[MAX_FILES];
 
 void set_last_error(unsigned error) { last_error = error; }
 unsigned GetLastError(void) { return last_error; }
+
+/* The game's file names are code page 932 with '\' between folders; the machine's are UTF-8 with
+   '/'. A name that does not convert becomes "", which no file has. */
+char *host_path(const char *name, char *path, size_t size)
+{
+    iconv_t conversion = iconv_open("UTF-8", "CP932");
+    char *in = (char *)name, *to = path;
+    size_t in_left = strlen(name), out_left = size - 1;
+
+    if (conversion == (iconv_t)-1 || iconv(conversion, &in, &in_left, &to, &out_left) == (size_t)-1)
+        to = path;
+    if (conversion != (iconv_t)-1)
+        iconv_close(conversion);
+    *to = 0;
+    /* After the conversion: 0x5C is also a trail byte of code page 932. */
+    for (to = path; (to = strchr(to, '\\')); )
+        *to = '/';
+    return path;
+}
 
 /* Handles are 4 * (slot + 1), as small as Windows gives them. */
 void *CreateFileA(const char *name, unsigned access, unsigned share, void *security,
@@ -40,9 +60,8 @@ void *CreateFileA(const char *name, unsigned access, unsigned share, void *secur
         set_last_error(slot == MAX_FILES ? 4 : 87);
         return (void *)(intptr_t)-1;
     }
-    fd = open(name, mode | creation[disposition] | O_CLOEXEC, 0644);
+    fd = open(host_path(name, folder, sizeof folder), mode | creation[disposition] | O_CLOEXEC, 0644);
     if (fd < 0) {
-        snprintf(folder, sizeof folder, "%s", name);
         slash = strrchr(folder, '/');
         if (slash)
             *slash = 0;
@@ -122,7 +141,21 @@ int lstrlenW(const uint16_t *text)
     return length;
 }
 
-int lstrcmpiA(const char *first, const char *second) { return strcasecmp(first ? first : "", second ? second : ""); }
+/* As under code page 932: a lead byte (0x81-0x9F, 0xE0-0xFC) and the byte after it compare
+   exactly; only single-byte letters ignore case. */
+int lstrcmpiA(const char *first, const char *second)
+{
+    const unsigned char *a = (const unsigned char *)(first ? first : ""), *b = (const unsigned char *)(second ? second : "");
+    int lead = 0, x, y;
+
+    for (;; a++, b++) {
+        x = !lead && *a >= 'A' && *a <= 'Z' ? *a + 32 : *a;
+        y = !lead && *b >= 'A' && *b <= 'Z' ? *b + 32 : *b;
+        if (x != y || !x)
+            return x - y;
+        lead = !lead && ((x >= 0x81 && x <= 0x9F) || (x >= 0xE0 && x <= 0xFC));
+    }
+}
 
 /* 0 when the string can be read up to its NUL or max bytes: each piece is copied through a pipe,
    which fails with EFAULT where the memory cannot be read. */
@@ -156,7 +189,8 @@ int WideCharToMultiByte(unsigned code_page, unsigned flags, const uint16_t *wide
     char charset[32], buffer[4096], *in, *to;
     size_t in_left, out_left;
     iconv_t conversion;
-    int written;
+    int written, defaulted = 0;
+    size_t step;
 
     if (!wide || out_size < 0) {
         set_last_error(87);
@@ -176,14 +210,23 @@ int WideCharToMultiByte(unsigned code_page, unsigned flags, const uint16_t *wide
     in_left = (size_t)wide_length * 2;
     to = out_size ? out : buffer;
     out_left = out_size ? (size_t)out_size : sizeof buffer;
-    if (iconv(conversion, &in, &in_left, &to, &out_left) == (size_t)-1) {
-        iconv_close(conversion);
-        set_last_error(errno == E2BIG ? 122 : 1113);
-        return 0;
+    /* A character with no form in the code page becomes the default character, as with flags 0. */
+    while (iconv(conversion, &in, &in_left, &to, &out_left) == (size_t)-1) {
+        if (errno != EILSEQ || !out_left) {
+            iconv_close(conversion);
+            set_last_error(errno == E2BIG || errno == EILSEQ ? 122 : 1113);
+            return 0;
+        }
+        *to++ = default_char ? *default_char : '?';
+        out_left--;
+        step = (in[1] & 0xFC) == 0xD8 && in_left >= 4 && (in[3] & 0xFC) == 0xDC ? 4 : 2;
+        in += step;
+        in_left -= step;
+        defaulted = 1;
     }
     iconv_close(conversion);
     written = (int)(to - (out_size ? out : buffer));
     if (used_default)
-        *used_default = 0;
+        *used_default = defaulted;
     return written;
 }

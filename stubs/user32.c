@@ -206,7 +206,7 @@ unsigned short RegisterClassA(const int *window_class)
     int slot, free_slot = -1;
 
     for (slot = 0; slot < MAX_CLASSES; slot++) {
-        if (classes[slot][0] && !strcasecmp(classes[slot], name)) {
+        if (classes[slot][0] && !lstrcmpiA(classes[slot], name)) {
             set_last_error(1410);
             return 0;
         }
@@ -226,7 +226,7 @@ int UnregisterClassA(const char *name, void *instance)
     int slot;
 
     for (slot = 0; slot < MAX_CLASSES; slot++)
-        if (classes[slot][0] && (atom < 0x10000 ? atom == 0xC000u + slot : !strcasecmp(classes[slot], name))) {
+        if (classes[slot][0] && (atom < 0x10000 ? atom == 0xC000u + slot : !lstrcmpiA(classes[slot], name))) {
             classes[slot][0] = 0;
             return 1;
         }

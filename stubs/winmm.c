@@ -6,6 +6,7 @@
 #include <stdint.h>
 #include <time.h>
 #include <unistd.h>
+#include "stubs.h"
 
 #define MAX_MMIO 64
 #define FOURCC(a, b, c, d) ((uint32_t)(a) | (uint32_t)(b) << 8 | (uint32_t)(c) << 16 | (uint32_t)(d) << 24)
@@ -24,10 +25,11 @@ static int mmio_fd(void *handle)
 void *mmioOpenA(const char *name, void *info, unsigned flags)
 {
     int slot, fd;
+    char path[4096];
 
     for (slot = 0; slot < MAX_MMIO && mmio_fds[slot]; slot++)
         ;
-    if (slot == MAX_MMIO || !name || (fd = open(name, O_RDONLY | O_CLOEXEC)) < 0)
+    if (slot == MAX_MMIO || !name || (fd = open(host_path(name, path, sizeof path), O_RDONLY | O_CLOEXEC)) < 0)
         return 0;
     mmio_fds[slot] = fd + 1;
     return (void *)(intptr_t)(slot + 1);

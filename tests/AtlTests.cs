@@ -34,7 +34,11 @@ public unsafe class AtlTests {
         Assert.Equal(8, *(short*)variantCopy);
         Assert.NotEqual(I(variant, 8), I(variantCopy, 8));
         Assert.Equal("text", Read((sbyte*)I(variantCopy, 8)));
-        *(short*)variant = 9;
+        *(short*)variant = 5;
+        *(double*)((nint)variant + 8) = 3.5;
+        Module.aqe(variantCopy, variant);
+        Assert.Equal(3.5, *(double*)((nint)variantCopy + 8));
+        *(short*)variant = 0x7FFF;
         Module.aqe(variantCopy, variant);
         Assert.Equal(10, *(short*)variantCopy);
         Assert.Equal(unchecked((int)0x80020008), I(variantCopy, 8));
@@ -67,6 +71,13 @@ public unsafe class AtlTests {
         var bytes = (byte*)Module.asf(converted);
         Assert.Equal((nint)converted + 4, (nint)bytes);
         Assert.Equal(new byte[] { 0x93, 0xFA, 0x96, 0x7B, 0 }, new[] { bytes[0], bytes[1], bytes[2], bytes[3], bytes[4] });
+        Module.ase(converted);
+
+        fixed (char* text = "caf\u00E9") {
+            Module.asd(converted, (ushort*)text);
+        }
+
+        Assert.Equal("caf?", Read(Module.asf(converted)));
         Module.ase(converted);
 
         string longText = new string('x', 70);

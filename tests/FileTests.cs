@@ -125,5 +125,10 @@ public unsafe class FileTests : IDisposable {
         Assert.Equal(1, Module.awc(file, Text(path)));
         Assert.Equal(1, Module.awg(file));
         Assert.Equal(0, Module.CloseHandle((void*)I(file, 0)));
+
+        // A Japanese name, given in code page 932, reaches the file of that name.
+        File.WriteAllText(Path.Combine(folder, "\u30BB\u30FC\u30D601.dat"), "saved");
+        Assert.Equal(1, Module.awc(file, Text(folder + "\\\u30BB\u30FC\u30D601.dat")));
+        Assert.Equal(1, Module.awg(file));
     }
 }

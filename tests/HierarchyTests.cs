@@ -15,18 +15,18 @@ public unsafe class HierarchyTests {
             *(int*)((nint)node + i * 4) = (int)children[i];
         }
 
-        byte[] name = System.Text.Encoding.ASCII.GetBytes(fileName);
+        byte[] name = System.Text.Encoding.GetEncoding(932).GetBytes(fileName);
         Marshal.Copy(name, 0, (System.IntPtr)((nint)node + 52), name.Length);
         *(int*)((nint)node + 500) = (int)Alloc(16);
         *(int*)((nint)node + 504) = 2;
         return node;
     }
 
-    /// <summary>Root.x with the children Arm.x (holding Hand.x) and Leg.x.</summary>
+    /// <summary>Root.x with the children Arm.x (holding Hand.x) and \u30C2.x (a Japanese name).</summary>
     private static CHierarchyObject* Hierarchy(out CTreeNode*[] nodes) {
         CTreeNode* hand = Node("Hand.x");
         CTreeNode* arm = Node("Arm.x", (nint)hand);
-        CTreeNode* leg = Node("Leg.x");
+        CTreeNode* leg = Node("\u30C2.x");
         CTreeNode* root = Node("Root.x", (nint)arm, (nint)leg);
         nodes = new[] { root, arm, hand, leg };
         var hierarchy = (CHierarchyObject*)Alloc(512);
@@ -92,6 +92,9 @@ public unsafe class HierarchyTests {
         CHierarchyObject* hierarchy = Hierarchy(out CTreeNode*[] nodes);
         Assert.Equal((long)nodes[2], (long)Module.ayl(hierarchy, Text("HAND.X")));
         Assert.Equal(0L, (long)Module.ayl(hierarchy, Text("Tail.x")));
+        // The trail bytes of \u30C2 (83 61) and \u30A2 (83 41) differ only as a letter's case would.
+        Assert.Equal((long)nodes[3], (long)Module.aym(hierarchy, nodes[0], Text("\u30C2.X")));
+        Assert.Equal(0L, (long)Module.aym(hierarchy, nodes[0], Text("\u30A2.x")));
 
         int count = 0;
         Module.axt(nodes[0], &count);
