@@ -51,7 +51,7 @@ void *CreateFileA(const char *name, unsigned access, unsigned share, void *secur
     static const int creation[] = { 0, O_CREAT | O_EXCL, O_CREAT | O_TRUNC, 0, O_CREAT, O_TRUNC };
     int mode = (access & 0x80000000u) ? ((access & 0x40000000u) ? O_RDWR : O_RDONLY) : O_WRONLY;
     int slot, fd;
-    char folder[4096], *slash;
+    char path[4096], *slash;
     struct stat info;
 
     for (slot = 0; slot < MAX_FILES && file_fds[slot]; slot++)
@@ -60,13 +60,13 @@ void *CreateFileA(const char *name, unsigned access, unsigned share, void *secur
         set_last_error(slot == MAX_FILES ? 4 : 87);
         return (void *)(intptr_t)-1;
     }
-    fd = open(host_path(name, folder, sizeof folder), mode | creation[disposition] | O_CLOEXEC, 0644);
+    fd = open(host_path(name, path, sizeof path), mode | creation[disposition] | O_CLOEXEC, 0644);
     if (fd < 0) {
-        slash = strrchr(folder, '/');
+        slash = strrchr(path, '/');
         if (slash)
             *slash = 0;
         if (errno == ENOENT)
-            set_last_error(slash && stat(folder, &info) ? 3 : 2);
+            set_last_error(slash && stat(path, &info) ? 3 : 2);
         else
             set_last_error(errno == EEXIST ? 80 : errno == ENOTDIR ? 3 : 5);
         return (void *)(intptr_t)-1;

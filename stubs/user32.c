@@ -9,7 +9,6 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
-#include <strings.h>
 #include "stubs.h"
 
 #define MAX_WINDOWS 256
@@ -53,7 +52,7 @@ static int new_window(int parent, int id, int tree, const char *text)
 void *CreateWindowExA(unsigned ex_style, const char *class_name, const char *name, unsigned style, int x, int y,
                       int width, int height, void *parent, void *menu, void *instance, void *param)
 {
-    int tree = (uintptr_t)class_name >= 0x10000 && !strcasecmp(class_name, "SysTreeView32"), slot;
+    int tree = (uintptr_t)class_name >= 0x10000 && !lstrcmpiA(class_name, "SysTreeView32"), slot;
 
     pthread_mutex_lock(&user_lock);
     slot = new_window((int)(intptr_t)parent, parent ? (int)(intptr_t)menu : 0, tree, name);

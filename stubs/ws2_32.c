@@ -1,8 +1,7 @@
 /* Stands in for Winsock (ws2_32) on the machine's BSD sockets: a SOCKET is the file descriptor.
    The calls go to the kernel directly, so that each one keeps its own error for WSAGetLastError,
-   in Winsock's numbers. send never raises SIGPIPE. WSAAsyncSelect makes the socket non-blocking
-   and records the window and message; nothing pumps window messages here. htons and inet_addr are
-   the C library's. */
+   in Winsock's numbers. send never raises SIGPIPE. WSAAsyncSelect makes the socket non-blocking;
+   nothing posts window messages here. htons and inet_addr are the C library's. */
 #define _GNU_SOURCE
 #include <errno.h>
 #include <fcntl.h>
@@ -10,12 +9,9 @@
 #include <sys/syscall.h>
 #include <unistd.h>
 
-#define MAX_SOCKETS 1024
 #define INVALID_SOCKET 0xFFFFFFFFu
 
 static __thread int socket_error;
-static intptr_t select_window[MAX_SOCKETS];
-static unsigned select_message[MAX_SOCKETS], select_events[MAX_SOCKETS];
 
 /* errno as Winsock numbers; 10050 (WSAENETDOWN) where none is nearer. */
 static int failed(void)
@@ -89,10 +85,5 @@ int WSAAsyncSelect(unsigned sock, void *window, unsigned message, int events)
 {
     int flags = fcntl((int)sock, F_GETFL);
 
-    if (flags < 0 || sock >= MAX_SOCKETS || fcntl((int)sock, F_SETFL, flags | O_NONBLOCK) < 0)
-        return failed();
-    select_window[sock] = (intptr_t)window;
-    select_message[sock] = message;
-    select_events[sock] = (unsigned)events;
-    return 0;
+    return flags < 0 || fcntl((int)sock, F_SETFL, flags | O_NONBLOCK) < 0 ? failed() : 0;
 }
