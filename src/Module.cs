@@ -4017,9 +4017,9 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
-    /// Shuts the server down. It closes the listening socket, waits for the worker flag to move
-    /// through its stop state, tears down all 1000 client slots, deletes the locks and frees the
-    /// buffer, and finally calls WSACleanup to balance the WSAStartup.
+    /// Shuts the server down. It closes the listening socket, sets a running worker thread's state
+    /// at +28 to 2 and waits for the thread to reset it to 0, tears down all 1000 client slots,
+    /// deletes the locks and frees the buffer, and finally calls WSACleanup to balance the WSAStartup.
     /// </summary>
     public static int bga(CServer* self) {
         if (*(int*)((nint)self + 8) != -1) {
@@ -4030,7 +4030,7 @@ internal unsafe partial class Module {
         if (*(int*)((nint)self + 28) == 1) {
             *(int*)((nint)self + 28) = 2;
 
-            while (*(int*)((nint)self + 28) != 2) {
+            while (*(int*)((nint)self + 28) != 0) {
                 Sleep(100);
             }
         }

@@ -155,7 +155,15 @@ public unsafe class NetworkTests {
         Assert.Equal(1, I(server, 41024 + 8));
         Assert.Equal(1, Module.bgc(server, (SERVER_CLIENTDATA*)((nint)server + 41096), Packet(3)));
 
+        // The game's worker thread (+28 is 1) ends its pass and sets 0 once it sees the stop state 2.
+        *(int*)((nint)server + 28) = 1;
+        new Thread(() => {
+            while (Volatile.Read(ref *(int*)((nint)server + 28)) != 2) Thread.Sleep(1);
+            Thread.Sleep(300);
+            *(int*)((nint)server + 28) = 0;
+        }).Start();
         Assert.Equal(1, Module.bga(server));
+        Assert.Equal(0, I(server, 28));
         Assert.Equal(-1, I(server, 8));
         Assert.Equal(-1, I(slot, 28));
         Assert.Equal(0, I(server, 41024 + 8));
