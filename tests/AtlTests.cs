@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 using Xunit;
 using static Native;
 
-/// <summary>Job 17: the ATL pieces compiled into the module.</summary>
+/// <summary>The ATL pieces compiled into the module.</summary>
 public unsafe class AtlTests {
     [Fact]
     public void LastWin32ErrorIsThrownAsAnHResult() {

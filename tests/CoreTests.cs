@@ -2,7 +2,7 @@ using System;
 using Xunit;
 using static Native;
 
-/// <summary>Jobs 1–5: maths, collisions, frustum culling, billboards, memory and OS helpers.</summary>
+/// <summary>Maths, collisions, frustum culling, billboards, memory and OS helpers.</summary>
 public unsafe class CoreTests {
     [Fact]
     public void VectorMatrixQuaternionAndColourMaths() {

@@ -4,7 +4,7 @@ using System.Text;
 using Xunit;
 using static Native;
 
-/// <summary>Jobs 6 and 7: reading WAVE files, and file handles.</summary>
+/// <summary>Reading WAVE files, and file handles.</summary>
 public unsafe class FileTests : IDisposable {
     private readonly string folder = Path.Combine(Path.GetTempPath(), "module-tests-" + Guid.NewGuid().ToString("N"));
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Xunit;
 using static Native;
 
-/// <summary>Job 13: the animation hierarchy of CTreeNodes.</summary>
+/// <summary>The animation hierarchy of CTreeNodes.</summary>
 public unsafe class HierarchyTests {
     // Nodes take a block size that no other test uses, so that the blocks freed can be seen again.
     private const int NodeSize = 5000;

@@ -6,7 +6,7 @@ using System.Threading;
 using Xunit;
 using static Native;
 
-/// <summary>Job 12: the network client and server, against the test's own peers on 127.0.0.1.</summary>
+/// <summary>The network client and server, against the test's own peers on 127.0.0.1.</summary>
 public unsafe class NetworkTests {
     /// <summary>A client laid out as the game sets it up before its connect thread runs.</summary>
     private static CClient* Client(int port) {

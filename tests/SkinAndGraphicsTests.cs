@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 using Xunit;
 using static Native;
 
-/// <summary>Jobs 14 and 16: skinned-mesh frames, and the graphics objects.</summary>
+/// <summary>Skinned-mesh frames, and the graphics objects.</summary>
 public unsafe class SkinAndGraphicsTests {
     public delegate uint GetNumBones(nint self);
     public delegate nint GetBoneName(nint self, uint bone);

@@ -2,7 +2,7 @@ using System.Runtime.InteropServices;
 using Xunit;
 using static Native;
 
-/// <summary>Jobs 8 and 9: the module's ATL string, and IME text input in Shift-JIS.</summary>
+/// <summary>The module's ATL string, and IME text input in Shift-JIS.</summary>
 public unsafe class TextTests {
     private static ATL.bh* String(string text = null) {
         var s = (ATL.bh*)Alloc(4);

@@ -1,7 +1,7 @@
 using Xunit;
 using static Native;
 
-/// <summary>Jobs 10, 11 and 15: the tree-view control, frame rate and mouse button, scenes.</summary>
+/// <summary>The tree-view control, frame rate and mouse button, scenes.</summary>
 public unsafe class WindowTests {
     /// <summary>Inserts an item through TVM_INSERTITEMA, as the last child of parent (0: a root).</summary>
     private static _TREEITEM* Insert(void* tree, _TREEITEM* parent, string text) {
