@@ -918,18 +918,18 @@ internal unsafe partial class Module {
     public static extern uint _WinMainCRTStartup();
 
     [SpecialName]
-    public static D3DXMATRIX* apd(D3DXMATRIX* self) {
+    public static D3DXMATRIX* Construct(D3DXMATRIX* self) {
         return self;
     }
 
     [SpecialName]
-    public static D3DXFLOAT16* ape(D3DXFLOAT16* self, D3DXFLOAT16* other) {
+    public static D3DXFLOAT16* Construct(D3DXFLOAT16* self, D3DXFLOAT16* other) {
         *(ushort*)self = *(ushort*)other;
         return self;
     }
 
     [SpecialName]
-    public static D3DXVECTOR3* apf(D3DXVECTOR3* self, float x, float y, float z) {
+    public static D3DXVECTOR3* Construct(D3DXVECTOR3* self, float x, float y, float z) {
         *(float*)self = x;
         *(float*)((nint)self + 4) = y;
         *(float*)((nint)self + 8) = z;
@@ -957,12 +957,12 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static void* aph(uint nBytes) {
+    public static void* Allocate(uint nBytes) {
         var ptr = malloc(nBytes);
         return ptr;
     }
 
-    public static void api(void* p) {
+    public static void Free(void* p) {
         free(p);
     }
 
@@ -1214,17 +1214,17 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static bool fc;
+    public static bool IsWin9x;
 
-    public static int fd;
+    public static int Win9xChecked;
 
     /// <summary>
     /// Stores the function pointer for the current OS in the thunk. GetVersion's high bit is set on
-    /// Win9x. The result is cached through bit 1 of fd, so the OS is only checked once.
+    /// Win9x. The result is cached through bit 1 of Win9xChecked, so the OS is only checked once.
     /// </summary>
-    public static void aqu(void** ppThunk, void* pfnWin9x, void* pfnNT) {
-        if ((fd & 1) == 0) {
-            fd = fd | 1;
+    public static void InitThunk(void** ppThunk, void* pfnWin9x, void* pfnNT) {
+        if ((Win9xChecked & 1) == 0) {
+            Win9xChecked = Win9xChecked | 1;
 
             int isWin9x;
 
@@ -1234,12 +1234,12 @@ internal unsafe partial class Module {
                 isWin9x = 1;
             }
 
-            fc = isWin9x != 0;
+            IsWin9x = isWin9x != 0;
         }
 
         void* function;
 
-        if (fc) {
+        if (IsWin9x) {
             function = pfnWin9x;
         } else {
             function = pfnNT;
@@ -1255,10 +1255,10 @@ internal unsafe partial class Module {
 
     [SpecialName]
     public static FADE_OUT* arj(FADE_OUT* self) {
-        apd((D3DXMATRIX*)self);
-        apd((D3DXMATRIX*)((nint)self + 64));
-        apd((D3DXMATRIX*)((nint)self + 128));
-        apd((D3DXMATRIX*)((nint)self + 192));
+        Construct((D3DXMATRIX*)self);
+        Construct((D3DXMATRIX*)((nint)self + 64));
+        Construct((D3DXMATRIX*)((nint)self + 128));
+        Construct((D3DXMATRIX*)((nint)self + 192));
         return self;
     }
 
@@ -1398,7 +1398,7 @@ internal unsafe partial class Module {
     }
 
     public static void asi(ATL.ad* self) {
-        api((void*)*(int*)self);
+        Free((void*)*(int*)self);
     }
 
     /// <summary>
@@ -1433,7 +1433,7 @@ internal unsafe partial class Module {
     }
 
     public static void asl(ATL.ad* self, uint nBytes) {
-        sbyte* buffer = (sbyte*)aph(nBytes);
+        sbyte* buffer = (sbyte*)Allocate(nBytes);
 
         if (buffer == null) {
             apt(-2147024882);
@@ -1443,13 +1443,13 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXVECTOR3* apf(D3DXVECTOR3* self) {
+    public static D3DXVECTOR3* Construct(D3DXVECTOR3* self) {
         return self;
     }
 
     [SpecialName]
-    public static _D3DXMATRIXA16* asm(_D3DXMATRIXA16* self) {
-        apd((D3DXMATRIX*)self);
+    public static _D3DXMATRIXA16* Construct(_D3DXMATRIXA16* self) {
+        Construct((D3DXMATRIX*)self);
         return self;
     }
 
@@ -1520,7 +1520,7 @@ internal unsafe partial class Module {
     }
 
     public static double pow(int _X, int _Y) {
-        double result = atm(_X, _Y);
+        double result = _Pow_int(_X, _Y);
         return result;
     }
 
@@ -1530,19 +1530,19 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXVECTOR2* asx(D3DXVECTOR2* self) {
+    public static D3DXVECTOR2* Construct(D3DXVECTOR2* self) {
         return self;
     }
 
     [SpecialName]
-    public static D3DXVECTOR2* asx(D3DXVECTOR2* self, float x, float y) {
+    public static D3DXVECTOR2* Construct(D3DXVECTOR2* self, float x, float y) {
         *(float*)self = x;
         *(float*)((nint)self + 4) = y;
         return self;
     }
 
-    public static D3DXVECTOR3* asy(D3DXVECTOR3* self, D3DXVECTOR3* result, D3DXVECTOR3* other) {
-        apf(result, *(float*)self - *(float*)other, *(float*)((nint)self + 4) - *(float*)((nint)other + 4), *(float*)((nint)self + 8) - *(float*)((nint)other + 8));
+    public static D3DXVECTOR3* Subtract(D3DXVECTOR3* self, D3DXVECTOR3* result, D3DXVECTOR3* other) {
+        Construct(result, *(float*)self - *(float*)other, *(float*)((nint)self + 4) - *(float*)((nint)other + 4), *(float*)((nint)self + 8) - *(float*)((nint)other + 8));
         return result;
     }
 
@@ -1552,9 +1552,9 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static TLVERTEX* atc(TLVERTEX* self) {
-        apf((D3DXVECTOR3*)self);
-        asx((D3DXVECTOR2*)((nint)self + 16));
+    public static TLVERTEX* Construct(TLVERTEX* self) {
+        Construct((D3DXVECTOR3*)self);
+        Construct((D3DXVECTOR2*)((nint)self + 16));
         return self;
     }
 
@@ -1563,7 +1563,7 @@ internal unsafe partial class Module {
     /// so for example total 3 and value 2 give 66, and then 0.66. A total of 0 is not guarded
     /// against, and a negative value or total gives 1.0.
     /// </summary>
-    public static double atd(LIBRARY2* self, int total, int value) {
+    public static double GetRatio(LIBRARY2* self, int total, int value) {
         value *= 100;
         // The multiplication can overflow for values above about 21 million.
         float ratio = value / total;
@@ -1578,7 +1578,7 @@ internal unsafe partial class Module {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool ate(LIBRARY2* self, float x1, float y1, float r1, float x2, float y2, float r2) {
+    public static bool CheckCircleToCircle(LIBRARY2* self, float x1, float y1, float r1, float x2, float y2, float r2) {
         int hit;
 
         // Two circles collide when the distance between centres is no more than the sum of the
@@ -1596,9 +1596,9 @@ internal unsafe partial class Module {
     /// Moves Pos1 towards Pos2 by speed, but never nearer than kyori. A Pos1 that is already nearer
     /// is put back out along the line from Pos2 to exactly kyori. Pos1 on Pos2 is left as it is.
     /// </summary>
-    public static void atf(LIBRARY2* self, D3DXVECTOR3* Pos1, float speed, D3DXVECTOR3* Pos2, float kyori) {
+    public static void MoveToward(LIBRARY2* self, D3DXVECTOR3* Pos1, float speed, D3DXVECTOR3* Pos2, float kyori) {
         float* offset = stackalloc float[3];
-        asy(Pos1, (D3DXVECTOR3*)offset, Pos2);
+        Subtract(Pos1, (D3DXVECTOR3*)offset, Pos2);
         float distance = D3DXVec3Length((D3DXVECTOR3*)offset);
 
         if (distance == 0.0f) {
@@ -1611,12 +1611,12 @@ internal unsafe partial class Module {
             newDistance = kyori;
         }
 
-        beu((D3DXVECTOR3*)offset, (D3DXVECTOR3*)offset, newDistance / distance);
-        aub(Pos2, Pos1, (D3DXVECTOR3*)offset);
+        Multiply((D3DXVECTOR3*)offset, (D3DXVECTOR3*)offset, newDistance / distance);
+        Add(Pos2, Pos1, (D3DXVECTOR3*)offset);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool atg(LIBRARY2* self, float x1, float y1, float w1, float h1, float x2, float y2, float w2, float h2) {
+    public static bool CheckRectToRect(LIBRARY2* self, float x1, float y1, float w1, float h1, float x2, float y2, float w2, float h2) {
         int hit;
 
         // Axis-aligned rectangle overlap. Rectangles that only touch edges count as a hit.
@@ -1630,7 +1630,7 @@ internal unsafe partial class Module {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool ath(LIBRARY2* self, float Mouse_x, float Mouse_y, float Box_x, float Box_y, float Box_w, float Box_h) {
+    public static bool CheckPointInBox(LIBRARY2* self, float Mouse_x, float Mouse_y, float Box_x, float Box_y, float Box_w, float Box_h) {
         int hit;
 
         if (Mouse_x <= Box_x + Box_w && Mouse_x >= Box_x && Mouse_y <= Box_y + Box_h && Mouse_y >= Box_y) {
@@ -1645,8 +1645,8 @@ internal unsafe partial class Module {
     public static void ati(LIBRARY2* self, float* x1, float* y1, float* x2, float* y2, float speed, float kyori) {
     }
 
-    public static void atj(LIBRARY2* self, D3DXVECTOR3* Pos1, D3DXVECTOR3* Pos2, D3DXVECTOR3* speed, float kyori) {
-        atf(self, Pos1, 0.0f, Pos2, kyori);
+    public static void KeepDistance(LIBRARY2* self, D3DXVECTOR3* Pos1, D3DXVECTOR3* Pos2, D3DXVECTOR3* speed, float kyori) {
+        MoveToward(self, Pos1, 0.0f, Pos2, kyori);
     }
 
     /// <summary>
@@ -1654,7 +1654,7 @@ internal unsafe partial class Module {
     /// exponent it returns 1/result in integer division, which is 0 unless the result is ±1.
     /// Overflow wraps around silently.
     /// </summary>
-    public static int atm(int _X, int _Y) {
+    public static int _Pow_int(int _X, int _Y) {
         uint exponent;
 
         if (_Y >= 0) {
@@ -1687,19 +1687,19 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXVECTOR4* atn(D3DXVECTOR4* self) {
+    public static D3DXVECTOR4* Construct(D3DXVECTOR4* self) {
         return self;
     }
 
     [SpecialName]
     public static CDirectGraphics* atp(CDirectGraphics* self) {
-        asm((_D3DXMATRIXA16*)((nint)self + 784));
-        asm((_D3DXMATRIXA16*)((nint)self + 848));
-        atn((D3DXVECTOR4*)((nint)self + 912));
-        atn((D3DXVECTOR4*)((nint)self + 928));
-        atn((D3DXVECTOR4*)((nint)self + 944));
-        asm((_D3DXMATRIXA16*)((nint)self + 1024));
-        asm((_D3DXMATRIXA16*)((nint)self + 1088));
+        Construct((_D3DXMATRIXA16*)((nint)self + 784));
+        Construct((_D3DXMATRIXA16*)((nint)self + 848));
+        Construct((D3DXVECTOR4*)((nint)self + 912));
+        Construct((D3DXVECTOR4*)((nint)self + 928));
+        Construct((D3DXVECTOR4*)((nint)self + 944));
+        Construct((_D3DXMATRIXA16*)((nint)self + 1024));
+        Construct((_D3DXMATRIXA16*)((nint)self + 1088));
         *(int*)((nint)self + 620) = 0;
         *(int*)((nint)self + 616) = 0;
         // The two 40-byte blocks are cleared explicitly, because the other members are initialised
@@ -1721,13 +1721,13 @@ internal unsafe partial class Module {
 
     }
 
-    public static D3DXVECTOR3* aub(D3DXVECTOR3* self, D3DXVECTOR3* result, D3DXVECTOR3* other) {
-        apf(result, *(float*)self + *(float*)other, *(float*)((nint)self + 4) + *(float*)((nint)other + 4), *(float*)((nint)self + 8) + *(float*)((nint)other + 8));
+    public static D3DXVECTOR3* Add(D3DXVECTOR3* self, D3DXVECTOR3* result, D3DXVECTOR3* other) {
+        Construct(result, *(float*)self + *(float*)other, *(float*)((nint)self + 4) + *(float*)((nint)other + 4), *(float*)((nint)self + 8) + *(float*)((nint)other + 8));
         return result;
     }
 
     [SpecialName]
-    public static D3DXCOLOR* auc(D3DXCOLOR* self, float r, float g, float b, float a) {
+    public static D3DXCOLOR* Construct(D3DXCOLOR* self, float r, float g, float b, float a) {
         *(float*)self = r;
         *(float*)((nint)self + 4) = g;
         *(float*)((nint)self + 8) = b;
@@ -1938,7 +1938,7 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static _D3DXMATRIXA16* auq(_D3DXMATRIXA16* self, D3DXMATRIX* matrix) {
+    public static _D3DXMATRIXA16* Assign(_D3DXMATRIXA16* self, D3DXMATRIX* matrix) {
         memcpy((void*)self, (void*)matrix, 64);
         return self;
     }
@@ -1947,7 +1947,7 @@ internal unsafe partial class Module {
     /// Converts degrees to radians (0.017453292 = π/180) and then right-multiplies the result onto
     /// the matrix at +80.
     /// </summary>
-    public static void auu(CMatrix* self, float Ang) {
+    public static void RotateZ(CMatrix* self, float Ang) {
         D3DXMatrixRotationZ((D3DXMATRIX*)((nint)self + 16), Ang * 0.017453292f);
         D3DXMatrixMultiply((D3DXMATRIX*)((nint)self + 80), (D3DXMATRIX*)((nint)self + 16), (D3DXMATRIX*)((nint)self + 80));
     }
@@ -1956,7 +1956,7 @@ internal unsafe partial class Module {
     /// Copies only the 3×3 rotation part of the camera matrix, leaving the translation row and the
     /// fourth column unchanged.
     /// </summary>
-    public static void auv(CMatrix* self, _D3DXMATRIXA16* lpCamMat) {
+    public static void CopyRotation(CMatrix* self, _D3DXMATRIXA16* lpCamMat) {
         *(float*)((nint)self + 80) = *(float*)lpCamMat;
         *(float*)((nint)self + 84) = *(float*)((nint)lpCamMat + 4);
         *(float*)((nint)self + 88) = *(float*)((nint)lpCamMat + 8);
@@ -1974,7 +1974,7 @@ internal unsafe partial class Module {
     /// (0,1),(0,0),(1,1),(1,0), which suits a triangle strip. The stride is 24 bytes: xyz, then
     /// colour, then uv.
     /// </summary>
-    public static void auz(CBillBoard* self, float Size, uint Color) {
+    public static void SetVertices(CBillBoard* self, float Size, uint Color) {
         *(float*)((nint)self + 220) = -Size / 2.0f;
         *(float*)((nint)self + 224) = -Size / 2.0f;
         *(float*)((nint)self + 228) = 0.0f;
@@ -2001,7 +2001,7 @@ internal unsafe partial class Module {
         *(float*)((nint)self + 312) = 0.0f;
     }
 
-    public static void auz(CBillBoard* self, float xSize, float ySize, uint Color) {
+    public static void SetVertices(CBillBoard* self, float xSize, float ySize, uint Color) {
         *(float*)((nint)self + 220) = -xSize / 2.0f;
         *(float*)((nint)self + 224) = -ySize / 2.0f;
         *(float*)((nint)self + 228) = 0.0f;
@@ -2032,7 +2032,7 @@ internal unsafe partial class Module {
     /// The edges are given as distances from the origin. The left and bottom values are negated, so
     /// all four should be passed as positive numbers.
     /// </summary>
-    public static void auz(CBillBoard* self, float L_Size, float R_Size, float T_Size, float B_Size, uint Color) {
+    public static void SetVertices(CBillBoard* self, float L_Size, float R_Size, float T_Size, float B_Size, uint Color) {
         *(float*)((nint)self + 220) = -L_Size;
         *(float*)((nint)self + 224) = -B_Size;
         *(float*)((nint)self + 228) = 0.0f;
@@ -2060,18 +2060,18 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXMATRIX* apd(D3DXMATRIX* self, _D3DMATRIX* matrix) {
+    public static D3DXMATRIX* Construct(D3DXMATRIX* self, _D3DMATRIX* matrix) {
         memcpy((void*)self, (void*)matrix, 64);
         return self;
     }
 
     [SpecialName]
-    public static _D3DXMATRIXA16* asm(_D3DXMATRIXA16* self, _D3DMATRIX* matrix) {
-        apd((D3DXMATRIX*)self, matrix);
+    public static _D3DXMATRIXA16* Construct(_D3DXMATRIXA16* self, _D3DMATRIX* matrix) {
+        Construct((D3DXMATRIX*)self, matrix);
         return self;
     }
 
-    public static _D3DCOLORVALUE* ava(D3DXCOLOR* self) {
+    public static _D3DCOLORVALUE* ToColorValue(D3DXCOLOR* self) {
         var color = self;
         return (_D3DCOLORVALUE*)color;
     }
@@ -2123,12 +2123,12 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXQUATERNION* awh(D3DXQUATERNION* self) {
+    public static D3DXQUATERNION* Construct(D3DXQUATERNION* self) {
         return self;
     }
 
     [SpecialName]
-    public static D3DXQUATERNION* awh(D3DXQUATERNION* self, float x, float y, float z, float w) {
+    public static D3DXQUATERNION* Construct(D3DXQUATERNION* self, float x, float y, float z, float w) {
         *(float*)self = x;
         *(float*)((nint)self + 4) = y;
         *(float*)((nint)self + 8) = z;
@@ -2136,8 +2136,8 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static D3DXQUATERNION* awi(D3DXQUATERNION* self, D3DXQUATERNION* result, D3DXQUATERNION* other) {
-        awh(result, *(float*)self + *(float*)other, *(float*)((nint)self + 4) + *(float*)((nint)other + 4), *(float*)((nint)self + 8) + *(float*)((nint)other + 8), *(float*)((nint)self + 12) + *(float*)((nint)other + 12));
+    public static D3DXQUATERNION* Add(D3DXQUATERNION* self, D3DXQUATERNION* result, D3DXQUATERNION* other) {
+        Construct(result, *(float*)self + *(float*)other, *(float*)((nint)self + 4) + *(float*)((nint)other + 4), *(float*)((nint)self + 8) + *(float*)((nint)other + 8), *(float*)((nint)self + 12) + *(float*)((nint)other + 12));
         return result;
     }
 
@@ -3082,7 +3082,7 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static D3DXMATRIX* bbf(D3DXMATRIX* self, D3DXMATRIX* other) {
+    public static D3DXMATRIX* MultiplyAssign(D3DXMATRIX* self, D3DXMATRIX* other) {
         D3DXMatrixMultiply(self, self, other);
         return self;
     }
@@ -3099,8 +3099,8 @@ internal unsafe partial class Module {
         return pOut;
     }
 
-    public static D3DXVECTOR3* bbh(CMatrix* self, D3DXVECTOR3* result) {
-        apf(result, *(float*)((nint)self + 128), *(float*)((nint)self + 132), *(float*)((nint)self + 136));
+    public static D3DXVECTOR3* GetPosition(CMatrix* self, D3DXVECTOR3* result) {
+        Construct(result, *(float*)((nint)self + 128), *(float*)((nint)self + 132), *(float*)((nint)self + 136));
         return result;
     }
 
@@ -3116,7 +3116,7 @@ internal unsafe partial class Module {
 
     [SpecialName]
     public static FRAMEARRAYDATA* bbr(FRAMEARRAYDATA* self) {
-        asm((_D3DXMATRIXA16*)((nint)self + 16));
+        Construct((_D3DXMATRIXA16*)((nint)self + 16));
         return self;
     }
 
@@ -3147,7 +3147,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXCOLOR* auc(D3DXCOLOR* self) {
+    public static D3DXCOLOR* Construct(D3DXCOLOR* self) {
         return self;
     }
 
@@ -3156,7 +3156,7 @@ internal unsafe partial class Module {
     /// over-allocates by 16 bytes and stores the shift amount in the byte just before the returned
     /// pointer.
     /// </summary>
-    public static void* bbx(uint size) {
+    public static void* AlignedNew(uint size) {
         byte* buffer = (byte*)@new(size + 16);
 
         if (buffer != null) {
@@ -3172,10 +3172,10 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
-    /// Only accepts pointers that came from bbx. It reads the shift byte stored at ptr-1 to recover
+    /// Only accepts pointers that came from AlignedNew. It reads the shift byte stored at ptr-1 to recover
     /// the raw block that was allocated. Passing null does nothing.
     /// </summary>
-    public static void bby(void* memory) {
+    public static void AlignedDelete(void* memory) {
         if (memory != null) {
             byte* block = (byte*)memory;
             block -= *(block - 1);
@@ -3184,7 +3184,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXCOLOR* auc(D3DXCOLOR* self, _D3DCOLORVALUE* color) {
+    public static D3DXCOLOR* Construct(D3DXCOLOR* self, _D3DCOLORVALUE* color) {
         *(float*)self = *(float*)color;
         *(float*)((nint)self + 4) = *(float*)((nint)color + 4);
         *(float*)((nint)self + 8) = *(float*)((nint)color + 8);
@@ -3192,7 +3192,7 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static D3DXCOLOR* bbz(D3DXCOLOR* self, D3DXCOLOR* other) {
+    public static D3DXCOLOR* AddAssign(D3DXCOLOR* self, D3DXCOLOR* other) {
         *(float*)self = *(float*)self + *(float*)other;
         *(float*)((nint)self + 4) = *(float*)((nint)self + 4) + *(float*)((nint)other + 4);
         *(float*)((nint)self + 8) = *(float*)((nint)self + 8) + *(float*)((nint)other + 8);
@@ -3237,13 +3237,13 @@ internal unsafe partial class Module {
     [SpecialName]
     public static D3DXFRAME_DERIVED* bce(D3DXFRAME_DERIVED* self) {
         bcf((_D3DXFRAME*)self);
-        asm((_D3DXMATRIXA16*)((nint)self + 80));
+        Construct((_D3DXMATRIXA16*)((nint)self + 80));
         return self;
     }
 
     [SpecialName]
     public static _D3DXFRAME* bcf(_D3DXFRAME* self) {
-        apd((D3DXMATRIX*)((nint)self + 4));
+        Construct((D3DXMATRIX*)((nint)self + 4));
         return self;
     }
 
@@ -3459,7 +3459,7 @@ internal unsafe partial class Module {
         if (pParentMatrix != null) {
             D3DXMatrixMultiply((D3DXMATRIX*)((nint)frame + 80), (D3DXMATRIX*)((nint)frame + 4), pParentMatrix);
         } else {
-            auq((_D3DXMATRIXA16*)((nint)frame + 80), (D3DXMATRIX*)((nint)frame + 4));
+            Assign((_D3DXMATRIXA16*)((nint)frame + 80), (D3DXMATRIX*)((nint)frame + 4));
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
@@ -3510,7 +3510,7 @@ internal unsafe partial class Module {
     /// Packs a float colour into A8R8G8B8. Each channel is clamped to [0,1] and rounded to the
     /// nearest of 0–255. For example, 0.5 becomes 128.
     /// </summary>
-    public static uint bcy(D3DXCOLOR* self) {
+    public static uint ToArgb(D3DXCOLOR* self) {
         uint red;
 
         if (*(float*)self >= 1.0f) {
@@ -3637,9 +3637,9 @@ internal unsafe partial class Module {
 
     [SpecialName]
     public static MatData* bdk(MatData* self) {
-        asm((_D3DXMATRIXA16*)((nint)self + 32));
-        awh((D3DXQUATERNION*)((nint)self + 96));
-        apf((D3DXVECTOR3*)((nint)self + 112));
+        Construct((_D3DXMATRIXA16*)((nint)self + 32));
+        Construct((D3DXQUATERNION*)((nint)self + 96));
+        Construct((D3DXVECTOR3*)((nint)self + 112));
         return self;
     }
 
@@ -3778,7 +3778,7 @@ internal unsafe partial class Module {
     /// depth along the view axis at +12 is compared with the near and far values at +72/+76,
     /// widened by r. The four side planes are tested by their signed distance against r.
     /// </summary>
-    public static int beq(CViewFrustum* self, float qx, float qy, float qz, float r) {
+    public static int IsSphereInside(CViewFrustum* self, float qx, float qy, float qz, float r) {
         float dx = qx - (*(float*)self);
         float dy = qy - (*(float*)((nint)self + 4));
         float dz = qz - (*(float*)((nint)self + 8));
@@ -3807,7 +3807,7 @@ internal unsafe partial class Module {
     /// plane, and 2/8/4/1 mark the four side planes. A result of 0 means the point is inside the
     /// frustum.
     /// </summary>
-    public static int ber(CViewFrustum* self, float qx, float qy, float qz) {
+    public static int GetOutcode(CViewFrustum* self, float qx, float qy, float qz) {
         int flags = 0;
         float dx = qx - (*(float*)self);
         float dy = qy - (*(float*)((nint)self + 4));
@@ -3841,20 +3841,20 @@ internal unsafe partial class Module {
         return flags;
     }
 
-    public static D3DXVECTOR3* bet(D3DXVECTOR3* self, D3DXVECTOR3* other) {
+    public static D3DXVECTOR3* AddAssign(D3DXVECTOR3* self, D3DXVECTOR3* other) {
         *(float*)self = *(float*)self + *(float*)other;
         *(float*)((nint)self + 4) = *(float*)((nint)self + 4) + *(float*)((nint)other + 4);
         *(float*)((nint)self + 8) = *(float*)((nint)self + 8) + *(float*)((nint)other + 8);
         return self;
     }
 
-    public static D3DXVECTOR3* asy(D3DXVECTOR3* self, D3DXVECTOR3* result) {
-        apf(result, -(*(float*)self), -(*(float*)((nint)self + 4)), -(*(float*)((nint)self + 8)));
+    public static D3DXVECTOR3* Negate(D3DXVECTOR3* self, D3DXVECTOR3* result) {
+        Construct(result, -(*(float*)self), -(*(float*)((nint)self + 4)), -(*(float*)((nint)self + 8)));
         return result;
     }
 
-    public static D3DXVECTOR3* beu(D3DXVECTOR3* self, D3DXVECTOR3* result, float scale) {
-        apf(result, *(float*)self * scale, *(float*)((nint)self + 4) * scale, *(float*)((nint)self + 8) * scale);
+    public static D3DXVECTOR3* Multiply(D3DXVECTOR3* self, D3DXVECTOR3* result, float scale) {
+        Construct(result, *(float*)self * scale, *(float*)((nint)self + 4) * scale, *(float*)((nint)self + 8) * scale);
         return result;
     }
 
