@@ -972,35 +972,35 @@ internal unsafe partial class Module {
         return outOld;
     }
 
-    public static uint apl() {
+    public static uint _AtlGetConversionACP() {
         int num = 3;
         return (uint)num;
     }
 
-    public static void apo(ATL.CTrace* self, sbyte* pszFileName, int nLine, uint dwCategory, uint nLevel, sbyte* pszFmt, sbyte* args) {
+    public static void TraceV(ATL.CTrace* self, sbyte* pszFileName, int nLine, uint dwCategory, uint nLevel, sbyte* pszFmt, sbyte* args) {
         AtlTraceVA(*(uint*)((nint)self + 4), pszFileName, nLine, dwCategory, nLevel, pszFmt, args);
     }
 
     [SpecialName]
-    public static ATL.CTraceFileAndLineInfo* app(ATL.CTraceFileAndLineInfo* self, sbyte* pszFileName, int nLineNo) {
+    public static ATL.CTraceFileAndLineInfo* Construct(ATL.CTraceFileAndLineInfo* self, sbyte* pszFileName, int nLineNo) {
         *(sbyte**)self = pszFileName;
         *(int*)((nint)self + 4) = nLineNo;
         return self;
     }
 
-    public static uint apq(ATL.CTraceCategory* self) {
+    public static uint GetCategory(ATL.CTraceCategory* self) {
         uint category = (uint)(*(int*)self);
         return category;
     }
 
-    public static void apr(uint dwExceptionCode, uint dwExceptionFlags) {
+    public static void _AtlRaiseException(uint dwExceptionCode, uint dwExceptionFlags) {
         RaiseException(dwExceptionCode, dwExceptionFlags, 0, null);
     }
 
     /// <summary>
     /// AtlThrow: raises hr as a COMException that carries it. It never returns.
     /// </summary>
-    public static void apt(int hr) {
+    public static void AtlThrow(int hr) {
         throw new COMException(null, hr);
     }
 
@@ -1023,7 +1023,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ATL.CAtlException* aps(ATL.CAtlException* self, int hr) {
+    public static ATL.CAtlException* Construct(ATL.CAtlException* self, int hr) {
         *(int*)self = hr;
         return self;
     }
@@ -1033,7 +1033,7 @@ internal unsafe partial class Module {
     /// 0x80070000 | (c &amp; 0xFFFF), while zero and values that are already negative pass through
     /// unchanged.
     /// </summary>
-    public static void apu() {
+    public static void AtlThrowLastWin32() {
         uint error = GetLastError();
         uint hr;
 
@@ -1043,40 +1043,40 @@ internal unsafe partial class Module {
             hr = ((error & 0xFFFF) | 0x70000) | 0x80000000;
         }
 
-        apt((int)hr);
+        AtlThrow((int)hr);
     }
 
     [SpecialName]
-    public static ATL.CComCriticalSection* apv(ATL.CComCriticalSection* self) {
+    public static ATL.CComCriticalSection* Construct(ATL.CComCriticalSection* self) {
         memset(self, '\0', 0x18);
         return self;
     }
 
-    public static int apw(ATL.CComCriticalSection* self) {
+    public static int Term(ATL.CComCriticalSection* self) {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)self);
         int result = 0;
         return result;
     }
 
-    public static HINSTANCE__* apx(ATL.CAtlBaseModule* self) {
+    public static HINSTANCE__* GetModuleInstance(ATL.CAtlBaseModule* self) {
         int instance = *(int*)((nint)self + 4);
         return (HINSTANCE__*)instance;
     }
 
     [SpecialName]
-    public static ATL.u* apy(ATL.u* self, ATL.u* lp) {
-        arq((ATL.ax*)self, *(int*)lp);
+    public static ATL.u* Construct(ATL.u* self, ATL.u* lp) {
+        Construct((ATL.ax*)self, *(int*)lp);
         return self;
     }
 
     [SpecialName]
-    public static ATL.ab* apz(ATL.ab* self, ATL.ab* lp) {
-        ars((ATL.ac*)self, (IUnknown*)*(int*)lp);
+    public static ATL.ab* Construct(ATL.ab* self, ATL.ab* lp) {
+        Construct((ATL.ac*)self, (IUnknown*)*(int*)lp);
         return self;
     }
 
-    public static void aqa(ATL.ac* self) {
-        art((ATL.ay*)self);
+    public static void Destruct(ATL.ac* self) {
+        Destruct((ATL.ay*)self);
     }
 
     /// <summary>
@@ -1084,11 +1084,11 @@ internal unsafe partial class Module {
     /// from a non-null source is treated as E_OUTOFMEMORY.
     /// </summary>
     [SpecialName]
-    public static ATL.CComBSTR* aqb(ATL.CComBSTR* self, ATL.CComBSTR* src) {
-        *(int*)self = (int)aqc(src);
+    public static ATL.CComBSTR* Construct(ATL.CComBSTR* self, ATL.CComBSTR* src) {
+        *(int*)self = (int)Copy(src);
 
-        if (!aqd(src) && *(int*)self == 0) {
-            apt(-2147024882);
+        if (!IsNull(src) && *(int*)self == 0) {
+            AtlThrow(-2147024882);
         }
 
         return self;
@@ -1097,7 +1097,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Copies the BSTR with its byte length. A null BSTR gives null.
     /// </summary>
-    public static ushort* aqc(ATL.CComBSTR* self) {
+    public static ushort* Copy(ATL.CComBSTR* self) {
         if (*(int*)self == 0) {
             return null;
         }
@@ -1107,19 +1107,19 @@ internal unsafe partial class Module {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool aqd(ATL.CComBSTR* self) {
+    public static bool IsNull(ATL.CComBSTR* self) {
         byte comparisonResult = (byte)((*(int*)self == 0) ? 1 : 0);
         return comparisonResult != 0;
     }
 
     [SpecialName]
-    public static ATL.CComVariant* aqe(ATL.CComVariant* self, ATL.CComVariant* varSrc) {
+    public static ATL.CComVariant* Construct(ATL.CComVariant* self, ATL.CComVariant* varSrc) {
         *(short*)self = 0;
-        aqg(self, (tagVARIANT*)varSrc);
+        InternalCopy(self, (tagVARIANT*)varSrc);
         return self;
     }
 
-    public static int aqf(ATL.CComVariant* self, tagVARIANT* pSrc) {
+    public static int Copy(ATL.CComVariant* self, tagVARIANT* pSrc) {
         int hr = VariantCopy((tagVARIANT*)self, pSrc);
         return hr;
     }
@@ -1128,8 +1128,8 @@ internal unsafe partial class Module {
     /// If the copy fails, the variant becomes VT_ERROR (10) holding the failing HRESULT, so it is
     /// never left half-initialised.
     /// </summary>
-    public static void aqg(ATL.CComVariant* self, tagVARIANT* pSrc) {
-        int hr = aqf(self, pSrc);
+    public static void InternalCopy(ATL.CComVariant* self, tagVARIANT* pSrc) {
+        int hr = Copy(self, pSrc);
 
         if (hr < 0) {
             *(short*)self = 10;
@@ -1138,13 +1138,13 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ATL.CHandle* aqh(ATL.CHandle* self, ATL.CHandle* h) {
+    public static ATL.CHandle* Construct(ATL.CHandle* self, ATL.CHandle* h) {
         *(int*)self = 0;
-        aqi(self, aqj(h));
+        Attach(self, Detach(h));
         return self;
     }
 
-    public static void aqi(ATL.CHandle* self, void* h) {
+    public static void Attach(ATL.CHandle* self, void* h) {
         *(int*)self = (int)h;
     }
 
@@ -1152,35 +1152,35 @@ internal unsafe partial class Module {
     /// Hands ownership of the handle to the caller, clearing the field so that it is not closed
     /// twice.
     /// </summary>
-    public static void* aqj(ATL.CHandle* self) {
+    public static void* Detach(ATL.CHandle* self) {
         void* handle = (void*)*(int*)self;
         *(int*)self = 0;
         return handle;
     }
 
     [SpecialName]
-    public static ATL._ATL_WIN_MODULE70* aqn(ATL._ATL_WIN_MODULE70* self) {
-        apv((ATL.CComCriticalSection*)((nint)self + 4));
-        ary((ATL.ba*)((nint)self + 32));
+    public static ATL._ATL_WIN_MODULE70* Construct(ATL._ATL_WIN_MODULE70* self) {
+        Construct((ATL.CComCriticalSection*)((nint)self + 4));
+        Construct((ATL.ba*)((nint)self + 32));
         return self;
     }
 
-    public static void aqo(ATL._ATL_WIN_MODULE70* self) {
-        arz((ATL.ba*)((nint)self + 32));
+    public static void Destruct(ATL._ATL_WIN_MODULE70* self) {
+        Destruct((ATL.ba*)((nint)self + 32));
     }
 
     [SpecialName]
-    public static ATL.CRegKey* aqq(ATL.CRegKey* self, ATL.CRegKey* key) {
+    public static ATL.CRegKey* Construct(ATL.CRegKey* self, ATL.CRegKey* key) {
         *(int*)self = 0;
-        aqs(self, aqr(key));
+        Attach(self, Detach(key));
         return self;
     }
 
-    public static void aqs(ATL.CRegKey* self, HKEY__* hKey) {
+    public static void Attach(ATL.CRegKey* self, HKEY__* hKey) {
         *(int*)self = (int)hKey;
     }
 
-    public static HKEY__* aqr(ATL.CRegKey* self) {
+    public static HKEY__* Detach(ATL.CRegKey* self) {
         HKEY__* handle = (HKEY__*)*(int*)self;
         *(int*)self = 0;
         return handle;
@@ -1191,7 +1191,7 @@ internal unsafe partial class Module {
     /// E_INVALIDARG for null or for a size that is not 44. A size of 0 means the module is already
     /// terminated, so the call does nothing and returns S_OK.
     /// </summary>
-    public static int aqt(ATL._ATL_WIN_MODULE70* pWinModule, HINSTANCE__* hInst) {
+    public static int AtlWinModuleTerm(ATL._ATL_WIN_MODULE70* pWinModule, HINSTANCE__* hInst) {
         int result;
 
         if (pWinModule == null) {
@@ -1201,12 +1201,12 @@ internal unsafe partial class Module {
         } else if (*(int*)pWinModule != 44) {
             result = -2147024809;
         } else {
-            for (int i = 0; i < asa((ATL.ba*)((nint)pWinModule + 32)); i++) {
-                UnregisterClassA((sbyte*)*asc((ATL.ba*)((nint)pWinModule + 32), i), hInst);
+            for (int i = 0; i < GetSize((ATL.ba*)((nint)pWinModule + 32)); i++) {
+                UnregisterClassA((sbyte*)*ElementAt((ATL.ba*)((nint)pWinModule + 32), i), hInst);
             }
 
-            asb((ATL.ba*)((nint)pWinModule + 32));
-            apw((ATL.CComCriticalSection*)((nint)pWinModule + 4));
+            RemoveAll((ATL.ba*)((nint)pWinModule + 32));
+            Term((ATL.CComCriticalSection*)((nint)pWinModule + 4));
             *(int*)pWinModule = 0;
             result = 0;
         }
@@ -1271,7 +1271,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ATL._ATL_SAFE_ALLOCA_IMPL.l* arn(ATL._ATL_SAFE_ALLOCA_IMPL.l* self) {
+    public static ATL._ATL_SAFE_ALLOCA_IMPL.l* Construct(ATL._ATL_SAFE_ALLOCA_IMPL.l* self) {
         *(int*)self = 0;
         return self;
     }
@@ -1280,62 +1280,62 @@ internal unsafe partial class Module {
     /// CComPtr from a raw pointer: keeps lp at +0 and AddRefs it when it is not null.
     /// </summary>
     [SpecialName]
-    public static ATL.ax* arq(ATL.ax* self, int lp) {
+    public static ATL.ax* Construct(ATL.ax* self, int lp) {
         *(int*)self = lp;
         ComAddRef(lp);
         return self;
     }
 
     [SpecialName]
-    public static ATL.ac* ars(ATL.ac* self, IUnknown* lp) {
-        asg((ATL.ay*)self, lp);
+    public static ATL.ac* Construct(ATL.ac* self, IUnknown* lp) {
+        Construct((ATL.ay*)self, lp);
         return self;
     }
 
-    public static void art(ATL.ay* self) {
+    public static void Destruct(ATL.ay* self) {
         ComRelease(*(int*)self);
     }
 
     [SpecialName]
-    public static ATL.ad* aru(ATL.ad* self) {
+    public static ATL.ad* Construct(ATL.ad* self) {
         *(int*)self = 0;
         return self;
     }
 
-    public static void arv(ATL.ad* self) {
+    public static void Destruct(ATL.ad* self) {
         if (*(int*)self != (int)((nint)self + 4)) {
-            asi(self);
+            FreeHeap(self);
         }
     }
 
-    public static sbyte* arw(ATL.ad* self) {
+    public static sbyte* ToPointer(ATL.ad* self) {
         int buffer = *(int*)self;
         return (sbyte*)buffer;
     }
 
-    public static sbyte* arx(ATL.ad* self, uint nElements) {
-        sbyte* buffer = ash(self, nElements);
+    public static sbyte* Allocate(ATL.ad* self, uint nElements) {
+        sbyte* buffer = AllocateBytes(self, nElements);
         return buffer;
     }
 
     [SpecialName]
-    public static ATL.ba* ary(ATL.ba* self) {
+    public static ATL.ba* Construct(ATL.ba* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
         *(int*)((nint)self + 8) = 0;
         return self;
     }
 
-    public static void arz(ATL.ba* self) {
-        asb(self);
+    public static void Destruct(ATL.ba* self) {
+        RemoveAll(self);
     }
 
-    public static int asa(ATL.ba* self) {
+    public static int GetSize(ATL.ba* self) {
         int count = *(int*)((nint)self + 4);
         return count;
     }
 
-    public static void asb(ATL.ba* self) {
+    public static void RemoveAll(ATL.ba* self) {
         if (*(int*)self != 0) {
             free((void*)*(int*)self);
             *(int*)self = 0;
@@ -1348,15 +1348,15 @@ internal unsafe partial class Module {
     /// <summary>
     /// The address of atom i. The array keeps its data pointer at +0, count at +4, capacity at +8.
     /// </summary>
-    public static ushort* asc(ATL.ba* self, int i) {
+    public static ushort* ElementAt(ATL.ba* self, int i) {
         nint atom = *(int*)self + i * 2;
         return (ushort*)atom;
     }
 
     [SpecialName]
-    public static ATL.aw* asd(ATL.aw* self, ushort* psz) {
+    public static ATL.aw* Construct(ATL.aw* self, ushort* psz) {
         *(int*)self = (int)((nint)self + 4);
-        asj(self, psz, apl());
+        Init(self, psz, _AtlGetConversionACP());
         return self;
     }
 
@@ -1364,19 +1364,19 @@ internal unsafe partial class Module {
     /// Memory is freed only when the pointer has moved to the heap. The inline buffer belongs to
     /// the object itself.
     /// </summary>
-    public static void ase(ATL.aw* self) {
+    public static void Destruct(ATL.aw* self) {
         if (*(int*)self != (int)((nint)self + 4)) {
             free((void*)*(int*)self);
         }
     }
 
-    public static sbyte* asf(ATL.aw* self) {
+    public static sbyte* ToPointer(ATL.aw* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
     [SpecialName]
-    public static ATL.ay* asg(ATL.ay* self, IUnknown* lp) {
+    public static ATL.ay* Construct(ATL.ay* self, IUnknown* lp) {
         *(int*)self = (int)lp;
         ComAddRef((nint)lp);
         return self;
@@ -1384,11 +1384,11 @@ internal unsafe partial class Module {
 
     /// <summary>
     /// CTempBuffer&lt;char, 128&gt;::Allocate. Up to 128 bytes use the inline buffer at +4, and more go
-    /// to the heap through asl, which arv frees.
+    /// to the heap through AllocateHeap, which Destruct frees.
     /// </summary>
-    public static sbyte* ash(ATL.ad* self, uint nElements) {
+    public static sbyte* AllocateBytes(ATL.ad* self, uint nElements) {
         if (nElements > 128) {
-            asl(self, nElements);
+            AllocateHeap(self, nElements);
         } else {
             *(int*)self = (int)((nint)self + 4);
         }
@@ -1397,7 +1397,7 @@ internal unsafe partial class Module {
         return (sbyte*)buffer;
     }
 
-    public static void asi(ATL.ad* self) {
+    public static void FreeHeap(ATL.ad* self) {
         Free((void*)*(int*)self);
     }
 
@@ -1406,7 +1406,7 @@ internal unsafe partial class Module {
     /// buffer at +4, and anything longer is allocated on the heap, raising E_OUTOFMEMORY if that
     /// fails. Two bytes per wide character is the budget for multibyte output.
     /// </summary>
-    public static void asj(ATL.aw* self, ushort* psz, uint nCodePage) {
+    public static void Init(ATL.aw* self, ushort* psz, uint nCodePage) {
         if (psz == null) {
             *(int*)self = 0;
         } else {
@@ -1417,26 +1417,26 @@ internal unsafe partial class Module {
                 *(int*)self = (int)malloc((uint)byteCount);
 
                 if (*(int*)self == 0) {
-                    apt(-2147024882);
+                    AtlThrow(-2147024882);
                 }
             }
 
             if (WideCharToMultiByte(nCodePage, 0, psz, length, (sbyte*)*(int*)self, byteCount, null, null) == 0) {
-                apu();
+                AtlThrowLastWin32();
             }
         }
     }
 
-    public static void* ask(ATL._ATL_SAFE_ALLOCA_IMPL.l.CAtlSafeAllocBufferNode* self) {
+    public static void* GetData(ATL._ATL_SAFE_ALLOCA_IMPL.l.CAtlSafeAllocBufferNode* self) {
         nint data = (nint)self + 8;
         return (void*)data;
     }
 
-    public static void asl(ATL.ad* self, uint nBytes) {
+    public static void AllocateHeap(ATL.ad* self, uint nBytes) {
         sbyte* buffer = (sbyte*)Allocate(nBytes);
 
         if (buffer == null) {
-            apt(-2147024882);
+            AtlThrow(-2147024882);
         }
 
         *(int*)self = (int)buffer;
@@ -2383,7 +2383,7 @@ internal unsafe partial class Module {
         }
     }
 
-    public static int azb(sbyte* psz, uint nMaxLength) {
+    public static int AtlIsValidString(sbyte* psz, uint nMaxLength) {
         bool isValid;
 
         if (psz == null) {
@@ -2814,7 +2814,7 @@ internal unsafe partial class Module {
         }
 
         if (pszSrc == null) {
-            apt(-2147024809);
+            AtlThrow(-2147024809);
         }
 
         uint oldLength = (uint)bah(self);
@@ -3029,12 +3029,12 @@ internal unsafe partial class Module {
         }
     }
 
-    public static int bba(sbyte* pszFormat, sbyte* args) {
+    public static int GetFormattedLength(sbyte* pszFormat, sbyte* args) {
         int length = _vscprintf(pszFormat, args);
         return length;
     }
 
-    public static int bbb(sbyte* pszBuffer, sbyte* pszFormat, sbyte* args) {
+    public static int Format(sbyte* pszBuffer, sbyte* pszFormat, sbyte* args) {
         int length = vsprintf(pszBuffer, pszFormat, args);
         return length;
     }
@@ -3052,7 +3052,7 @@ internal unsafe partial class Module {
     }
 
     public static void bbd() {
-        apt(-2147024882);
+        AtlThrow(-2147024882);
     }
 
     /// <summary>
