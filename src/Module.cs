@@ -2395,13 +2395,13 @@ internal unsafe partial class Module {
         return isValid ? 1 : 0;
     }
 
-    public static void* azd(ATL.CStringData* self) {
+    public static void* GetChars(ATL.CStringData* self) {
         nint data = (nint)self + 16;
         return (void*)data;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool aze(ATL.CStringData* self) {
+    public static bool IsLocked(ATL.CStringData* self) {
         // A negative reference count marks data that is locked, meaning its buffer is in exclusive
         // use.
         byte comparisonResult = (byte)((*(int*)((nint)self + 12) < 0) ? 1 : 0);
@@ -2409,7 +2409,7 @@ internal unsafe partial class Module {
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    public static bool azf(ATL.CStringData* self) {
+    public static bool IsShared(ATL.CStringData* self) {
         // A reference count above 1 means other strings share this data, so the buffer must be
         // copied before any write.
         byte comparisonResult = (byte)((*(int*)((nint)self + 12) > 1) ? 1 : 0);
@@ -2418,9 +2418,9 @@ internal unsafe partial class Module {
 
     /// <summary>
     /// Releases one reference, and frees the block when the count falls to 0 or below. The nil
-    /// string is never freed, since every string that holds it has added a reference (bak).
+    /// string is never freed, since every string that holds it has added a reference (Construct).
     /// </summary>
-    public static void azg(ATL.CStringData* self) {
+    public static void Release(ATL.CStringData* self) {
         if (InterlockedDecrement((int*)((nint)self + 12)) <= 0) {
             free(self);
         }
@@ -2475,8 +2475,8 @@ internal unsafe partial class Module {
     public static int azo(CIme* self) {
         int count = 0;
         int index = 0;
-        sbyte* text = bag((ATL.bm*)((nint)self + 20), 0);
-        int length = bah((ATL.bm*)((nint)self + 20));
+        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+        int length = GetLength((ATL.bm*)((nint)self + 20));
 
         while (length > index) {
             int isLeadByte;
@@ -2503,7 +2503,7 @@ internal unsafe partial class Module {
     }
 
     public static int azp(CIme* self) {
-        int length = bah((ATL.bm*)((nint)self + 20));
+        int length = GetLength((ATL.bm*)((nint)self + 20));
         return length;
     }
 
@@ -2515,7 +2515,7 @@ internal unsafe partial class Module {
     public static int azq(CIme* self, int Byte) {
         int count = 0;
         int index = 0;
-        sbyte* text = bag((ATL.bm*)((nint)self + 20), 0);
+        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
 
         if (Byte > 0) {
             int isLeadByte;
@@ -2567,7 +2567,7 @@ internal unsafe partial class Module {
     public static int azr(CIme* self, int MojiIndex) {
         int index = 0;
         int count = 0;
-        sbyte* text = bag((ATL.bm*)((nint)self + 20), 0);
+        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
 
         while (MojiIndex != count) {
             if (text[index] == 0) {
@@ -2624,7 +2624,7 @@ internal unsafe partial class Module {
 
         switch (KeyCode - 35) {
             case 0:
-                *(int*)((nint)self + 24) = bah((ATL.bm*)((nint)self + 20));
+                *(int*)((nint)self + 24) = GetLength((ATL.bm*)((nint)self + 20));
                 break;
 
             case 1:
@@ -2632,7 +2632,7 @@ internal unsafe partial class Module {
                 break;
 
             case 2:
-                text = bag((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
                 // Stepping left checks the byte two positions back. If that byte is a lead byte,
                 // the cursor moves back 2 so that it skips the whole double-byte character.
                 // Otherwise it moves back 1, and the result is clamped at 0.
@@ -2658,7 +2658,7 @@ internal unsafe partial class Module {
                 break;
 
             case 4:
-                text = bag((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
                 // Stepping right moves 2 bytes when the cursor sits on a lead byte, and 1 byte
                 // otherwise. The result is clamped to strlen, so moving right at the end of the
                 // text stays at the end.
@@ -2681,11 +2681,11 @@ internal unsafe partial class Module {
             case 11:
                 // Delete does nothing at the end of the text. Otherwise it removes the whole
                 // character under the cursor, which is 2 bytes for a double-byte character.
-                if (*(int*)((nint)self + 24) == bah((ATL.bm*)((nint)self + 20))) {
+                if (*(int*)((nint)self + 24) == GetLength((ATL.bm*)((nint)self + 20))) {
                     break;
                 }
 
-                text = bag((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
                 value = (byte)text[*(int*)((nint)self + 24)];
 
                 if ((value >= 129 && value <= 159) || (value >= 224 && value <= 252)) {
@@ -2694,7 +2694,7 @@ internal unsafe partial class Module {
                     isLeadByte = 0;
                 }
 
-                bad((ATL.bh*)((nint)self + 20), *(int*)((nint)self + 24), isLeadByte + 1);
+                Delete((ATL.bh*)((nint)self + 20), *(int*)((nint)self + 24), isLeadByte + 1);
                 break;
         }
 
@@ -2704,23 +2704,23 @@ internal unsafe partial class Module {
         sbyte* composition = (sbyte*)bhu((uint)(compositionLength + 1));
         ImmGetCompositionStringA((HIMC__*)*(int*)self, 8, composition, (uint)compositionLength);
         composition[compositionLength] = 0;
-        bai((ATL.bm*)((nint)self + 28), composition, (int)strlen(composition));
+        SetString((ATL.bm*)((nint)self + 28), composition, (int)strlen(composition));
         *(int*)((nint)self + 32) = azw(self);
         bhs(composition);
     }
 
     [SpecialName]
-    public static ATL.bh* baa(ATL.bh* self) {
-        bak((ATL.bm*)self, bau());
+    public static ATL.bh* Construct(ATL.bh* self) {
+        Construct((ATL.bm*)self, GetDefaultManager());
         return self;
     }
 
-    public static void bab(ATL.bh* self) {
-        bal((ATL.bm*)self);
+    public static void Destruct(ATL.bh* self) {
+        Destruct((ATL.bm*)self);
     }
 
-    public static ATL.bh* bac(ATL.bh* self, sbyte* pszSrc) {
-        bam((ATL.bm*)self, pszSrc);
+    public static ATL.bh* Assign(ATL.bh* self, sbyte* pszSrc) {
+        Assign((ATL.bm*)self, pszSrc);
         return self;
     }
 
@@ -2729,7 +2729,7 @@ internal unsafe partial class Module {
     /// range to the end of the string. Removing nothing leaves the buffer untouched. Returns the
     /// new length.
     /// </summary>
-    public static int bad(ATL.bh* self, int iIndex, int nCount) {
+    public static int Delete(ATL.bh* self, int iIndex, int nCount) {
         if (iIndex < 0) {
             iIndex = 0;
         }
@@ -2738,7 +2738,7 @@ internal unsafe partial class Module {
             nCount = 0;
         }
 
-        int length = bah((ATL.bm*)self);
+        int length = GetLength((ATL.bm*)self);
 
         if (nCount + iIndex > length) {
             nCount = length - iIndex;
@@ -2749,12 +2749,12 @@ internal unsafe partial class Module {
             // The +1 also moves the terminating NUL. For example, with length 10, iIndex 2 and
             // nCount 3, 6 bytes are moved, and byte 10 ends up at position 7.
             int copyLength = length - (iIndex + nCount) + 1;
-            sbyte* buffer = bag((ATL.bm*)self);
+            sbyte* buffer = GetBuffer((ATL.bm*)self);
             memmove(buffer + iIndex, buffer + iIndex + nCount, (uint)copyLength);
-            bap((ATL.bm*)self, newLength);
+            SetLength((ATL.bm*)self, newLength);
         }
 
-        int result = bah((ATL.bm*)self);
+        int result = GetLength((ATL.bm*)self);
         return result;
     }
 
@@ -2762,44 +2762,44 @@ internal unsafe partial class Module {
     /// Inserts psz at iIndex, after clamping iIndex into the range 0 to length. A null or empty psz
     /// changes nothing. Returns the new length.
     /// </summary>
-    public static int bae(ATL.bh* self, int iIndex, sbyte* psz) {
+    public static int Insert(ATL.bh* self, int iIndex, sbyte* psz) {
         if (iIndex < 0) {
             iIndex = 0;
         }
 
-        if (iIndex > bah((ATL.bm*)self)) {
-            iIndex = bah((ATL.bm*)self);
+        if (iIndex > GetLength((ATL.bm*)self)) {
+            iIndex = GetLength((ATL.bm*)self);
         }
 
-        int insertLength = bav(psz);
-        int newLength = bah((ATL.bm*)self);
+        int insertLength = SafeStringLen(psz);
+        int newLength = GetLength((ATL.bm*)self);
 
         if (insertLength > 0) {
             newLength = newLength + insertLength;
-            sbyte* buffer = bag((ATL.bm*)self, newLength);
+            sbyte* buffer = GetBuffer((ATL.bm*)self, newLength);
             // The tail is moved before the copy, so that the bytes at iIndex are not overwritten
-            // before they are shifted. The count includes the terminating NUL. bag may move the
+            // before they are shifted. The count includes the terminating NUL. GetBuffer may move the
             // buffer, so psz must not point into this same string.
             memmove(buffer + iIndex + insertLength, buffer + iIndex, (uint)(newLength - iIndex - insertLength + 1));
             memcpy(buffer + iIndex, psz, (uint)insertLength);
-            bap((ATL.bm*)self, newLength);
+            SetLength((ATL.bm*)self, newLength);
         }
 
         return newLength;
     }
 
-    public static sbyte* baf(ATL.bm* self) {
+    public static sbyte* ToPointer(ATL.bm* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
-    public static sbyte* bag(ATL.bm* self, int nMinBufferLength) {
-        sbyte* buffer = bat(self, nMinBufferLength);
+    public static sbyte* GetBuffer(ATL.bm* self, int nMinBufferLength) {
+        sbyte* buffer = PrepareWrite(self, nMinBufferLength);
         return buffer;
     }
 
-    public static int bah(ATL.bm* self) {
-        int length = *(int*)((nint)bas(self) + 4);
+    public static int GetLength(ATL.bm* self) {
+        int length = *(int*)((nint)GetData(self) + 4);
         return length;
     }
 
@@ -2807,9 +2807,9 @@ internal unsafe partial class Module {
     /// Assigns nLength characters from pszSrc. A length of 0 empties the string without reading
     /// pszSrc. Any other length requires a non-null source, otherwise E_INVALIDARG is raised.
     /// </summary>
-    public static void bai(ATL.bm* self, sbyte* pszSrc, int nLength) {
+    public static void SetString(ATL.bm* self, sbyte* pszSrc, int nLength) {
         if (nLength == 0) {
-            ban(self);
+            Empty(self);
             return;
         }
 
@@ -2817,22 +2817,22 @@ internal unsafe partial class Module {
             AtlThrow(-2147024809);
         }
 
-        uint oldLength = (uint)bah(self);
-        // The offset is computed before bag can reallocate, because pszSrc may point inside this
+        uint oldLength = (uint)GetLength(self);
+        // The offset is computed before GetBuffer can reallocate, because pszSrc may point inside this
         // string's own buffer. If that buffer moves, the source is found again by offset. The
         // unsigned compare also sends sources that lie before the buffer to the memcpy path.
-        uint offset = (uint)(int)((nint)pszSrc - (nint)bao(self));
-        sbyte* buffer = bag(self, nLength);
+        uint offset = (uint)(int)((nint)pszSrc - (nint)GetString(self));
+        sbyte* buffer = GetBuffer(self, nLength);
 
         if (offset <= oldLength) {
             // Source and destination may overlap when assigning from within the same buffer, so
             // memmove is required here rather than memcpy.
-            bar(buffer, buffer + offset, nLength);
+            CopyCharsOverlapped(buffer, buffer + offset, nLength);
         } else {
-            baq(buffer, pszSrc, nLength);
+            CopyChars(buffer, pszSrc, nLength);
         }
 
-        bap(self, nLength);
+        SetLength(self, nLength);
     }
 
     /// <summary>
@@ -2840,19 +2840,19 @@ internal unsafe partial class Module {
     /// when it hands the nil string out.
     /// </summary>
     [SpecialName]
-    public static ATL.bm* bak(ATL.bm* self, void* pStringMgr) {
+    public static ATL.bm* Construct(ATL.bm* self, void* pStringMgr) {
         System.Threading.Interlocked.Increment(ref *(int*)((nint)pStringMgr + 12));
-        baw(self, (ATL.CStringData*)pStringMgr);
+        Attach(self, (ATL.CStringData*)pStringMgr);
         return self;
     }
 
-    public static void bal(ATL.bm* self) {
-        ATL.CStringData* data = bas(self);
-        azg(data);
+    public static void Destruct(ATL.bm* self) {
+        ATL.CStringData* data = GetData(self);
+        Release(data);
     }
 
-    public static ATL.bm* bam(ATL.bm* self, sbyte* pszSrc) {
-        bai(self, pszSrc);
+    public static ATL.bm* Assign(ATL.bm* self, sbyte* pszSrc) {
+        SetString(self, pszSrc);
         return self;
     }
 
@@ -2860,48 +2860,48 @@ internal unsafe partial class Module {
     /// Empties the string. Locked data keeps its buffer and is cut to length 0; otherwise the data
     /// is released and the manager's nil string attached.
     /// </summary>
-    public static void ban(ATL.bm* self) {
-        ATL.CStringData* data = bas(self);
+    public static void Empty(ATL.bm* self) {
+        ATL.CStringData* data = GetData(self);
 
         if (*(int*)((nint)data + 4) == 0) {
             return;
         }
 
-        if (aze(data)) {
-            bap(self, 0);
+        if (IsLocked(data)) {
+            SetLength(self, 0);
         } else {
             void* manager = (void*)*(int*)data;
-            azg(data);
-            bak(self, manager);
+            Release(data);
+            Construct(self, manager);
         }
     }
 
-    public static sbyte* bag(ATL.bm* self) {
-        ATL.CStringData* data = bas(self);
+    public static sbyte* GetBuffer(ATL.bm* self) {
+        ATL.CStringData* data = GetData(self);
 
-        if (azf(data)) {
-            bax(self, *(int*)((nint)data + 4));
+        if (IsShared(data)) {
+            Fork(self, *(int*)((nint)data + 4));
         }
 
         int buffer = *(int*)self;
         return (sbyte*)buffer;
     }
 
-    public static sbyte* bao(ATL.bm* self) {
+    public static sbyte* GetString(ATL.bm* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
-    public static void bap(ATL.bm* self, int nLength) {
-        *(int*)((nint)bas(self) + 4) = nLength;
+    public static void SetLength(ATL.bm* self, int nLength) {
+        *(int*)((nint)GetData(self) + 4) = nLength;
         *(sbyte*)(*(int*)self + nLength) = 0;
     }
 
-    public static void baq(sbyte* pchDest, sbyte* pchSrc, int nChars) {
+    public static void CopyChars(sbyte* pchDest, sbyte* pchSrc, int nChars) {
         memcpy((void*)pchDest, (void*)pchSrc, (uint)nChars);
     }
 
-    public static void bar(sbyte* pchDest, sbyte* pchSrc, int nChars) {
+    public static void CopyCharsOverlapped(sbyte* pchDest, sbyte* pchSrc, int nChars) {
         memmove((void*)pchDest, (void*)pchSrc, (uint)nChars);
     }
 
@@ -2909,7 +2909,7 @@ internal unsafe partial class Module {
     /// The string header (CStringData) sits 16 bytes before the character pointer. The offsets used
     /// are: +4 length, +8 allocated capacity, +12 reference count.
     /// </summary>
-    public static ATL.CStringData* bas(ATL.bm* self) {
+    public static ATL.CStringData* GetData(ATL.bm* self) {
         int data = *(int*)self - 16;
         return (ATL.CStringData*)data;
     }
@@ -2920,13 +2920,13 @@ internal unsafe partial class Module {
     /// at +8 is less than nLength. OR-ing the two differences lets a single sign test cover both
     /// cases.
     /// </summary>
-    public static sbyte* bat(ATL.bm* self, int nLength) {
-        ATL.CStringData* data = bas(self);
+    public static sbyte* PrepareWrite(ATL.bm* self, int nLength) {
+        ATL.CStringData* data = GetData(self);
         int shared = 1 - *(int*)((nint)data + 12);
         int shortfall = *(int*)((nint)data + 8) - nLength;
 
         if ((shared | shortfall) < 0) {
-            bay(self, nLength);
+            PrepareWrite2(self, nLength);
         }
 
         int buffer = *(int*)self;
@@ -2941,7 +2941,7 @@ internal unsafe partial class Module {
     /// and a reference count of 2 that every holder adds to, so it is never written or freed. The
     /// characters at +16 are "\0".
     /// </summary>
-    public static void* bau() {
+    public static void* GetDefaultManager() {
         if (StringManager == 0) {
             int manager = (int)malloc(20);
             *(int*)manager = manager;
@@ -2955,7 +2955,7 @@ internal unsafe partial class Module {
         return (void*)StringManager;
     }
 
-    public static int bav(sbyte* psz) {
+    public static int SafeStringLen(sbyte* psz) {
         uint length;
 
         if (psz != null) {
@@ -2967,51 +2967,51 @@ internal unsafe partial class Module {
         return (int)length;
     }
 
-    public static void bai(ATL.bm* self, sbyte* pszSrc) {
-        int length = bbc(pszSrc);
-        bai(self, pszSrc, length);
+    public static void SetString(ATL.bm* self, sbyte* pszSrc) {
+        int length = StringLength(pszSrc);
+        SetString(self, pszSrc, length);
     }
 
-    public static void baw(ATL.bm* self, ATL.CStringData* pData) {
-        *(int*)self = (int)azd(pData);
+    public static void Attach(ATL.bm* self, ATL.CStringData* pData) {
+        *(int*)self = (int)GetChars(pData);
     }
 
     /// <summary>
     /// Fork: copies the data out into a new block of nLength characters with a reference count of
     /// 1, keeping the old length, and releases the old data.
     /// </summary>
-    public static void bax(ATL.bm* self, int nLength) {
-        ATL.CStringData* oldData = bas(self);
+    public static void Fork(ATL.bm* self, int nLength) {
+        ATL.CStringData* oldData = GetData(self);
         int oldLength = *(int*)((nint)oldData + 4);
         int newData = (int)malloc((uint)(16 + nLength + 1));
 
         if (newData == 0) {
-            bbd();
+            ThrowMemoryException();
         }
 
         *(int*)newData = *(int*)oldData;
         *(int*)(newData + 4) = oldLength;
         *(int*)(newData + 8) = nLength;
         *(int*)(newData + 12) = 1;
-        memcpy((void*)(newData + 16), azd(oldData), (uint)((oldLength < nLength ? oldLength : nLength) + 1));
-        azg(oldData);
-        baw(self, (ATL.CStringData*)newData);
+        memcpy((void*)(newData + 16), GetChars(oldData), (uint)((oldLength < nLength ? oldLength : nLength) + 1));
+        Release(oldData);
+        Attach(self, (ATL.CStringData*)newData);
     }
 
     /// <summary>
     /// Grows the buffer, never below the current length at +4. Shared data is copied out first
-    /// through bax. For unshared data, a capacity of 1024 or less doubles, and anything larger
+    /// through Fork. For unshared data, a capacity of 1024 or less doubles, and anything larger
     /// grows by 1024. For example, 600 grows to 1200, and 2000 grows to 3024.
     /// </summary>
-    public static void bay(ATL.bm* self, int nLength) {
-        ATL.CStringData* data = bas(self);
+    public static void PrepareWrite2(ATL.bm* self, int nLength) {
+        ATL.CStringData* data = GetData(self);
 
         if (*(int*)((nint)data + 4) > nLength) {
             nLength = *(int*)((nint)data + 4);
         }
 
-        if (azf(data)) {
-            bax(self, nLength);
+        if (IsShared(data)) {
+            Fork(self, nLength);
         } else if (*(int*)((nint)data + 8) < nLength) {
             int newLength = *(int*)((nint)data + 8);
 
@@ -3025,7 +3025,7 @@ internal unsafe partial class Module {
                 newLength = nLength;
             }
 
-            bbe(self, newLength);
+            Reallocate(self, newLength);
         }
     }
 
@@ -3039,7 +3039,7 @@ internal unsafe partial class Module {
         return length;
     }
 
-    public static int bbc(sbyte* psz) {
+    public static int StringLength(sbyte* psz) {
         int length;
 
         if (psz == null) {
@@ -3051,25 +3051,25 @@ internal unsafe partial class Module {
         return length;
     }
 
-    public static void bbd() {
+    public static void ThrowMemoryException() {
         AtlThrow(-2147024882);
     }
 
     /// <summary>
     /// Moves this unshared data into a block of nLength characters, keeping its contents.
     /// </summary>
-    public static void bbe(ATL.bm* self, int nLength) {
-        ATL.CStringData* oldData = bas(self);
+    public static void Reallocate(ATL.bm* self, int nLength) {
+        ATL.CStringData* oldData = GetData(self);
         int newData = (int)malloc((uint)(16 + nLength + 1));
 
         if (newData == 0) {
-            bbd();
+            ThrowMemoryException();
         }
 
         memcpy((void*)newData, oldData, (uint)(16 + *(int*)((nint)oldData + 4) + 1));
         *(int*)(newData + 8) = nLength;
         free(oldData);
-        baw(self, (ATL.CStringData*)newData);
+        Attach(self, (ATL.CStringData*)newData);
     }
 
     public static float acosf(float _X) {

@@ -6,89 +6,89 @@ using static Native;
 public unsafe class TextTests {
     private static ATL.bh* String(string text = null) {
         var s = (ATL.bh*)Alloc(4);
-        Module.baa(s);
-        if (text != null) Module.bac(s, Text(text));
+        Module.Construct(s);
+        if (text != null) Module.Assign(s, Text(text));
         return s;
     }
 
-    private static string Of(ATL.bh* s) => Read(Module.baf((ATL.bm*)s));
+    private static string Of(ATL.bh* s) => Read(Module.ToPointer((ATL.bm*)s));
 
-    private static int Length(ATL.bh* s) => Module.bah((ATL.bm*)s);
+    private static int Length(ATL.bh* s) => Module.GetLength((ATL.bm*)s);
 
-    private static ATL.CStringData* Data(ATL.bh* s) => Module.bas((ATL.bm*)s);
+    private static ATL.CStringData* Data(ATL.bh* s) => Module.GetData((ATL.bm*)s);
 
     [Fact]
     public void StringHoldsAssignsInsertsAndDeletes() {
         ATL.bh* s = String();
         Assert.Equal("", Of(s));
-        Assert.Equal((long)Module.bau(), (long)Data(s));
-        Module.bac(s, Text("hello"));
-        Assert.Equal(7, Module.bae(s, 2, Text("XY")));
+        Assert.Equal((long)Module.GetDefaultManager(), (long)Data(s));
+        Module.Assign(s, Text("hello"));
+        Assert.Equal(7, Module.Insert(s, 2, Text("XY")));
         Assert.Equal("heXYllo", Of(s));
-        Assert.Equal(5, Module.bad(s, 2, 2));
+        Assert.Equal(5, Module.Delete(s, 2, 2));
         Assert.Equal("hello", Of(s));
-        Module.bab(s);
+        Module.Destruct(s);
     }
 
     [Fact]
     public void InsertAndDeleteClampTheirRanges() {
         ATL.bh* s = String("abc");
-        Module.bae(s, -5, Text("<"));
-        Module.bae(s, 100, Text(">"));
+        Module.Insert(s, -5, Text("<"));
+        Module.Insert(s, 100, Text(">"));
         Assert.Equal("<abc>", Of(s));
-        Assert.Equal(5, Module.bae(s, 1, null));
-        Assert.Equal(5, Module.bae(s, 1, Text("")));
-        Assert.Equal(5, Module.bad(s, 1, -2));
-        Assert.Equal(3, Module.bad(s, -1, 2));
+        Assert.Equal(5, Module.Insert(s, 1, null));
+        Assert.Equal(5, Module.Insert(s, 1, Text("")));
+        Assert.Equal(5, Module.Delete(s, 1, -2));
+        Assert.Equal(3, Module.Delete(s, -1, 2));
         Assert.Equal("bc>", Of(s));
-        Assert.Equal(1, Module.bad(s, 1, 100));
+        Assert.Equal(1, Module.Delete(s, 1, 100));
         Assert.Equal("b", Of(s));
-        Assert.Equal(1, Module.bad(s, 5, 1));
+        Assert.Equal(1, Module.Delete(s, 5, 1));
     }
 
     [Fact]
     public void BufferGrowsByDoublingThenBy1024() {
         ATL.bh* s = String(new string('a', 600));
         Assert.Equal(600, I(Data(s), 8));
-        Module.bae(s, 0, Text(new string('b', 500)));
+        Module.Insert(s, 0, Text(new string('b', 500)));
         Assert.Equal(1200, I(Data(s), 8));
         Assert.Equal(new string('b', 500) + new string('a', 600), Of(s));
-        Module.bae(s, 1100, Text(new string('c', 900)));
+        Module.Insert(s, 1100, Text(new string('c', 900)));
         Assert.Equal(2224, I(Data(s), 8));
         Assert.Equal(2000, Length(s));
-        Assert.Equal('c', (char)Module.baf((ATL.bm*)s)[1999]);
+        Assert.Equal('c', (char)Module.ToPointer((ATL.bm*)s)[1999]);
     }
 
     [Fact]
     public void SharedDataForksOnWriteAndReleasesAreCounted() {
-        int nilReferences = I(Module.bau(), 12);
+        int nilReferences = I(Module.GetDefaultManager(), 12);
         ATL.bh* empty = String();
-        Assert.Equal(nilReferences + 1, I(Module.bau(), 12));
-        Module.bab(empty);
-        Assert.Equal(nilReferences, I(Module.bau(), 12));
+        Assert.Equal(nilReferences + 1, I(Module.GetDefaultManager(), 12));
+        Module.Destruct(empty);
+        Assert.Equal(nilReferences, I(Module.GetDefaultManager(), 12));
 
         ATL.bh* s = String("shared");
         var copy = (ATL.bh*)Alloc(4);
         *(int*)copy = *(int*)s;
         *(int*)((nint)Data(s) + 12) = 2;
-        Module.bae(s, 0, Text("un"));
+        Module.Insert(s, 0, Text("un"));
         Assert.Equal("unshared", Of(s));
         Assert.Equal("shared", Of(copy));
         Assert.Equal(1, I(Data(copy), 12));
         Assert.Equal(1, I(Data(s), 12));
 
-        Module.bai((ATL.bm*)s, Module.baf((ATL.bm*)s), 0);
-        Assert.Equal((long)Module.bau(), (long)Data(s));
-        Module.bab(s);
-        Module.bab(copy);
+        Module.SetString((ATL.bm*)s, Module.ToPointer((ATL.bm*)s), 0);
+        Assert.Equal((long)Module.GetDefaultManager(), (long)Data(s));
+        Module.Destruct(s);
+        Module.Destruct(copy);
     }
 
     [Fact]
     public void AssigningFromItsOwnBufferAndFromNull() {
         ATL.bh* s = String("hello world");
-        Module.bai((ATL.bm*)s, Module.baf((ATL.bm*)s) + 6, 5);
+        Module.SetString((ATL.bm*)s, Module.ToPointer((ATL.bm*)s) + 6, 5);
         Assert.Equal("world", Of(s));
-        var error = Assert.Throws<COMException>(() => Module.bai((ATL.bm*)s, null, 3));
+        var error = Assert.Throws<COMException>(() => Module.SetString((ATL.bm*)s, null, 3));
         Assert.Equal(-2147024809, error.HResult);
         Assert.Equal("world", Of(s));
     }
@@ -101,9 +101,9 @@ public unsafe class TextTests {
         var ime = (CIme*)Alloc(36);
         Module.azj(ime, (HWND__*)window);
         *(int*)((nint)ime + 4) = (int)window;
-        Module.baa((ATL.bh*)((nint)ime + 20));
-        Module.baa((ATL.bh*)((nint)ime + 28));
-        Module.bac((ATL.bh*)((nint)ime + 20), Text(Typed));
+        Module.Construct((ATL.bh*)((nint)ime + 20));
+        Module.Construct((ATL.bh*)((nint)ime + 28));
+        Module.Assign((ATL.bh*)((nint)ime + 20), Text(Typed));
         return ime;
     }
 
@@ -126,7 +126,7 @@ public unsafe class TextTests {
         Module.azz(ime, 36);
         Module.azz(ime, 39);
         Module.azz(ime, 46);
-        Assert.Equal("ab", Read(Module.baf((ATL.bm*)((nint)ime + 20))));
+        Assert.Equal("ab", Read(Module.ToPointer((ATL.bm*)((nint)ime + 20))));
         Module.azn(ime);
     }
 
@@ -152,7 +152,7 @@ public unsafe class TextTests {
         Assert.Equal((long)ImmGetContext(window), I(ime, 0));
         ImmSetCompositionStringA((void*)I(ime, 0), 9, kana, 4, null, 0);
         Module.azz(ime, 0);
-        Assert.Equal("\u304B\u306A", Read(Module.baf((ATL.bm*)((nint)ime + 28))));
+        Assert.Equal("\u304B\u306A", Read(Module.ToPointer((ATL.bm*)((nint)ime + 28))));
         Assert.Equal(4, I(ime, 32));
         Assert.Equal(4, Module.azw(ime));
     }
