@@ -2426,17 +2426,17 @@ internal unsafe partial class Module {
         }
     }
 
-    public static void azj(CIme* self, HWND__* hWnd) {
+    public static void Init(CIme* self, HWND__* hWnd) {
         *(int*)self = (int)ImmGetContext(hWnd);
     }
 
     /// <summary>
     /// Replaces any font created earlier, then creates the font and selects it into the DC stored
-    /// at +8. The previous font is kept at +16 so that azm can put it back before deleting this
-    /// one. azl must be called first to supply that DC.
+    /// at +8. The previous font is kept at +16 so that DeleteFont can put it back before deleting this
+    /// one. SetDC must be called first to supply that DC.
     /// </summary>
-    public static int azk(CIme* self, int Size, sbyte* FontName) {
-        azm(self);
+    public static int CreateFont(CIme* self, int Size, sbyte* FontName) {
+        DeleteFont(self);
         // 0x190 is weight 400 (FW_NORMAL) and 0x80 is SHIFTJIS_CHARSET, which matches the
         // double-byte handling used in the text routines.
         void* font = (void*)CreateFontA(Size, 0, 0, 0, 0x190, 0, 0, 0, 0x80, 0, 0, 0x2, 0x1, FontName);
@@ -2447,7 +2447,7 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static void azl(CIme* self, HDC__* hdcFont) {
+    public static void SetDC(CIme* self, HDC__* hdcFont) {
         *(int*)((nint)self + 8) = (int)hdcFont;
     }
 
@@ -2455,7 +2455,7 @@ internal unsafe partial class Module {
     /// The original font is selected back in before the created one is deleted, because a GDI
     /// object must not be deleted while it is still selected into a DC.
     /// </summary>
-    public static void azm(CIme* self) {
+    public static void DeleteFont(CIme* self) {
         if (*(int*)((nint)self + 12) != 0) {
             SelectObject((HDC__*)*(int*)((nint)self + 8), (void*)*(int*)((nint)self + 16));
             DeleteObject((void*)*(int*)((nint)self + 12));
@@ -2464,7 +2464,7 @@ internal unsafe partial class Module {
         }
     }
 
-    public static void azn(CIme* self) {
+    public static void Release(CIme* self) {
         ImmReleaseContext((HWND__*)*(int*)((nint)self + 4), (HIMC__*)*(int*)self);
     }
 
@@ -2472,7 +2472,7 @@ internal unsafe partial class Module {
     /// Counts characters, not bytes, in the Shift-JIS text. A lead byte in 0x81–0x9F or 0xE0–0xFC
     /// starts a 2-byte character. For example, "aあb" is 4 bytes but counts as 3 characters.
     /// </summary>
-    public static int azo(CIme* self) {
+    public static int GetCharCount(CIme* self) {
         int count = 0;
         int index = 0;
         sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
@@ -2502,7 +2502,7 @@ internal unsafe partial class Module {
         return count;
     }
 
-    public static int azp(CIme* self) {
+    public static int GetLength(CIme* self) {
         int length = GetLength((ATL.bm*)((nint)self + 20));
         return length;
     }
@@ -2512,7 +2512,7 @@ internal unsafe partial class Module {
     /// byte, the offset is pulled back by one so that it does not land in the middle of a
     /// double-byte character.
     /// </summary>
-    public static int azq(CIme* self, int Byte) {
+    public static int ByteToCharIndex(CIme* self, int Byte) {
         int count = 0;
         int index = 0;
         sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
@@ -2561,10 +2561,10 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
-    /// Converts a character index into a byte offset. This is the inverse of azq. If the text ends
+    /// Converts a character index into a byte offset. This is the inverse of ByteToCharIndex. If the text ends
     /// before MojiIndex characters, the result is the byte length of the text.
     /// </summary>
-    public static int azr(CIme* self, int MojiIndex) {
+    public static int CharToByteIndex(CIme* self, int MojiIndex) {
         int index = 0;
         int count = 0;
         sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
@@ -2595,17 +2595,17 @@ internal unsafe partial class Module {
         return index;
     }
 
-    public static int azs(CIme* self) {
+    public static int GetCursor(CIme* self) {
         int cursor = *(int*)((nint)self + 24);
         return cursor;
     }
 
-    public static int azt(CIme* self) {
-        int position = azq(self, *(int*)((nint)self + 24));
+    public static int GetCursorCharIndex(CIme* self) {
+        int position = ByteToCharIndex(self, *(int*)((nint)self + 24));
         return position;
     }
 
-    public static int azw(CIme* self) {
+    public static int GetCompositionCursor(CIme* self) {
         // Index 128 is GCS_CURSORPOS. With a null buffer the return value is the cursor position
         // within the composition string.
         int cursor = ImmGetCompositionStringA((HIMC__*)*(int*)self, 128, null, 0);
@@ -2617,7 +2617,7 @@ internal unsafe partial class Module {
     /// 37 is VK_LEFT, 39 is VK_RIGHT and 46 is VK_DELETE. After any key, the IME composition string
     /// is fetched again.
     /// </summary>
-    public static void azz(CIme* self, int KeyCode) {
+    public static void InputKey(CIme* self, int KeyCode) {
         sbyte* text;
         byte value;
         int isLeadByte;
@@ -2705,7 +2705,7 @@ internal unsafe partial class Module {
         ImmGetCompositionStringA((HIMC__*)*(int*)self, 8, composition, (uint)compositionLength);
         composition[compositionLength] = 0;
         SetString((ATL.bm*)((nint)self + 28), composition, (int)strlen(composition));
-        *(int*)((nint)self + 32) = azw(self);
+        *(int*)((nint)self + 32) = GetCompositionCursor(self);
         bhs(composition);
     }
 

@@ -99,7 +99,7 @@ public unsafe class TextTests {
     private static CIme* Ime(out void* window) {
         window = CreateWindowExA(0, Text("STATIC"), Text("game"), 0, 0, 0, 640, 480, null, null, null, null);
         var ime = (CIme*)Alloc(36);
-        Module.azj(ime, (HWND__*)window);
+        Module.Init(ime, (HWND__*)window);
         *(int*)((nint)ime + 4) = (int)window;
         Module.Construct((ATL.bh*)((nint)ime + 20));
         Module.Construct((ATL.bh*)((nint)ime + 28));
@@ -110,24 +110,24 @@ public unsafe class TextTests {
     [Fact]
     public void ImeMovesTheCursorOverDoubleByteCharactersAndDeletes() {
         CIme* ime = Ime(out _);
-        Assert.Equal(3, Module.azo(ime));
-        Assert.Equal(4, Module.azp(ime));
+        Assert.Equal(3, Module.GetCharCount(ime));
+        Assert.Equal(4, Module.GetLength(ime));
         int[] keys = { 36, 39, 39, 39, 39, 37, 37, 37, 35 };
         int[] cursors = { 0, 1, 3, 4, 4, 3, 1, 0, 4 };
 
         for (int i = 0; i < keys.Length; i++) {
-            Module.azz(ime, keys[i]);
-            Assert.Equal(cursors[i], Module.azs(ime));
+            Module.InputKey(ime, keys[i]);
+            Assert.Equal(cursors[i], Module.GetCursor(ime));
         }
 
-        Assert.Equal(3, Module.azt(ime));
-        Module.azz(ime, 46);
-        Assert.Equal(4, Module.azp(ime));
-        Module.azz(ime, 36);
-        Module.azz(ime, 39);
-        Module.azz(ime, 46);
+        Assert.Equal(3, Module.GetCursorCharIndex(ime));
+        Module.InputKey(ime, 46);
+        Assert.Equal(4, Module.GetLength(ime));
+        Module.InputKey(ime, 36);
+        Module.InputKey(ime, 39);
+        Module.InputKey(ime, 46);
         Assert.Equal("ab", Read(Module.ToPointer((ATL.bm*)((nint)ime + 20))));
-        Module.azn(ime);
+        Module.Release(ime);
     }
 
     [Fact]
@@ -136,13 +136,13 @@ public unsafe class TextTests {
         int[] characters = { 0, 1, 1, 2, 3 };
 
         for (int offset = 0; offset <= 4; offset++) {
-            Assert.Equal(characters[offset], Module.azq(ime, offset));
+            Assert.Equal(characters[offset], Module.ByteToCharIndex(ime, offset));
         }
 
-        Assert.Equal(1, Module.azr(ime, 1));
-        Assert.Equal(3, Module.azr(ime, 2));
-        Assert.Equal(4, Module.azr(ime, 3));
-        Assert.Equal(4, Module.azr(ime, 10));
+        Assert.Equal(1, Module.CharToByteIndex(ime, 1));
+        Assert.Equal(3, Module.CharToByteIndex(ime, 2));
+        Assert.Equal(4, Module.CharToByteIndex(ime, 3));
+        Assert.Equal(4, Module.CharToByteIndex(ime, 10));
     }
 
     [Fact]
@@ -151,18 +151,18 @@ public unsafe class TextTests {
         sbyte* kana = Text("\u304B\u306A");
         Assert.Equal((long)ImmGetContext(window), I(ime, 0));
         ImmSetCompositionStringA((void*)I(ime, 0), 9, kana, 4, null, 0);
-        Module.azz(ime, 0);
+        Module.InputKey(ime, 0);
         Assert.Equal("\u304B\u306A", Read(Module.ToPointer((ATL.bm*)((nint)ime + 28))));
         Assert.Equal(4, I(ime, 32));
-        Assert.Equal(4, Module.azw(ime));
+        Assert.Equal(4, Module.GetCompositionCursor(ime));
     }
 
     [Fact]
     public void FontIsSelectedAndTheOldOnePutBack() {
         CIme* ime = Ime(out _);
         void* dc = CreateCompatibleDC(null);
-        Module.azl(ime, (HDC__*)dc);
-        Assert.Equal(1, Module.azk(ime, 16, Text("MS Gothic")));
+        Module.SetDC(ime, (HDC__*)dc);
+        Assert.Equal(1, Module.CreateFont(ime, 16, Text("MS Gothic")));
         var font = (void*)I(ime, 12);
         var old = (void*)I(ime, 16);
         Assert.NotEqual(0L, (long)font);
@@ -170,7 +170,7 @@ public unsafe class TextTests {
         Module.SelectObject((HDC__*)dc, font);
         Assert.Equal(0, Module.DeleteObject(font));
 
-        Module.azm(ime);
+        Module.DeleteFont(ime);
         Assert.Equal(0, I(ime, 12));
         Assert.Equal((long)old, (long)Module.SelectObject((HDC__*)dc, old));
         Assert.Equal(0, Module.DeleteObject(font));
