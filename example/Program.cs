@@ -14,12 +14,12 @@ internal static unsafe class Program {
         var reader = (CWaveSoundRead*)Module.malloc(48);
         var block = (byte*)Module.malloc(4096);
         Module.memset(reader, 0, 48);
-        Module.auk(reader);
+        Module.Construct(reader);
 
         try {
             // The game's ANSI calls take names in code page 932.
             fixed (byte* name = Encoding.GetEncoding(932).GetBytes(args[0] + "\0")) {
-                int hr = Module.aum(reader, (sbyte*)name);
+                int hr = Module.Open(reader, (sbyte*)name);
 
                 if (hr < 0) {
                     Console.WriteLine("cannot open {0}: HRESULT 0x{1:X8} ({1})", args[0], hr);
@@ -35,7 +35,7 @@ internal static unsafe class Program {
             uint read;
 
             do {
-                int hr = Module.auo(reader, 4096, block, &read);
+                int hr = Module.Read(reader, 4096, block, &read);
 
                 if (hr < 0) {
                     Console.WriteLine("read failed: HRESULT 0x{0:X8}", hr);
@@ -48,7 +48,7 @@ internal static unsafe class Program {
             Console.WriteLine("read {0} bytes", total);
             return 0;
         } finally {
-            Module.aul(reader);
+            Module.Destruct(reader);
             Module.free(block);
             Module.free(reader);
         }

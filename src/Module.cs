@@ -1876,7 +1876,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static CWaveSoundRead* auk(CWaveSoundRead* self) {
+    public static CWaveSoundRead* Construct(CWaveSoundRead* self) {
         *(int*)self = 0;
         return self;
     }
@@ -1885,8 +1885,8 @@ internal unsafe partial class Module {
     /// Closes the file before freeing the format block. The pointer is zeroed after the delete, so
     /// a second call does not free it twice.
     /// </summary>
-    public static void aul(CWaveSoundRead* self) {
-        aup(self);
+    public static void Destruct(CWaveSoundRead* self) {
+        Close(self);
 
         if (*(int*)self != 0) {
             delete((void*)*(int*)self);
@@ -1898,7 +1898,7 @@ internal unsafe partial class Module {
     /// Opens a new file on this reader. Any format block from an earlier open is released first,
     /// because WaveOpenFile overwrites the pointer at offset 0.
     /// </summary>
-    public static int aum(CWaveSoundRead* self, sbyte* strFilename) {
+    public static int Open(CWaveSoundRead* self, sbyte* strFilename) {
         if (*(int*)self != 0) {
             delete((void*)*(int*)self);
             *(int*)self = 0;
@@ -1912,25 +1912,25 @@ internal unsafe partial class Module {
             return hr;
         }
 
-        hr = aun(self);
+        hr = Reset(self);
         return hr;
     }
 
-    public static int aun(CWaveSoundRead* self) {
+    public static int Reset(CWaveSoundRead* self) {
         int hr = WaveStartDataRead((HMMIO__**)((nint)self + 4), (_MMCKINFO*)((nint)self + 8), (_MMCKINFO*)((nint)self + 28));
         return hr;
     }
 
     /// <summary>
-    /// Reads at most nSizeToRead bytes from the data chunk positioned by aun. The number actually
+    /// Reads at most nSizeToRead bytes from the data chunk positioned by Reset. The number actually
     /// read is returned through pnSizeRead.
     /// </summary>
-    public static int auo(CWaveSoundRead* self, uint nSizeToRead, byte* pbData, uint* pnSizeRead) {
+    public static int Read(CWaveSoundRead* self, uint nSizeToRead, byte* pbData, uint* pnSizeRead) {
         int hr = WaveReadFile((HMMIO__*)*(int*)((nint)self + 4), nSizeToRead, pbData, (_MMCKINFO*)((nint)self + 8), pnSizeRead);
         return hr;
     }
 
-    public static int aup(CWaveSoundRead* self) {
+    public static int Close(CWaveSoundRead* self) {
         // This closes whatever handle is stored at +4, and the field is not cleared afterwards.
         // Calling it again closes the same handle value again.
         mmioClose((HMMIO__*)*(int*)((nint)self + 4), 0);
@@ -2084,7 +2084,7 @@ internal unsafe partial class Module {
     /// Opens an existing file for reading, with GENERIC_READ, FILE_SHARE_READ and OPEN_EXISTING.
     /// Returns 0 when the handle is INVALID_HANDLE_VALUE.
     /// </summary>
-    public static int awc(CFile* self, sbyte* lpName) {
+    public static int OpenRead(CFile* self, sbyte* lpName) {
         *(int*)self = (int)CreateFileA(lpName, 2147483648, 1, null, 3, 128, null);
 
         int result;
@@ -2102,7 +2102,7 @@ internal unsafe partial class Module {
     /// Opens a file for writing with GENERIC_WRITE and CREATE_ALWAYS, so any existing file is cut
     /// to zero length.
     /// </summary>
-    public static int awd(CFile* self, sbyte* lpName) {
+    public static int OpenWrite(CFile* self, sbyte* lpName) {
         *(int*)self = (int)CreateFileA(lpName, 1073741824, 0, null, 2, 128, null);
 
         int result;
@@ -2116,7 +2116,7 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static int awg(CFile* self) {
+    public static int Close(CFile* self) {
         int result = CloseHandle((void*)*(int*)self);
         *(int*)self = 0;
         return result;
@@ -2158,7 +2158,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static CFile* awl(CFile* self) {
+    public static CFile* Construct(CFile* self) {
         *(int*)self = 0;
         return self;
     }
