@@ -3699,67 +3699,67 @@ internal unsafe partial class Module {
         }
     }
 
-    public static void bdw(CTreeView* self, HWND__* hDlg, uint TreeControlID) {
+    public static void Init(CTreeView* self, HWND__* hDlg, uint TreeControlID) {
         *(int*)((nint)self + 4) = (int)GetDlgItem(hDlg, (int)TreeControlID);
         *(uint*)self = TreeControlID;
     }
 
-    public static void bdy(CTreeView* self, _TREEITEM* hItem) {
+    public static void SelectItem(CTreeView* self, _TREEITEM* hItem) {
         // 4363 is TVM_SELECTITEM, and 9 is TVGN_CARET, which selects the item.
         SendMessageA((HWND__*)*(int*)((nint)self + 4), 4363, 9, (int)hItem);
     }
 
-    public static int bdz(CTreeView* self, _TREEITEM* hItem) {
+    public static int DeleteItem(CTreeView* self, _TREEITEM* hItem) {
         int result = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4353, 0, (int)hItem);
         return result;
     }
 
-    public static void bea(CTreeView* self) {
+    public static void DeleteAllItems(CTreeView* self) {
         // 4353 is TVM_DELETEITEM. -65536 is TVI_ROOT, which removes every item.
         SendMessageA((HWND__*)*(int*)((nint)self + 4), 4353, 0, -65536);
     }
 
-    public static _TREEITEM* beb(CTreeView* self) {
+    public static _TREEITEM* GetRootItem(CTreeView* self) {
         // 4362 is TVM_GETNEXTITEM. Flag 0 asks for the root here, 9 for the current selection, 3
         // for the parent, 4 for the first child, and 1/2 for the next and previous siblings.
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0, 0);
         return (_TREEITEM*)item;
     }
 
-    public static _TREEITEM* bec(CTreeView* self) {
+    public static _TREEITEM* GetSelectedItem(CTreeView* self) {
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x9, 0);
         return (_TREEITEM*)item;
     }
 
-    public static _TREEITEM* bed(CTreeView* self, _TREEITEM* hItem) {
+    public static _TREEITEM* GetParentItem(CTreeView* self, _TREEITEM* hItem) {
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x3, (int)hItem);
         return (_TREEITEM*)item;
     }
 
-    public static _TREEITEM* bee(CTreeView* self, _TREEITEM* hItem) {
+    public static _TREEITEM* GetChildItem(CTreeView* self, _TREEITEM* hItem) {
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x4, (int)hItem);
         return (_TREEITEM*)item;
     }
 
-    public static _TREEITEM* bef(CTreeView* self, _TREEITEM* hItem) {
+    public static _TREEITEM* GetNextSiblingItem(CTreeView* self, _TREEITEM* hItem) {
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x1, (int)hItem);
         return (_TREEITEM*)item;
     }
 
-    public static _TREEITEM* beg(CTreeView* self, _TREEITEM* hItem) {
+    public static _TREEITEM* GetPrevSiblingItem(CTreeView* self, _TREEITEM* hItem) {
         int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x2, (int)hItem);
         return (_TREEITEM*)item;
     }
 
-    public static void bel(CTreeView* self) {
+    public static void GetEditControl(CTreeView* self) {
         *(int*)((nint)self + 8) = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4367, 0, 0);
     }
 
-    public static void bem(CTreeView* self, sbyte* str, int Size) {
+    public static void GetEditText(CTreeView* self, sbyte* str, int Size) {
         GetWindowTextA((HWND__*)*(int*)((nint)self + 8), str, Size);
     }
 
-    public static void ben(CTreeView* self, sbyte* str) {
+    public static void SetEditText(CTreeView* self, sbyte* str) {
         SetWindowTextA((HWND__*)*(int*)((nint)self + 8), str);
     }
 

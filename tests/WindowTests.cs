@@ -22,38 +22,38 @@ public unsafe class WindowTests {
         _TREEITEM* a2 = Insert(tree, a, "A2");
         _TREEITEM* b = Insert(tree, null, "B");
         var view = (CTreeView*)Alloc(12);
-        Module.bdw(view, (HWND__*)dialog, 1001);
+        Module.Init(view, (HWND__*)dialog, 1001);
         Assert.Equal(1001, I(view, 0));
         Assert.Equal((int)tree, I(view, 4));
 
-        Assert.Equal((long)a, (long)Module.beb(view));
-        Assert.Equal((long)a1, (long)Module.bee(view, a));
-        Assert.Equal((long)a2, (long)Module.bef(view, a1));
-        Assert.Equal((long)a1, (long)Module.beg(view, a2));
-        Assert.Equal((long)a, (long)Module.bed(view, a2));
-        Assert.Equal((long)b, (long)Module.bef(view, a));
-        Assert.Equal(0L, (long)Module.bef(view, b));
-        Assert.Equal(0L, (long)Module.bee(view, b));
-        Module.bdy(view, a2);
-        Assert.Equal((long)a2, (long)Module.bec(view));
+        Assert.Equal((long)a, (long)Module.GetRootItem(view));
+        Assert.Equal((long)a1, (long)Module.GetChildItem(view, a));
+        Assert.Equal((long)a2, (long)Module.GetNextSiblingItem(view, a1));
+        Assert.Equal((long)a1, (long)Module.GetPrevSiblingItem(view, a2));
+        Assert.Equal((long)a, (long)Module.GetParentItem(view, a2));
+        Assert.Equal((long)b, (long)Module.GetNextSiblingItem(view, a));
+        Assert.Equal(0L, (long)Module.GetNextSiblingItem(view, b));
+        Assert.Equal(0L, (long)Module.GetChildItem(view, b));
+        Module.SelectItem(view, a2);
+        Assert.Equal((long)a2, (long)Module.GetSelectedItem(view));
 
-        Assert.Equal(1, Module.bdz(view, a));
-        Assert.Equal((long)b, (long)Module.beb(view));
-        Assert.Equal(0L, (long)Module.bec(view));
-        Assert.Equal(0L, (long)Module.beg(view, b));
+        Assert.Equal(1, Module.DeleteItem(view, a));
+        Assert.Equal((long)b, (long)Module.GetRootItem(view));
+        Assert.Equal(0L, (long)Module.GetSelectedItem(view));
+        Assert.Equal(0L, (long)Module.GetPrevSiblingItem(view, b));
 
         SendMessageA(tree, 0x110E, 0, (int)b);
-        Module.bel(view);
+        Module.GetEditControl(view);
         Assert.NotEqual(0, I(view, 8));
         sbyte* label = (sbyte*)Alloc(64);
-        Module.bem(view, label, 64);
+        Module.GetEditText(view, label, 64);
         Assert.Equal("B", Read(label));
-        Module.ben(view, Text("renamed"));
-        Module.bem(view, label, 64);
+        Module.SetEditText(view, Text("renamed"));
+        Module.GetEditText(view, label, 64);
         Assert.Equal("renamed", Read(label));
 
-        Module.bea(view);
-        Assert.Equal(0L, (long)Module.beb(view));
+        Module.DeleteAllItems(view);
+        Assert.Equal(0L, (long)Module.GetRootItem(view));
     }
 
     [Fact]
