@@ -2174,7 +2174,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static TrackData* awp(TrackData* self) {
+    public static TrackData* Construct(TrackData* self) {
         *(int*)((nint)self + 20) = 0;
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
@@ -2189,12 +2189,12 @@ internal unsafe partial class Module {
     /// Track records are 28 bytes each, starting at +228. The enable flag is at +24 and the
     /// position is at +16. TrackNo is not bounds-checked.
     /// </summary>
-    public static void awt(CHierarchyObject* self, uint TrackNo, int NewEnable) {
+    public static void SetTrackEnable(CHierarchyObject* self, uint TrackNo, int NewEnable) {
         int trackOffset = (int)(TrackNo * 28);
         *(int*)((nint)self + 228 + trackOffset + 24) = NewEnable;
     }
 
-    public static void awu(CHierarchyObject* self, uint TrackNo, float NewPosition) {
+    public static void SetTrackPosition(CHierarchyObject* self, uint TrackNo, float NewPosition) {
         int trackOffset = (int)(TrackNo * 28);
         *(float*)((nint)self + 228 + trackOffset + 16) = NewPosition;
     }
@@ -2203,22 +2203,22 @@ internal unsafe partial class Module {
 
     }
 
-    public static void axb(CHierarchyObject* self) {
+    public static void Draw(CHierarchyObject* self) {
         bhq(self, (CTreeNode*)*(int*)((nint)self + 216), (_D3DXMATRIXA16*)((nint)self + 80));
     }
 
-    public static void axf(CHierarchyObject* self) {
-        axg(self, (CTreeNode*)*(int*)((nint)self + 216));
+    public static void Release(CHierarchyObject* self) {
+        ReleaseFrom(self, (CTreeNode*)*(int*)((nint)self + 216));
     }
 
     /// <summary>
     /// Frees a subtree: the children first, then the node's keys and animation tables (their
     /// number at +504), then the node.
     /// </summary>
-    public static void axg(CHierarchyObject* self, CTreeNode* lpNode) {
+    public static void ReleaseFrom(CHierarchyObject* self, CTreeNode* lpNode) {
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axg(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
+                ReleaseFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
             }
         }
 
@@ -2230,15 +2230,15 @@ internal unsafe partial class Module {
         delete(lpNode);
     }
 
-    public static void axj(CHierarchyObject* self) {
-        axk(self, (CTreeNode*)*(int*)((nint)self + 216));
+    public static void ClearKeys(CHierarchyObject* self) {
+        ClearKeysFrom(self, (CTreeNode*)*(int*)((nint)self + 216));
     }
 
     /// <summary>
     /// Frees the keys of every animation of a node and its children, leaving each table with a
     /// count of 0. The nodes are kept.
     /// </summary>
-    public static void axk(CHierarchyObject* self, CTreeNode* lpNode) {
+    public static void ClearKeysFrom(CHierarchyObject* self, CTreeNode* lpNode) {
         for (int i = 0; i < *(int*)((nint)lpNode + 504); i++) {
             int table = *(int*)((nint)lpNode + 500) + i * 8;
             bhs((void*)*(int*)(table + 4));
@@ -2248,85 +2248,85 @@ internal unsafe partial class Module {
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axk(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
+                ClearKeysFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4));
             }
         }
     }
 
-    public static void axl(CHierarchyObject* self, int AnimeIndex, int Cnt) {
-        axm(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
+    public static void CreateKeys(CHierarchyObject* self, int AnimeIndex, int Cnt) {
+        CreateKeysFrom(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
     }
 
     /// <summary>
     /// Recursively applies to a node and its children. Each CTreeNode holds up to 10 child pointers
     /// at offsets 0–36, and null slots are skipped.
     /// </summary>
-    public static void axm(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Cnt) {
-        bdr(lpNode, AnimeIndex, Cnt);
+    public static void CreateKeysFrom(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Cnt) {
+        CreateKeys(lpNode, AnimeIndex, Cnt);
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axm(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
+                CreateKeysFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
             }
         }
     }
 
-    public static void axn(CHierarchyObject* self, int AnimeIndex, int Cnt) {
-        axo(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
+    public static void ResizeKeys(CHierarchyObject* self, int AnimeIndex, int Cnt) {
+        ResizeKeysFrom(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Cnt);
     }
 
-    public static void axo(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Cnt) {
-        bds(lpNode, AnimeIndex, Cnt);
+    public static void ResizeKeysFrom(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Cnt) {
+        ResizeKeys(lpNode, AnimeIndex, Cnt);
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axo(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
+                ResizeKeysFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Cnt);
             }
         }
     }
 
-    public static void axp(CHierarchyObject* self, int AnimeIndex, int Index) {
-        axq(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
+    public static void InsertKey(CHierarchyObject* self, int AnimeIndex, int Index) {
+        InsertKeyFrom(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
     }
 
     /// <summary>
     /// Each node's animation table at +500 has 8-byte entries indexed by AnimeIndex. No bounds
     /// check is done here.
     /// </summary>
-    public static void axq(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Index) {
+    public static void InsertKeyFrom(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Index) {
         int tableOffset = AnimeIndex * 8;
         int tableBase = *(int*)((nint)lpNode + 500);
-        bdl((TrackData*)(tableBase + tableOffset), Index);
+        InsertKey((TrackData*)(tableBase + tableOffset), Index);
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axq(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
+                InsertKeyFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
             }
         }
     }
 
-    public static void axr(CHierarchyObject* self, int AnimeIndex, int Index) {
-        axs(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
+    public static void DeleteKey(CHierarchyObject* self, int AnimeIndex, int Index) {
+        DeleteKeyFrom(self, (CTreeNode*)*(int*)((nint)self + 216), AnimeIndex, Index);
     }
 
-    public static void axs(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Index) {
+    public static void DeleteKeyFrom(CHierarchyObject* self, CTreeNode* lpNode, int AnimeIndex, int Index) {
         int tableOffset = AnimeIndex * 8;
         int tableBase = *(int*)((nint)lpNode + 500);
-        bdj((TrackData*)(tableBase + tableOffset), Index);
+        DeleteKey((TrackData*)(tableBase + tableOffset), Index);
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axs(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
+                DeleteKeyFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), AnimeIndex, Index);
             }
         }
     }
 
-    public static void axt(CTreeNode* lpNode, int* Cnt) {
+    public static void CountNodes(CTreeNode* lpNode, int* Cnt) {
         *Cnt = *Cnt + 1;
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                axt((CTreeNode*)*(int*)((nint)lpNode + i * 4), Cnt);
+                CountNodes((CTreeNode*)*(int*)((nint)lpNode + i * 4), Cnt);
             }
         }
     }
@@ -2342,22 +2342,22 @@ internal unsafe partial class Module {
         return (void*)result;
     }
 
-    public static CTreeNode* ayl(CHierarchyObject* self, sbyte* FileName) {
-        CTreeNode* node = aym(self, (CTreeNode*)*(int*)((nint)self + 216), FileName);
+    public static CTreeNode* FindNode(CHierarchyObject* self, sbyte* FileName) {
+        CTreeNode* node = FindNodeFrom(self, (CTreeNode*)*(int*)((nint)self + 216), FileName);
         return node;
     }
 
     /// <summary>
     /// The first node in pre-order whose file name at +52 equals FileName, ignoring case, or null.
     /// </summary>
-    public static CTreeNode* aym(CHierarchyObject* self, CTreeNode* lpNode, sbyte* FileName) {
+    public static CTreeNode* FindNodeFrom(CHierarchyObject* self, CTreeNode* lpNode, sbyte* FileName) {
         if (lstrcmpiA((sbyte*)((nint)lpNode + 52), FileName) == 0) {
             return lpNode;
         }
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                CTreeNode* node = aym(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), FileName);
+                CTreeNode* node = FindNodeFrom(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), FileName);
 
                 if (node != null) {
                     return node;
@@ -2369,16 +2369,16 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
-    /// Writes the nodes in pre-order. The array must have room for the whole tree, which axt can
+    /// Writes the nodes in pre-order. The array must have room for the whole tree, which CountNodes can
     /// count beforehand.
     /// </summary>
-    public static void ayo(CHierarchyObject* self, CTreeNode* lpNode, CTreeNode** lpTN_array, int* nC) {
+    public static void ListNodes(CHierarchyObject* self, CTreeNode* lpNode, CTreeNode** lpTN_array, int* nC) {
         *(int*)((nint)lpTN_array + *nC * 4) = (int)lpNode;
         *nC = *nC + 1;
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                ayo(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), lpTN_array, nC);
+                ListNodes(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), lpTN_array, nC);
             }
         }
     }
@@ -3574,7 +3574,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static MATRIXTABLE* bdi(MATRIXTABLE* self) {
+    public static MATRIXTABLE* Construct(MATRIXTABLE* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
         return self;
@@ -3584,7 +3584,7 @@ internal unsafe partial class Module {
     /// Deletes key Index of the table, moving the later keys down. An index out of range changes
     /// nothing.
     /// </summary>
-    public static void bdj(TrackData* table, int Index) {
+    public static void DeleteKey(TrackData* table, int Index) {
         int count = *(int*)table;
 
         if (Index < 0 || Index >= count) {
@@ -3601,7 +3601,7 @@ internal unsafe partial class Module {
     /// key when Index is the count, or a new key when the table is empty. An index out of range
     /// changes nothing.
     /// </summary>
-    public static void bdl(TrackData* table, int Index) {
+    public static void InsertKey(TrackData* table, int Index) {
         int count = *(int*)table;
 
         if (Index < 0 || Index > count) {
@@ -3625,25 +3625,25 @@ internal unsafe partial class Module {
     }
 
     /// <summary>
-    /// Makes a key as a new one is made: cleared, constructed with bdk, with an identity matrix and
+    /// Makes a key as a new one is made: cleared, constructed as a MatData, with an identity matrix and
     /// rotation.
     /// </summary>
     public static void NewKey(MatData* key) {
         memset(key, '\0', 128);
-        bdk(key);
+        Construct(key);
         D3DXMatrixIdentity((D3DXMATRIX*)((nint)key + 32));
         D3DXQuaternionIdentity((D3DXQUATERNION*)((nint)key + 96));
     }
 
     [SpecialName]
-    public static MatData* bdk(MatData* self) {
+    public static MatData* Construct(MatData* self) {
         Construct((_D3DXMATRIXA16*)((nint)self + 32));
         Construct((D3DXQUATERNION*)((nint)self + 96));
         Construct((D3DXVECTOR3*)((nint)self + 112));
         return self;
     }
 
-    public static int bdq(CTreeNode* self) {
+    public static int GetChildCount(CTreeNode* self) {
         int count = 0;
 
         for (int i = 0; i < 10; i++) {
@@ -3659,7 +3659,7 @@ internal unsafe partial class Module {
     /// Gives animation AnimeIndex Cnt new keys, freeing the keys it had. The node's tables at +500
     /// hold 8 bytes per animation: +0 key count, +4 the keys, 128 bytes each.
     /// </summary>
-    public static void bdr(CTreeNode* self, int AnimeIndex, int Cnt) {
+    public static void CreateKeys(CTreeNode* self, int AnimeIndex, int Cnt) {
         int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
         bhs((void*)*(int*)(table + 4));
         *(int*)(table + 4) = (int)bhu((uint)(Cnt * 128));
@@ -3674,7 +3674,7 @@ internal unsafe partial class Module {
     /// Sets the number of keys of animation AnimeIndex to Cnt, keeping the first ones and making the
     /// rest new.
     /// </summary>
-    public static void bds(CTreeNode* self, int AnimeIndex, int Cnt) {
+    public static void ResizeKeys(CTreeNode* self, int AnimeIndex, int Cnt) {
         int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
         int kept = *(int*)table < Cnt ? *(int*)table : Cnt;
         int keys = (int)bhu((uint)(Cnt * 128));
@@ -3689,12 +3689,12 @@ internal unsafe partial class Module {
         *(int*)table = Cnt;
     }
 
-    public static void bdt(CTreeNode* self, CTreeNode* lpNode, byte flg) {
+    public static void SetFlag(CTreeNode* self, CTreeNode* lpNode, byte flg) {
         *(byte*)((nint)lpNode + 48) = flg;
 
         for (int i = 0; i < 10; i++) {
             if (*(int*)((nint)lpNode + i * 4) != 0) {
-                bdt(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), flg);
+                SetFlag(self, (CTreeNode*)*(int*)((nint)lpNode + i * 4), flg);
             }
         }
     }

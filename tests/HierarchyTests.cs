@@ -41,7 +41,7 @@ public unsafe class HierarchyTests {
     [Fact]
     public void KeysAreGivenResizedInsertedAndDeleted() {
         CHierarchyObject* hierarchy = Hierarchy(out CTreeNode*[] nodes);
-        Module.axl(hierarchy, 1, 3);
+        Module.CreateKeys(hierarchy, 1, 3);
 
         foreach (CTreeNode* node in nodes) {
             Assert.Equal(3, Count(node, 1));
@@ -54,33 +54,33 @@ public unsafe class HierarchyTests {
             Key(nodes[3], 1, i)[28] = i + 1;
         }
 
-        Module.axn(hierarchy, 1, 5);
+        Module.ResizeKeys(hierarchy, 1, 5);
         Assert.Equal(5, Count(nodes[3], 1));
         Assert.Equal(3.0f, Key(nodes[3], 1, 2)[28]);
         Assert.Equal(0.0f, Key(nodes[3], 1, 4)[28]);
         Assert.Equal(1.0f, Key(nodes[3], 1, 4)[23]);
 
-        Module.axp(hierarchy, 1, 1);
+        Module.InsertKey(hierarchy, 1, 1);
         Assert.Equal(6, Count(nodes[3], 1));
         float[] inserted = { 1, 2, 2, 3, 0, 0 };
         for (int i = 0; i < 6; i++) Assert.Equal(inserted[i], Key(nodes[3], 1, i)[28]);
-        Module.axp(hierarchy, 1, 6);
+        Module.InsertKey(hierarchy, 1, 6);
         Assert.Equal(0.0f, Key(nodes[3], 1, 6)[28]);
-        Module.axr(hierarchy, 1, 6);
+        Module.DeleteKey(hierarchy, 1, 6);
 
-        Module.axr(hierarchy, 1, 1);
+        Module.DeleteKey(hierarchy, 1, 1);
         Assert.Equal(5, Count(nodes[0], 1));
         float[] deleted = { 1, 2, 3, 0, 0 };
         for (int i = 0; i < 5; i++) Assert.Equal(deleted[i], Key(nodes[3], 1, i)[28]);
-        Module.axr(hierarchy, 1, 5);
-        Module.axr(hierarchy, 1, -1);
+        Module.DeleteKey(hierarchy, 1, 5);
+        Module.DeleteKey(hierarchy, 1, -1);
         Assert.Equal(5, Count(nodes[2], 1));
 
-        Module.axp(hierarchy, 0, 0);
+        Module.InsertKey(hierarchy, 0, 0);
         Assert.Equal(1, Count(nodes[1], 0));
         Assert.Equal(1.0f, Key(nodes[1], 0, 0)[8]);
 
-        Module.axj(hierarchy);
+        Module.ClearKeys(hierarchy);
         foreach (CTreeNode* node in nodes) {
             Assert.Equal(0, Count(node, 0));
             Assert.Equal(0, Count(node, 1));
@@ -90,30 +90,30 @@ public unsafe class HierarchyTests {
     [Fact]
     public void NodesAreFoundCountedListedFlaggedAndDrawn() {
         CHierarchyObject* hierarchy = Hierarchy(out CTreeNode*[] nodes);
-        Assert.Equal((long)nodes[2], (long)Module.ayl(hierarchy, Text("HAND.X")));
-        Assert.Equal(0L, (long)Module.ayl(hierarchy, Text("Tail.x")));
+        Assert.Equal((long)nodes[2], (long)Module.FindNode(hierarchy, Text("HAND.X")));
+        Assert.Equal(0L, (long)Module.FindNode(hierarchy, Text("Tail.x")));
         // The trail bytes of \u30C2 (83 61) and \u30A2 (83 41) differ only as a letter's case would.
-        Assert.Equal((long)nodes[3], (long)Module.aym(hierarchy, nodes[0], Text("\u30C2.X")));
-        Assert.Equal(0L, (long)Module.aym(hierarchy, nodes[0], Text("\u30A2.x")));
+        Assert.Equal((long)nodes[3], (long)Module.FindNodeFrom(hierarchy, nodes[0], Text("\u30C2.X")));
+        Assert.Equal(0L, (long)Module.FindNodeFrom(hierarchy, nodes[0], Text("\u30A2.x")));
 
         int count = 0;
-        Module.axt(nodes[0], &count);
+        Module.CountNodes(nodes[0], &count);
         Assert.Equal(4, count);
         var list = (CTreeNode**)Alloc(16);
         count = 0;
-        Module.ayo(hierarchy, nodes[0], list, &count);
+        Module.ListNodes(hierarchy, nodes[0], list, &count);
         for (int i = 0; i < 4; i++) Assert.Equal((int)nodes[i], I(list, i * 4));
 
-        Module.bdt(nodes[0], nodes[1], 7);
+        Module.SetFlag(nodes[0], nodes[1], 7);
         Assert.Equal(new byte[] { 0, 7, 7, 0 }, new[] { *(byte*)((nint)nodes[0] + 48), *(byte*)((nint)nodes[1] + 48), *(byte*)((nint)nodes[2] + 48), *(byte*)((nint)nodes[3] + 48) });
-        Assert.Equal(2, Module.bdq(nodes[0]));
+        Assert.Equal(2, Module.GetChildCount(nodes[0]));
 
-        Module.awt(hierarchy, 2, 1);
-        Module.awu(hierarchy, 2, 0.5f);
+        Module.SetTrackEnable(hierarchy, 2, 1);
+        Module.SetTrackPosition(hierarchy, 2, 0.5f);
         Assert.Equal(1, I(hierarchy, 228 + 56 + 24));
         Assert.Equal(0.5f, F(hierarchy, 228 + 56 + 16));
 
-        Module.axb(hierarchy);
+        Module.Draw(hierarchy);
         nint* given = stackalloc nint[3];
         int calls = bhqCall(0, given);
         Assert.True(bhqCall(calls - 1, given) > 0);
@@ -125,8 +125,8 @@ public unsafe class HierarchyTests {
     [Fact]
     public void TheWholeTreeIsFreed() {
         CHierarchyObject* hierarchy = Hierarchy(out CTreeNode*[] nodes);
-        Module.axl(hierarchy, 0, 2);
-        Module.axf(hierarchy);
+        Module.CreateKeys(hierarchy, 0, 2);
+        Module.Release(hierarchy);
         var freed = new HashSet<long>();
         foreach (CTreeNode* node in nodes) freed.Add((long)node);
 
