@@ -3104,45 +3104,45 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static _D3DXFRAME* bbo(CSkinXFile* self) {
+    public static _D3DXFRAME* GetFrameRoot(CSkinXFile* self) {
         int frameRoot = *(int*)((nint)self + 4);
         return (_D3DXFRAME*)frameRoot;
     }
 
-    public static ID3DXAnimationController* bbp(CSkinXFile* self) {
+    public static ID3DXAnimationController* GetAnimationController(CSkinXFile* self) {
         int controller = *(int*)((nint)self + 8);
         return (ID3DXAnimationController*)controller;
     }
 
     [SpecialName]
-    public static FRAMEARRAYDATA* bbr(FRAMEARRAYDATA* self) {
+    public static FRAMEARRAYDATA* Construct(FRAMEARRAYDATA* self) {
         Construct((_D3DXMATRIXA16*)((nint)self + 16));
         return self;
     }
 
-    public static void bbt(CSkinObject* self) {
+    public static void UpdateFrames(CSkinObject* self) {
         *(int*)((nint)self + 208) = 0;
-        _D3DXFRAME* lpNode = bbo((CSkinXFile*)*(int*)((nint)self + 212));
-        bbu(self, lpNode, (D3DXMATRIX*)((nint)self + 80));
+        _D3DXFRAME* lpNode = GetFrameRoot((CSkinXFile*)*(int*)((nint)self + 212));
+        UpdateFramesFrom(self, lpNode, (D3DXMATRIX*)((nint)self + 80));
     }
 
     /// <summary>
-    /// Walks the frames as bcs does (siblings get pParentMatrix, children this frame's matrix),
+    /// Walks the frames as UpdateFrameMatrices does (siblings get pParentMatrix, children this frame's matrix),
     /// storing at index +208 of the frame array at +216 the frame and its transformation matrix
     /// times pParentMatrix, then counting +208 up.
     /// </summary>
-    public static void bbu(CSkinObject* self, _D3DXFRAME* pFrame, D3DXMATRIX* pParentMatrix) {
+    public static void UpdateFramesFrom(CSkinObject* self, _D3DXFRAME* pFrame, D3DXMATRIX* pParentMatrix) {
         int entry = *(int*)((nint)self + 216) + *(int*)((nint)self + 208) * 80;
         *(int*)((nint)self + 208) = *(int*)((nint)self + 208) + 1;
         *(int*)entry = (int)pFrame;
         D3DXMatrixMultiply((D3DXMATRIX*)(entry + 16), (D3DXMATRIX*)((nint)pFrame + 4), pParentMatrix);
 
         if (*(int*)((nint)pFrame + 72) != 0) {
-            bbu(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72), pParentMatrix);
+            UpdateFramesFrom(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72), pParentMatrix);
         }
 
         if (*(int*)((nint)pFrame + 76) != 0) {
-            bbu(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76), (D3DXMATRIX*)(entry + 16));
+            UpdateFramesFrom(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76), (D3DXMATRIX*)(entry + 16));
         }
     }
 
@@ -3209,7 +3209,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ID3DXAllocateHierarchy* bcc(ID3DXAllocateHierarchy* self) {
+    public static ID3DXAllocateHierarchy* Construct(ID3DXAllocateHierarchy* self) {
         return self;
     }
 
@@ -3235,14 +3235,14 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static D3DXFRAME_DERIVED* bce(D3DXFRAME_DERIVED* self) {
-        bcf((_D3DXFRAME*)self);
+    public static D3DXFRAME_DERIVED* Construct(D3DXFRAME_DERIVED* self) {
+        Construct((_D3DXFRAME*)self);
         Construct((_D3DXMATRIXA16*)((nint)self + 80));
         return self;
     }
 
     [SpecialName]
-    public static _D3DXFRAME* bcf(_D3DXFRAME* self) {
+    public static _D3DXFRAME* Construct(_D3DXFRAME* self) {
         Construct((D3DXMATRIX*)((nint)self + 4));
         return self;
     }
@@ -3252,7 +3252,7 @@ internal unsafe partial class Module {
     /// anew from the original mesh (+40) by ConvertToBlendedMesh (slot 25), releasing the one made
     /// before. The bone combination table it also gives is released, as nothing here keeps it.
     /// </summary>
-    public static void bcg(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
+    public static void GenerateSkinnedMesh(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
         int skinInfo = *(int*)((nint)pMeshContainer + 28);
 
         if (skinInfo == 0) {
@@ -3274,7 +3274,7 @@ internal unsafe partial class Module {
     /// Frees the frame's name first and then the frame itself. The name is read through
     /// pFrameToFree before the later null check, so a null frame is never handled safely here.
     /// </summary>
-    public static int bci(CAllocateHierarchy* self, _D3DXFRAME* pFrameToFree) {
+    public static int DestroyFrame(CAllocateHierarchy* self, _D3DXFRAME* pFrameToFree) {
         if (*(int*)pFrameToFree != 0) {
             bhs((void*)*(int*)pFrameToFree);
             *(int*)pFrameToFree = 0;
@@ -3290,7 +3290,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static CSkinXFile* bck(CSkinXFile* self) {
+    public static CSkinXFile* Construct(CSkinXFile* self) {
         *(int*)((nint)self + 4) = 0;
         *(int*)((nint)self + 8) = 0;
         *(int*)((nint)self + 12) = 0;
@@ -3299,8 +3299,8 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static void bcl(CSkinXFile* self) {
-        bcp(self);
+    public static void Destruct(CSkinXFile* self) {
+        Release(self);
     }
 
     /// <summary>
@@ -3310,7 +3310,7 @@ internal unsafe partial class Module {
     /// an array made with new[] at +48. S_OK without skin information, E_FAIL for a bone with no
     /// frame.
     /// </summary>
-    public static int bcm(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
+    public static int SetupBoneMatrixPointersOnMesh(CSkinXFile* self, D3DXMESHCONTAINER_DERIVED* pMeshContainer) {
         int skinInfo = *(int*)((nint)pMeshContainer + 28);
 
         if (skinInfo == 0) {
@@ -3340,25 +3340,25 @@ internal unsafe partial class Module {
     /// Visits the frame, then its siblings, then its children. It stops at the first mesh container
     /// that returns a failing HRESULT.
     /// </summary>
-    public static int bcn(CSkinXFile* self, _D3DXFRAME* pFrame) {
+    public static int SetupBoneMatrixPointers(CSkinXFile* self, _D3DXFRAME* pFrame) {
         int hr;
 
         if (*(int*)((nint)pFrame + 68) != 0) {
-            hr = bcm(self, (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)pFrame + 68));
+            hr = SetupBoneMatrixPointersOnMesh(self, (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)pFrame + 68));
             if (hr < 0) {
                 return hr;
             }
         }
 
         if (*(int*)((nint)pFrame + 72) != 0) {
-            hr = bcn(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72));
+            hr = SetupBoneMatrixPointers(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 72));
             if (hr < 0) {
                 return hr;
             }
         }
 
         if (*(int*)((nint)pFrame + 76) != 0) {
-            hr = bcn(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76));
+            hr = SetupBoneMatrixPointers(self, (_D3DXFRAME*)*(int*)((nint)pFrame + 76));
             if (hr < 0) {
                 return hr;
             }
@@ -3371,7 +3371,7 @@ internal unsafe partial class Module {
 
     public delegate int DestroyMeshContainerProc(CAllocateHierarchy* self, D3DXMESHCONTAINER_DERIVED* pMeshContainerToFree);
 
-    public static DestroyFrameProc DestroyFrame = bci;
+    public static DestroyFrameProc DestroyFrameCall = DestroyFrame;
 
     public static DestroyMeshContainerProc DestroyMeshContainerCall = DestroyMeshContainer;
 
@@ -3403,15 +3403,15 @@ internal unsafe partial class Module {
     /// <summary>
     /// Frees the frame tree through D3DXFrameDestroy with the module's allocator, whose table
     /// (0 CreateFrame, 1 CreateMeshContainer, 2 DestroyFrame, 3 DestroyMeshContainer) is made here
-    /// once from bci and DestroyMeshContainer, then releases the animation controller. +4 and +8
+    /// once from DestroyFrame and DestroyMeshContainer, then releases the animation controller. +4 and +8
     /// become 0.
     /// </summary>
-    public static void bcp(CSkinXFile* self) {
+    public static void Release(CSkinXFile* self) {
         if (SkinAllocator == null) {
             nint* table = (nint*)Marshal.AllocHGlobal(4 * sizeof(nint));
             table[0] = 0;
             table[1] = 0;
-            table[2] = Marshal.GetFunctionPointerForDelegate(DestroyFrame);
+            table[2] = Marshal.GetFunctionPointerForDelegate(DestroyFrameCall);
             table[3] = Marshal.GetFunctionPointerForDelegate(DestroyMeshContainerCall);
             SkinAllocator = (ID3DXAllocateHierarchy*)Marshal.AllocHGlobal(sizeof(nint));
             *(nint**)SkinAllocator = table;
@@ -3426,7 +3426,7 @@ internal unsafe partial class Module {
         *(int*)((nint)self + 8) = 0;
     }
 
-    public static void bcq(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
+    public static void DrawFrame(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
         D3DXMESHCONTAINER_DERIVED* container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)frame + 68);
 
@@ -3436,16 +3436,16 @@ internal unsafe partial class Module {
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcq(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
+            DrawFrame(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcq(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
+            DrawFrame(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
         }
     }
 
-    public static void bcr(CSkinXFile* self) {
-        bcq(self, (_D3DXFRAME*)*(int*)((nint)self + 4));
+    public static void Draw(CSkinXFile* self) {
+        DrawFrame(self, (_D3DXFRAME*)*(int*)((nint)self + 4));
     }
 
     /// <summary>
@@ -3453,7 +3453,7 @@ internal unsafe partial class Module {
     /// times its parent's combined matrix. Siblings at +72 receive the same parent matrix, and
     /// children at +76 receive this frame's combined matrix at +80.
     /// </summary>
-    public static void bcs(CSkinXFile* self, _D3DXFRAME* pFrameBase, D3DXMATRIX* pParentMatrix) {
+    public static void UpdateFrameMatrices(CSkinXFile* self, _D3DXFRAME* pFrameBase, D3DXMATRIX* pParentMatrix) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
 
         if (pParentMatrix != null) {
@@ -3463,46 +3463,46 @@ internal unsafe partial class Module {
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcs(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), pParentMatrix);
+            UpdateFrameMatrices(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), pParentMatrix);
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcs(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), (D3DXMATRIX*)((nint)frame + 80));
+            UpdateFrameMatrices(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), (D3DXMATRIX*)((nint)frame + 80));
         }
     }
 
-    public static void bct(CSkinXFile* self, _D3DXMATRIXA16* lpParentMatrix) {
-        bcs(self, (_D3DXFRAME*)*(int*)((nint)self + 4), (D3DXMATRIX*)lpParentMatrix);
+    public static void UpdateMatrices(CSkinXFile* self, _D3DXMATRIXA16* lpParentMatrix) {
+        UpdateFrameMatrices(self, (_D3DXFRAME*)*(int*)((nint)self + 4), (D3DXMATRIX*)lpParentMatrix);
     }
 
-    public static void bcu(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
+    public static void GenerateSkinnedMeshes(CSkinXFile* self, _D3DXFRAME* pFrameBase) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
         D3DXMESHCONTAINER_DERIVED* container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)frame + 68);
 
         while (container != null) {
-            bcg(self, container);
+            GenerateSkinnedMesh(self, container);
             container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)container + 32);
         }
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcu(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
+            GenerateSkinnedMeshes(self, (_D3DXFRAME*)*(int*)((nint)frame + 72));
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcu(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
+            GenerateSkinnedMeshes(self, (_D3DXFRAME*)*(int*)((nint)frame + 76));
         }
     }
 
-    public static void bcx(CSkinXFile* self, _D3DXFRAME* pFrameBase, int* Cnt) {
+    public static void CountFrames(CSkinXFile* self, _D3DXFRAME* pFrameBase, int* Cnt) {
         var frame = (D3DXFRAME_DERIVED*)pFrameBase;
         *Cnt = *Cnt + 1;
 
         if (*(int*)((nint)frame + 72) != 0) {
-            bcx(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), Cnt);
+            CountFrames(self, (_D3DXFRAME*)*(int*)((nint)frame + 72), Cnt);
         }
 
         if (*(int*)((nint)frame + 76) != 0) {
-            bcx(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), Cnt);
+            CountFrames(self, (_D3DXFRAME*)*(int*)((nint)frame + 76), Cnt);
         }
     }
 

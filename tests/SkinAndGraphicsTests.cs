@@ -34,7 +34,7 @@ public unsafe class SkinAndGraphicsTests {
         Link(frames[1], 76, frames[2]);
         Link(frames[1], 72, frames[3]);
         var skin = (CSkinXFile*)Alloc(20);
-        Module.bck(skin);
+        Module.Construct(skin);
         *(int*)((nint)skin + 4) = (int)frames[0];
         return skin;
     }
@@ -57,20 +57,20 @@ public unsafe class SkinAndGraphicsTests {
     [Fact]
     public void FrameMatricesAreCombinedCountedAndCollected() {
         CSkinXFile* skin = SkinFile(out _D3DXFRAME*[] frames);
-        Module.bct(skin, (_D3DXMATRIXA16*)Translation(100, 0, 0));
+        Module.UpdateMatrices(skin, (_D3DXMATRIXA16*)Translation(100, 0, 0));
         Assert.Equal(new float[] { 101, 0, 0 }, Position((void*)((nint)frames[0] + 80)));
         Assert.Equal(new float[] { 101, 2, 0 }, Position((void*)((nint)frames[1] + 80)));
         Assert.Equal(new float[] { 101, 2, 3 }, Position((void*)((nint)frames[2] + 80)));
         Assert.Equal(new float[] { 111, 0, 0 }, Position((void*)((nint)frames[3] + 80)));
         int count = 0;
-        Module.bcx(skin, frames[0], &count);
+        Module.CountFrames(skin, frames[0], &count);
         Assert.Equal(4, count);
 
         var skinObject = (CSkinObject*)Alloc(220);
         Module.memcpy((void*)((nint)skinObject + 80), Translation(0, 0, 50), 64);
         *(int*)((nint)skinObject + 212) = (int)skin;
         *(int*)((nint)skinObject + 216) = (int)Alloc(4 * 80);
-        Module.bbt(skinObject);
+        Module.UpdateFrames(skinObject);
         Assert.Equal(4, I(skinObject, 208));
         var array = (byte*)I(skinObject, 216);
         int[] order = { 0, 1, 3, 2 };
@@ -87,17 +87,17 @@ public unsafe class SkinAndGraphicsTests {
         CSkinXFile* skin = SkinFile(out _D3DXFRAME*[] frames);
         D3DXMESHCONTAINER_DERIVED* plain = Container();
         Link(frames[2], 68, plain);
-        Assert.Equal(0, Module.bcn(skin, frames[0]));
+        Assert.Equal(0, Module.SetupBoneMatrixPointers(skin, frames[0]));
 
         D3DXMESHCONTAINER_DERIVED* skinned = Container(SkinInfo("C", "S"));
         Link(frames[0], 68, skinned);
-        Assert.Equal(0, Module.bcn(skin, frames[0]));
+        Assert.Equal(0, Module.SetupBoneMatrixPointers(skin, frames[0]));
         Assert.Equal(2, I(skinned, 44));
         Assert.Equal((int)frames[1] + 80, I((void*)I(skinned, 48), 0));
         Assert.Equal((int)frames[3] + 80, I((void*)I(skinned, 48), 4));
 
         Link(frames[3], 68, Container(SkinInfo("G", "Tail")));
-        Assert.Equal(-2147467259, Module.bcn(skin, frames[0]));
+        Assert.Equal(-2147467259, Module.SetupBoneMatrixPointers(skin, frames[0]));
     }
 
     [Fact]
@@ -118,16 +118,16 @@ public unsafe class SkinAndGraphicsTests {
         *(int*)((nint)first + 32) = (int)second;
         Link(frames[2], 68, third);
 
-        Module.bcu(skin, frames[0]);
+        Module.GenerateSkinnedMeshes(skin, frames[0]);
         nint firstBlend = blended;
         Assert.Equal((int)firstBlend, I(first, 8));
         Assert.Equal(0, I(second, 8));
-        Module.bcu(skin, frames[0]);
+        Module.GenerateSkinnedMeshes(skin, frames[0]);
         Assert.Equal(0, Com.References(firstBlend));
         Assert.Equal((int)blended, I(first, 8));
 
         int calls = bhzCall(-1, null);
-        Module.bcr(skin);
+        Module.Draw(skin);
         nint* given = stackalloc nint[3];
         D3DXMESHCONTAINER_DERIVED*[] drawn = { first, second, third };
         _D3DXFRAME*[] drawnIn = { frames[0], frames[0], frames[2] };
@@ -141,7 +141,7 @@ public unsafe class SkinAndGraphicsTests {
 
         nint controller = Com.Object();
         *(int*)((nint)skin + 8) = (int)controller;
-        Module.bcl(skin);
+        Module.Destruct(skin);
         Assert.Equal(0, Com.References(controller));
         Assert.Equal(0, Com.References(skinInfo));
         Assert.Equal(0, Com.References(original));
