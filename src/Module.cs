@@ -3910,17 +3910,17 @@ internal unsafe partial class Module {
     /// <summary>
     /// The message that the socket's events are posted with, at +28.
     /// </summary>
-    public static uint bft(CClient* self) {
+    public static uint GetNotifyMessage(CClient* self) {
         uint message = *(uint*)((nint)self + 28);
         return message;
     }
 
-    public static void* bfu(CClient* self) {
+    public static void* GetNotifyWindow(CClient* self) {
         int window = *(int*)((nint)self + 32);
         return (void*)window;
     }
 
-    public static int bfv(CClient* self, uint StateFlag) {
+    public static int CheckState(CClient* self, uint StateFlag) {
         int result;
 
         if ((*(int*)self & (int)StateFlag) != 0) {
@@ -3933,13 +3933,13 @@ internal unsafe partial class Module {
     }
 
     public static void DISPERROR(int ErrorNo) {
-        bfw(ErrorNo);
+        ShowError(ErrorNo);
     }
 
     /// <summary>
     /// DISPERROR: shows the error number in a message box.
     /// </summary>
-    public static void bfw(int ErrorNo) {
+    public static void ShowError(int ErrorNo) {
         fixed (byte* text = System.Text.Encoding.ASCII.GetBytes("Error No." + ErrorNo + "\0"), caption = System.Text.Encoding.ASCII.GetBytes("DISPERROR\0")) {
             MessageBoxA(null, (sbyte*)text, (sbyte*)caption, 0);
         }
@@ -3997,7 +3997,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Shuts the socket down both ways (SD_BOTH 2) and closes it.
     /// </summary>
-    public static void bfx(uint sock) {
+    public static void CloseSocket(uint sock) {
         shutdown(sock, 2);
         closesocket(sock);
     }
@@ -4006,14 +4006,14 @@ internal unsafe partial class Module {
     /// A socket value of -1 marks a slot with nothing to close. Setting it back to -1 makes a
     /// second call skip the close.
     /// </summary>
-    public static void bfy(SERVER_CLIENTDATA* self) {
+    public static void Release(SERVER_CLIENTDATA* self) {
         if (*(int*)((nint)self + 28) != -1) {
-            bfx((uint)*(int*)((nint)self + 28));
+            CloseSocket((uint)*(int*)((nint)self + 28));
             *(int*)((nint)self + 28) = -1;
         }
 
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 48));
-        bgt((bo*)((nint)self + 4));
+        Release((bo*)((nint)self + 4));
     }
 
     /// <summary>
@@ -4021,9 +4021,9 @@ internal unsafe partial class Module {
     /// at +28 to 2 and waits for the thread to reset it to 0, tears down all 1000 client slots,
     /// deletes the locks and frees the buffer, and finally calls WSACleanup to balance the WSAStartup.
     /// </summary>
-    public static int bga(CServer* self) {
+    public static int Close(CServer* self) {
         if (*(int*)((nint)self + 8) != -1) {
-            bfx((uint)*(int*)((nint)self + 8));
+            CloseSocket((uint)*(int*)((nint)self + 8));
             *(int*)((nint)self + 8) = -1;
         }
 
@@ -4035,18 +4035,18 @@ internal unsafe partial class Module {
             }
         }
 
-        // The client table holds 1000 entries of 72 bytes each, starting at +41096. Both bge and
+        // The client table holds 1000 entries of 72 bytes each, starting at +41096. Both FindClient and
         // this loop depend on that layout.
         for (int i = 0; i < 1000; i++) {
-            bfy((SERVER_CLIENTDATA*)((nint)self + 41096 + i * 72));
+            Release((SERVER_CLIENTDATA*)((nint)self + 41096 + i * 72));
         }
 
         *(int*)self = 0;
 
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41068));
-        bgt((bo*)((nint)self + 41000));
-        bgv((bq*)((nint)self + 41024));
+        Release((bo*)((nint)self + 41000));
+        Clear((bq*)((nint)self + 41024));
 
         if (*(int*)((nint)self + 4) != 0) {
             free((void*)*(int*)((nint)self + 4));
@@ -4063,14 +4063,14 @@ internal unsafe partial class Module {
     /// client's socket at +28 is -1, meaning it is closed or the slot is unused, and 0 once the
     /// packet is queued.
     /// </summary>
-    public static int bgc(CServer* self, SERVER_CLIENTDATA* lpClient, PACKET_DATA* lpSendData) {
+    public static int Send(CServer* self, SERVER_CLIENTDATA* lpClient, PACKET_DATA* lpSendData) {
         if (*(int*)((nint)lpClient + 28) == -1) {
             return 1;
         }
 
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
 
-        bgu((bq*)((nint)self + 41024), (uint)(*(int*)((nint)lpClient + 28)), lpSendData);
+        Push((bq*)((nint)self + 41024), (uint)(*(int*)((nint)lpClient + 28)), lpSendData);
 
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
         return 0;
@@ -4080,7 +4080,7 @@ internal unsafe partial class Module {
     /// Finds a client by linear search over all 1000 slots. Returns null when no slot holds this
     /// socket.
     /// </summary>
-    public static SERVER_CLIENTDATA* bge(CServer* self, uint sock) {
+    public static SERVER_CLIENTDATA* FindClient(CServer* self, uint sock) {
         for (int i = 0; i < 1000; i++) {
             if (*(int*)((nint)self + 41096 + i * 72 + 28) == (int)sock) {
                 return (SERVER_CLIENTDATA*)((nint)self + 41096 + i * 72);
@@ -4096,7 +4096,7 @@ internal unsafe partial class Module {
     /// it non-blocking), and a connect to lpHost:port, for which WSAEWOULDBLOCK (10035) is the normal
     /// answer. Returns 1, or 0 with the socket closed and -1 at +4.
     /// </summary>
-    public static int bgh(CClient* self, sbyte* lpHost, ushort port, uint msg, void* hWnd) {
+    public static int Connect(CClient* self, sbyte* lpHost, ushort port, uint msg, void* hWnd) {
         byte* wsaData = stackalloc byte[400];
         byte* address = stackalloc byte[16];
         InitializeCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
@@ -4120,7 +4120,7 @@ internal unsafe partial class Module {
             }
         }
 
-        bfx((uint)*(int*)((nint)self + 4));
+        CloseSocket((uint)*(int*)((nint)self + 4));
         *(int*)((nint)self + 4) = -1;
         return 0;
     }
@@ -4140,9 +4140,9 @@ internal unsafe partial class Module {
     /// frees the buffers. This ordering keeps the threads from using buffers that have already been
     /// freed.
     /// </summary>
-    public static void bgi(CClient* self) {
+    public static void Close(CClient* self) {
         if (*(int*)((nint)self + 4) != -1) {
-            bfx((uint)*(int*)((nint)self + 4));
+            CloseSocket((uint)*(int*)((nint)self + 4));
             *(int*)((nint)self + 4) = -1;
         }
 
@@ -4158,8 +4158,8 @@ internal unsafe partial class Module {
             Sleep(100);
         }
 
-        bgt((bo*)((nint)self + 40996));
-        bgv((bq*)((nint)self + 41020));
+        Release((bo*)((nint)self + 40996));
+        Clear((bq*)((nint)self + 41020));
         *(int*)((nint)self + 41352) = 0;
 
         // Bit 2 of the state flags means connected. It is cleared here only if it is set, because
@@ -4169,7 +4169,7 @@ internal unsafe partial class Module {
         }
     }
 
-    public static int bgj(CClient* self) {
+    public static int Cleanup(CClient* self) {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41064));
         WSACleanup();
@@ -4182,7 +4182,7 @@ internal unsafe partial class Module {
     /// Starts the client's worker thread, which waits nWait ms between passes. +24 becomes 1.
     /// Returns 0, or 1 when the thread cannot be started.
     /// </summary>
-    public static int bgk(CClient* self, int nWait) {
+    public static int StartThread(CClient* self, int nWait) {
         nint client = (nint)self;
         var worker = new System.Threading.Thread(() => ClientWorker((CClient*)client, nWait));
         worker.IsBackground = true;
@@ -4248,7 +4248,7 @@ internal unsafe partial class Module {
                 int size;
 
                 while ((size = recv(sock, received, 4096, 0)) > 0) {
-                    bgr((bo*)((nint)self + 40996), received, size);
+                    Append((bo*)((nint)self + 40996), received, size);
                 }
 
                 if (size == 0 || WSAGetLastError() != 10035) {
@@ -4269,7 +4269,7 @@ internal unsafe partial class Module {
     /// Returns 1 when there is no socket and 2 when the client is not yet connected. Otherwise it
     /// queues the packet under the lock at +41040 and returns 0.
     /// </summary>
-    public static int bgl(CClient* self, PACKET_DATA* lpSendData) {
+    public static int Send(CClient* self, PACKET_DATA* lpSendData) {
         if (*(int*)((nint)self + 4) == -1) {
             return 1;
         }
@@ -4280,7 +4280,7 @@ internal unsafe partial class Module {
 
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
 
-        bgu((bq*)((nint)self + 41020), (uint)(*(int*)((nint)self + 4)), lpSendData);
+        Push((bq*)((nint)self + 41020), (uint)(*(int*)((nint)self + 4)), lpSendData);
 
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
         return 0;
@@ -4290,26 +4290,26 @@ internal unsafe partial class Module {
     /// Connect thread. The result ends up in +41352, where 3 means failure and 2 means connected.
     /// Every path ends the thread through _endthread, so code after those calls never runs.
     /// </summary>
-    public static void bgq(void* lpvoid) {
+    public static void ConnectThread(void* lpvoid) {
         CClient* client = (CClient*)lpvoid;
 
-        if (bgh(client, (sbyte*)((nint)client + 41092), *(ushort*)((nint)client + 41348), bft(client), bfu(client)) == 0) {
-            bgj(client);
+        if (Connect(client, (sbyte*)((nint)client + 41092), *(ushort*)((nint)client + 41348), GetNotifyMessage(client), GetNotifyWindow(client)) == 0) {
+            Cleanup(client);
             *(int*)((nint)client + 41352) = 3;
             _endthread();
-        } else if (bgk(client, *(int*)((nint)client + 41088)) != 0) {
-            bgi(client);
-            bgj(client);
+        } else if (StartThread(client, *(int*)((nint)client + 41088)) != 0) {
+            Close(client);
+            Cleanup(client);
             *(int*)((nint)client + 41352) = 3;
             _endthread();
         } else {
             int waitCount = 0;
 
-            while (bfv(client, 2) == 0) {
+            while (CheckState(client, 2) == 0) {
                 if (*(int*)((nint)client + 41352) == 3) {
-                    bgi(client);
-                    bgj(client);
-                    // bgi leaves the state idle (0); the attempt has failed, so 3 is put back.
+                    Close(client);
+                    Cleanup(client);
+                    // Close leaves the state idle (0); the attempt has failed, so 3 is put back.
                     *(int*)((nint)client + 41352) = 3;
                     _endthread();
                     return;
@@ -4336,7 +4336,7 @@ internal unsafe partial class Module {
     /// null or empty input, 2 when the first allocation fails, 3 when the second allocation fails,
     /// and 0 on success.
     /// </summary>
-    public static int bgr(bo* self, sbyte* lpData, int Size) {
+    public static int Append(bo* self, sbyte* lpData, int Size) {
         if (lpData == null || Size <= 0) {
             return 1;
         }
@@ -4376,7 +4376,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Frees the buffer at +16 and sets its length at +20 to 0.
     /// </summary>
-    public static void bgt(bo* self) {
+    public static void Release(bo* self) {
         free((void*)*(int*)((nint)self + 16));
         *(int*)((nint)self + 16) = 0;
         *(int*)((nint)self + 20) = 0;
@@ -4386,7 +4386,7 @@ internal unsafe partial class Module {
     /// Appends a copy of the packet for sock to the queue (+0 head, +4 tail, +8 count). A waiting
     /// packet is +0 next, +4 socket, then a PACKET_DATA at +8 with its own copy of the data.
     /// </summary>
-    public static void bgu(bq* self, uint sock, PACKET_DATA* lpSendData) {
+    public static void Push(bq* self, uint sock, PACKET_DATA* lpSendData) {
         int packet = (int)malloc(16);
         *(int*)packet = 0;
         *(uint*)(packet + 4) = sock;
@@ -4407,7 +4407,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Frees every waiting packet and empties the queue.
     /// </summary>
-    public static void bgv(bq* self) {
+    public static void Clear(bq* self) {
         while (*(int*)self != 0) {
             int packet = *(int*)self;
             *(int*)self = *(int*)packet;

@@ -31,7 +31,7 @@ public unsafe class NetworkTests {
     }
 
     private static void Connect(CClient* client) {
-        var thread = new Thread(() => Module.bgq(client));
+        var thread = new Thread(() => Module.ConnectThread(client));
         thread.Start();
         Assert.True(thread.Join(8000));
     }
@@ -51,12 +51,12 @@ public unsafe class NetworkTests {
         CClient* client = Client(((IPEndPoint)listener.LocalEndpoint).Port);
         Connect(client);
         Assert.Equal(2, I(client, 41352));
-        Assert.Equal(1, Module.bfv(client, 2));
+        Assert.Equal(1, Module.CheckState(client, 2));
 
         using (TcpClient peer = listener.AcceptTcpClient()) {
             NetworkStream stream = peer.GetStream();
             stream.ReadTimeout = 5000;
-            Assert.Equal(0, Module.bgl(client, Packet(1, 2, 3, 250)));
+            Assert.Equal(0, Module.Send(client, Packet(1, 2, 3, 250)));
             var received = new byte[4];
             int got = 0;
             while (got < 4) got += stream.Read(received, got, 4 - got);
@@ -68,15 +68,15 @@ public unsafe class NetworkTests {
             Assert.Equal(9, buffer[0]);
             Assert.Equal(7, buffer[2]);
 
-            Module.bgi(client);
+            Module.Close(client);
             Assert.Equal(0, stream.Read(received, 0, 4));
             Assert.Equal(0, I(client, 24));
             Assert.Equal(-1, I(client, 4));
-            Assert.Equal(0, Module.bfv(client, 2));
+            Assert.Equal(0, Module.CheckState(client, 2));
             Assert.Equal(0, I(client, 40996 + 20));
         }
 
-        Assert.Equal(1, Module.bgj(client));
+        Assert.Equal(1, Module.Cleanup(client));
         Assert.Equal(0, I(client, 0));
         listener.Stop();
     }
@@ -98,28 +98,28 @@ public unsafe class NetworkTests {
     public void SendingNeedsASocketAndAConnectionAndAPeer() {
         CClient* client = Client(1);
         PACKET_DATA* packet = Packet(5, 6);
-        Assert.Equal(1, Module.bgl(client, packet));
+        Assert.Equal(1, Module.Send(client, packet));
         *(int*)((nint)client + 4) = 100;
-        Assert.Equal(2, Module.bgl(client, packet));
+        Assert.Equal(2, Module.Send(client, packet));
 
         int* pair = (int*)Alloc(8);
         Assert.Equal(0, socketpair(1, 1, 0, pair));
         Assert.Equal(2, Module.SendData2((uint)pair[0], packet));
-        Module.bfx((uint)pair[1]);
+        Module.CloseSocket((uint)pair[1]);
         Assert.InRange(Module.SendData2((uint)pair[0], packet), -2, -1);
-        Module.bfx((uint)pair[0]);
+        Module.CloseSocket((uint)pair[0]);
     }
 
     [Fact]
     public void ReceiveBufferAppendsInOrder() {
         var buffer = (bo*)Alloc(24);
-        Assert.Equal(1, Module.bgr(buffer, null, 3));
-        Assert.Equal(1, Module.bgr(buffer, Text("abc"), 0));
-        Assert.Equal(0, Module.bgr(buffer, Text("abc"), 3));
-        Assert.Equal(0, Module.bgr(buffer, Text("de"), 2));
+        Assert.Equal(1, Module.Append(buffer, null, 3));
+        Assert.Equal(1, Module.Append(buffer, Text("abc"), 0));
+        Assert.Equal(0, Module.Append(buffer, Text("abc"), 3));
+        Assert.Equal(0, Module.Append(buffer, Text("de"), 2));
         Assert.Equal(5, I(buffer, 20));
         Assert.Equal("abcde", new string((sbyte*)I(buffer, 16), 0, 5));
-        Module.bgt(buffer);
+        Module.Release(buffer);
         Assert.Equal(0, I(buffer, 16));
         Assert.Equal(0, I(buffer, 20));
     }
@@ -149,11 +149,11 @@ public unsafe class NetworkTests {
         socketpair(1, 1, 0, pair);
         var slot = (SERVER_CLIENTDATA*)((nint)server + 41096 + 5 * 72);
         *(int*)((nint)slot + 28) = pair[0];
-        Assert.Equal((long)slot, (long)Module.bge(server, (uint)pair[0]));
-        Assert.Equal(0L, (long)Module.bge(server, 12345));
-        Assert.Equal(0, Module.bgc(server, slot, Packet(1, 2)));
+        Assert.Equal((long)slot, (long)Module.FindClient(server, (uint)pair[0]));
+        Assert.Equal(0L, (long)Module.FindClient(server, 12345));
+        Assert.Equal(0, Module.Send(server, slot, Packet(1, 2)));
         Assert.Equal(1, I(server, 41024 + 8));
-        Assert.Equal(1, Module.bgc(server, (SERVER_CLIENTDATA*)((nint)server + 41096), Packet(3)));
+        Assert.Equal(1, Module.Send(server, (SERVER_CLIENTDATA*)((nint)server + 41096), Packet(3)));
 
         // The game's worker thread (+28 is 1) ends its pass and sets 0 once it sees the stop state 2.
         *(int*)((nint)server + 28) = 1;
@@ -162,7 +162,7 @@ public unsafe class NetworkTests {
             Thread.Sleep(300);
             *(int*)((nint)server + 28) = 0;
         }).Start();
-        Assert.Equal(1, Module.bga(server));
+        Assert.Equal(1, Module.Close(server));
         Assert.Equal(0, I(server, 28));
         Assert.Equal(-1, I(server, 8));
         Assert.Equal(-1, I(slot, 28));
