@@ -1248,13 +1248,13 @@ internal unsafe partial class Module {
         InterlockedExchangePointer(ppThunk, function);
     }
 
-    public static ID3DXSprite* arh(CDirectGraphics* self) {
+    public static ID3DXSprite* GetSprite(CDirectGraphics* self) {
         int sprite = *(int*)((nint)self + 12);
         return (ID3DXSprite*)sprite;
     }
 
     [SpecialName]
-    public static FADE_OUT* arj(FADE_OUT* self) {
+    public static FADE_OUT* Construct(FADE_OUT* self) {
         Construct((D3DXMATRIX*)self);
         Construct((D3DXMATRIX*)((nint)self + 64));
         Construct((D3DXMATRIX*)((nint)self + 128));
@@ -1262,7 +1262,7 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static void arl(FADE_OUT* self) {
+    public static void Release(FADE_OUT* self) {
         for (int i = 0; i < 2; i++) {
             if (*(int*)((nint)self + 256 + i * 4) != 0) {
                 *(int*)((nint)self + 256 + i * 4) = 0;
@@ -1457,13 +1457,13 @@ internal unsafe partial class Module {
         delete(_P);
     }
 
-    public static IDirect3DDevice9* aso(CDirectGraphics* self) {
+    public static IDirect3DDevice9* GetDevice(CDirectGraphics* self) {
         int device = *(int*)((nint)self + 4);
         return (IDirect3DDevice9*)device;
     }
 
-    public static void ass(CGameScene* self) {
-        if (asv(self) == 0) {
+    public static void EnsureSetUp(CGameScene* self) {
+        if (IsSetUp(self) == 0) {
             bha(self);
         }
     }
@@ -1471,26 +1471,26 @@ internal unsafe partial class Module {
     /// <summary>
     /// The scene's "set up" flag at +0, which bha sets.
     /// </summary>
-    public static int asv(CGameScene* self) {
+    public static int IsSetUp(CGameScene* self) {
         int setUp = *(int*)self;
         return setUp;
     }
 
-    public static bool lw;
+    public static bool LeftButtonHeld;
 
     /// <summary>
     /// Edge detection for the left mouse button. It returns 1 on the press frame, 2 while the
-    /// button is held, and 0 when it is released or up. The static lw remembers the state from the
+    /// button is held, and 0 when it is released or up. The static LeftButtonHeld remembers the state from the
     /// previous call.
     /// </summary>
-    public static short asw(CGameScene* self) {
-        byte state = (byte)(lw ? 1 : 0);
+    public static short CheckLeftButton(CGameScene* self) {
+        byte state = (byte)(LeftButtonHeld ? 1 : 0);
         short result;
 
         switch (state) {
             case 0:
                 if ((GetAsyncKeyState(1) & 0x8000) != 0) {
-                    lw = true;
+                    LeftButtonHeld = true;
                     result = 1;
                 } else {
                     result = 0;
@@ -1499,7 +1499,7 @@ internal unsafe partial class Module {
 
             case 1:
                 if ((GetAsyncKeyState(1) & 0x8000) == 0) {
-                    lw = false;
+                    LeftButtonHeld = false;
                     result = 0;
                 } else {
                     result = 2;
@@ -1692,7 +1692,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static CDirectGraphics* atp(CDirectGraphics* self) {
+    public static CDirectGraphics* Construct(CDirectGraphics* self) {
         Construct((_D3DXMATRIXA16*)((nint)self + 784));
         Construct((_D3DXMATRIXA16*)((nint)self + 848));
         Construct((D3DXVECTOR4*)((nint)self + 912));
@@ -1735,13 +1735,13 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static void auf(CTitleScene* self) {
-        if (aui(self) == 0) {
-            auj(self);
+    public static void EnsureSetUp(CTitleScene* self) {
+        if (IsSetUp(self) == 0) {
+            SetUp(self);
         }
     }
 
-    public static void aug(CTitleScene* self) {
+    public static void SeedRandom(CTitleScene* self) {
         var seed = (uint)time(null);
         srand(seed);
     }
@@ -1750,12 +1750,12 @@ internal unsafe partial class Module {
 
     }
 
-    public static int aui(CTitleScene* self) {
+    public static int IsSetUp(CTitleScene* self) {
         int setUp = *(int*)self;
         return setUp;
     }
 
-    public static void auj(CTitleScene* self) {
+    public static void SetUp(CTitleScene* self) {
         *(int*)self = 1;
     }
 
@@ -2163,12 +2163,12 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static ID3DXEffect* awm(CDirectGraphics* self) {
+    public static ID3DXEffect* GetEffect(CDirectGraphics* self) {
         int effect = *(int*)((nint)self + 728);
         return (ID3DXEffect*)effect;
     }
 
-    public static uint awn(CDirectGraphics* self) {
+    public static uint GetFps(CDirectGraphics* self) {
         int fps = *(int*)((nint)self + 772);
         return (uint)fps;
     }
@@ -2331,8 +2331,8 @@ internal unsafe partial class Module {
         }
     }
 
-    public static void* ayk(CXFile* self, uint flags) {
-        bez(self);
+    public static void* DeletingDestruct(CXFile* self, uint flags) {
+        Destruct(self);
 
         if ((flags & 1) != 0) {
             delete((void*)self);
@@ -3556,7 +3556,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static CTexture* bda(CTexture* self) {
+    public static CTexture* Construct(CTexture* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
         memset((void*)((nint)self + 8), '\0', 28);
@@ -3564,11 +3564,11 @@ internal unsafe partial class Module {
         return self;
     }
 
-    public static void bdb(CTexture* self) {
-        bdf(self);
+    public static void Destruct(CTexture* self) {
+        Release(self);
     }
 
-    public static void bdf(CTexture* self) {
+    public static void Release(CTexture* self) {
         ComRelease(*(int*)self);
         *(int*)self = 0;
     }
@@ -3858,38 +3858,38 @@ internal unsafe partial class Module {
         return result;
     }
 
-    public static void bez(CXFile* self) {
-        bff(self);
+    public static void Destruct(CXFile* self) {
+        Release(self);
     }
 
-    public static void bff(CXFile* self) {
+    public static void Release(CXFile* self) {
         ComRelease(*(int*)self);
         *(int*)self = 0;
     }
 
-    public static uint ajf;
+    public static uint FpsStartTime;
 
-    public static uint ajg;
+    public static uint FpsNowTime;
 
-    public static uint aji;
+    public static uint FpsCount;
 
-    public static uint ajk;
+    public static uint FpsLastCount;
 
     /// <summary>
     /// Counts calls over windows of at least 1000 ms each. It returns the count from the last
     /// completed window, so it reads 0 until the first second has passed.
     /// </summary>
     public static uint FpsProc() {
-        ajg = timeGetTime();
-        aji = aji + 1;
+        FpsNowTime = timeGetTime();
+        FpsCount = FpsCount + 1;
 
-        if ((ajg - ajf) >= 1000) {
-            ajf = timeGetTime();
-            ajk = aji;
-            aji = 0;
+        if ((FpsNowTime - FpsStartTime) >= 1000) {
+            FpsStartTime = timeGetTime();
+            FpsLastCount = FpsCount;
+            FpsCount = 0;
         }
 
-        uint fps = ajk;
+        uint fps = FpsLastCount;
         return fps;
     }
 

@@ -153,7 +153,7 @@ public unsafe class SkinAndGraphicsTests {
     [Fact]
     public void WorldPositionIsMappedToThePixel() {
         var graphics = (CDirectGraphics*)Alloc(1240);
-        Module.atp(graphics);
+        Module.Construct(graphics);
         Module.D3DXMatrixIdentity((D3DXMATRIX*)((nint)graphics + 1088));
         *(float*)((nint)graphics + 1088 + 56) = 2;
         var projection = (float*)((nint)graphics + 1024);
@@ -167,19 +167,19 @@ public unsafe class SkinAndGraphicsTests {
     [Fact]
     public void TexturesAndMeshesAreReleasedOnce() {
         var texture = (CTexture*)Alloc(52);
-        Module.bda(texture);
+        Module.Construct(texture);
         Assert.Equal(0, I(texture, 36));
         nint held = Com.Object();
         *(int*)texture = (int)held;
-        Module.bdb(texture);
-        Module.bdb(texture);
+        Module.Destruct(texture);
+        Module.Destruct(texture);
         Assert.Equal(0, Com.References(held));
         Assert.Equal(0, I(texture, 0));
 
         var kept = (CXFile*)Alloc(8);
         nint mesh = Com.Object();
         *(int*)kept = (int)mesh;
-        Assert.Equal((long)kept, (long)Module.ayk(kept, 0));
+        Assert.Equal((long)kept, (long)Module.DeletingDestruct(kept, 0));
         Assert.Equal(0, Com.References(mesh));
         Assert.Equal(0, I(kept, 0));
 
@@ -187,7 +187,7 @@ public unsafe class SkinAndGraphicsTests {
         var deleted = (CXFile*)Alloc(300000);
         nint other = Com.Object();
         *(int*)deleted = (int)other;
-        Module.ayk(deleted, 1);
+        Module.DeletingDestruct(deleted, 1);
         Assert.Equal(0, Com.References(other));
         Assert.Equal((long)deleted, (long)Module.malloc(300000));
     }

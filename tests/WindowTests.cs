@@ -58,21 +58,21 @@ public unsafe class WindowTests {
 
     [Fact]
     public void LeftButtonIsPressedHeldThenUp() {
-        Module.lw = false;
-        Assert.Equal(0, Module.asw(null));
+        Module.LeftButtonHeld = false;
+        Assert.Equal(0, Module.CheckLeftButton(null));
         mouse_event(2, 0, 0, 0, 0);
-        Assert.Equal(1, Module.asw(null));
-        Assert.Equal(2, Module.asw(null));
+        Assert.Equal(1, Module.CheckLeftButton(null));
+        Assert.Equal(2, Module.CheckLeftButton(null));
         mouse_event(4, 0, 0, 0, 0);
-        Assert.Equal(0, Module.asw(null));
-        Assert.Equal(0, Module.asw(null));
+        Assert.Equal(0, Module.CheckLeftButton(null));
+        Assert.Equal(0, Module.CheckLeftButton(null));
     }
 
     [Fact]
     public void FrameRateIsTheCountOfCallsInTheLastFullSecond() {
-        Module.ajf = Module.timeGetTime();
-        Module.aji = 0;
-        Module.ajk = 0;
+        Module.FpsStartTime = Module.timeGetTime();
+        Module.FpsCount = 0;
+        Module.FpsLastCount = 0;
 
         for (int i = 0; i < 5; i++) {
             Assert.Equal(0u, Module.FpsProc());
@@ -87,18 +87,18 @@ public unsafe class WindowTests {
     public void ScenesAreSetUpOnce() {
         var game = (CGameScene*)Alloc(16);
         int calls = bhaCalls();
-        Module.ass(game);
+        Module.EnsureSetUp(game);
         Assert.Equal(calls + 1, bhaCalls());
-        Assert.Equal(1, Module.asv(game));
-        Module.ass(game);
+        Assert.Equal(1, Module.IsSetUp(game));
+        Module.EnsureSetUp(game);
         Assert.Equal(calls + 1, bhaCalls());
 
         var title = (CTitleScene*)Alloc(16);
-        Module.auf(title);
-        Assert.Equal(1, Module.aui(title));
+        Module.EnsureSetUp(title);
+        Assert.Equal(1, Module.IsSetUp(title));
         *(int*)title = 2;
-        Module.auf(title);
-        Assert.Equal(2, Module.aui(title));
+        Module.EnsureSetUp(title);
+        Assert.Equal(2, Module.IsSetUp(title));
     }
 
     [Fact]
@@ -107,7 +107,7 @@ public unsafe class WindowTests {
 
         do {
             now = Module.time(null);
-            Module.aug(null);
+            Module.SeedRandom(null);
             first = rand();
         } while (Module.time(null) != now);
 
