@@ -204,7 +204,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void bha(CGameScene* p0);
+    public static extern void SetUp(CGameScene* p0);
 
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -483,7 +483,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void avr(CDirectGraphics* p0, D3DXVECTOR3* p1, int p2, int p3, _D3DXMATRIXA16* p4, _D3DXMATRIXA16* p5, _D3DXMATRIXA16* p6);
+    public static extern void WorldToScreen(CDirectGraphics* p0, D3DXVECTOR3* p1, int p2, int p3, _D3DXMATRIXA16* p4, _D3DXMATRIXA16* p5, _D3DXMATRIXA16* p6);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -531,7 +531,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void bhq(CHierarchyObject* p0, CTreeNode* p1, _D3DXMATRIXA16* p2);
+    public static extern void DrawTree(CHierarchyObject* p0, CTreeNode* p1, _D3DXMATRIXA16* p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -568,7 +568,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void bhs(void* p0);
+    public static extern void DeleteArray(void* p0);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -627,7 +627,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void* bhu(uint p0);
+    public static extern void* NewArray(uint p0);
 
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -705,7 +705,7 @@ internal unsafe partial class Module {
     [DllImport("native")]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
-    public static extern void bhz(CSkinXFile* p0, D3DXMESHCONTAINER_DERIVED* p1, D3DXFRAME_DERIVED* p2);
+    public static extern void DrawMeshContainer(CSkinXFile* p0, D3DXMESHCONTAINER_DERIVED* p1, D3DXFRAME_DERIVED* p2);
 
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
@@ -1464,12 +1464,12 @@ internal unsafe partial class Module {
 
     public static void EnsureSetUp(CGameScene* self) {
         if (IsSetUp(self) == 0) {
-            bha(self);
+            SetUp(self);
         }
     }
 
     /// <summary>
-    /// The scene's "set up" flag at +0, which bha sets.
+    /// The scene's "set up" flag at +0, which SetUp sets.
     /// </summary>
     public static int IsSetUp(CGameScene* self) {
         int setUp = *(int*)self;
@@ -2076,8 +2076,8 @@ internal unsafe partial class Module {
         return (_D3DCOLORVALUE*)color;
     }
 
-    public static void avr(CDirectGraphics* self, D3DXVECTOR3* lpvOut, int Wnd_W, int Wnd_H, _D3DXMATRIXA16* lpMat) {
-        avr(self, lpvOut, Wnd_W, Wnd_H, lpMat, (_D3DXMATRIXA16*)((nint)self + 1088), (_D3DXMATRIXA16*)((nint)self + 1024));
+    public static void WorldToScreen(CDirectGraphics* self, D3DXVECTOR3* lpvOut, int Wnd_W, int Wnd_H, _D3DXMATRIXA16* lpMat) {
+        WorldToScreen(self, lpvOut, Wnd_W, Wnd_H, lpMat, (_D3DXMATRIXA16*)((nint)self + 1088), (_D3DXMATRIXA16*)((nint)self + 1024));
     }
 
     /// <summary>
@@ -2204,7 +2204,7 @@ internal unsafe partial class Module {
     }
 
     public static void Draw(CHierarchyObject* self) {
-        bhq(self, (CTreeNode*)*(int*)((nint)self + 216), (_D3DXMATRIXA16*)((nint)self + 80));
+        DrawTree(self, (CTreeNode*)*(int*)((nint)self + 216), (_D3DXMATRIXA16*)((nint)self + 80));
     }
 
     public static void Release(CHierarchyObject* self) {
@@ -2223,10 +2223,10 @@ internal unsafe partial class Module {
         }
 
         for (int i = 0; i < *(int*)((nint)lpNode + 504); i++) {
-            bhs((void*)*(int*)(*(int*)((nint)lpNode + 500) + i * 8 + 4));
+            DeleteArray((void*)*(int*)(*(int*)((nint)lpNode + 500) + i * 8 + 4));
         }
 
-        bhs((void*)*(int*)((nint)lpNode + 500));
+        DeleteArray((void*)*(int*)((nint)lpNode + 500));
         delete(lpNode);
     }
 
@@ -2241,7 +2241,7 @@ internal unsafe partial class Module {
     public static void ClearKeysFrom(CHierarchyObject* self, CTreeNode* lpNode) {
         for (int i = 0; i < *(int*)((nint)lpNode + 504); i++) {
             int table = *(int*)((nint)lpNode + 500) + i * 8;
-            bhs((void*)*(int*)(table + 4));
+            DeleteArray((void*)*(int*)(table + 4));
             *(int*)(table + 4) = 0;
             *(int*)table = 0;
         }
@@ -2701,12 +2701,12 @@ internal unsafe partial class Module {
         // Index 8 is GCS_COMPSTR. A first call with a null buffer returns the composition's byte
         // length. The buffer gets one extra byte because the IME string is not NUL-terminated.
         int compositionLength = ImmGetCompositionStringA((HIMC__*)*(int*)self, 8, null, 0);
-        sbyte* composition = (sbyte*)bhu((uint)(compositionLength + 1));
+        sbyte* composition = (sbyte*)NewArray((uint)(compositionLength + 1));
         ImmGetCompositionStringA((HIMC__*)*(int*)self, 8, composition, (uint)compositionLength);
         composition[compositionLength] = 0;
         SetString((ATL.bm*)((nint)self + 28), composition, (int)strlen(composition));
         *(int*)((nint)self + 32) = GetCompositionCursor(self);
-        bhs(composition);
+        DeleteArray(composition);
     }
 
     [SpecialName]
@@ -3220,7 +3220,7 @@ internal unsafe partial class Module {
     public static int AllocateName(sbyte* Name, sbyte** pNewName) {
         if (Name != null) {
             uint length = strlen(Name) + 1;
-            *pNewName = (sbyte*)bhu(length);
+            *pNewName = (sbyte*)NewArray(length);
 
             if (*pNewName == null) {
                 return -2147024882;
@@ -3276,7 +3276,7 @@ internal unsafe partial class Module {
     /// </summary>
     public static int DestroyFrame(CAllocateHierarchy* self, _D3DXFRAME* pFrameToFree) {
         if (*(int*)pFrameToFree != 0) {
-            bhs((void*)*(int*)pFrameToFree);
+            DeleteArray((void*)*(int*)pFrameToFree);
             *(int*)pFrameToFree = 0;
         }
 
@@ -3318,9 +3318,9 @@ internal unsafe partial class Module {
         }
 
         uint bones = ((delegate* unmanaged[Stdcall]<nint, uint>)(*(void***)skinInfo)[9])(skinInfo);
-        bhs((void*)*(int*)((nint)pMeshContainer + 48));
+        DeleteArray((void*)*(int*)((nint)pMeshContainer + 48));
         *(uint*)((nint)pMeshContainer + 44) = bones;
-        *(int*)((nint)pMeshContainer + 48) = (int)bhu(bones * 4);
+        *(int*)((nint)pMeshContainer + 48) = (int)NewArray(bones * 4);
 
         for (uint i = 0; i < bones; i++) {
             sbyte* name = ((delegate* unmanaged[Stdcall]<nint, uint, sbyte*>)(*(void***)skinInfo)[15])(skinInfo, i);
@@ -3388,11 +3388,11 @@ internal unsafe partial class Module {
             ComRelease(*(int*)(*(int*)(container + 36) + i * 4));
         }
 
-        bhs((void*)*(int*)container);
-        bhs((void*)*(int*)(container + 12));
-        bhs((void*)*(int*)(container + 24));
-        bhs((void*)*(int*)(container + 36));
-        bhs((void*)*(int*)(container + 48));
+        DeleteArray((void*)*(int*)container);
+        DeleteArray((void*)*(int*)(container + 12));
+        DeleteArray((void*)*(int*)(container + 24));
+        DeleteArray((void*)*(int*)(container + 36));
+        DeleteArray((void*)*(int*)(container + 48));
         ComRelease(*(int*)(container + 8));
         ComRelease(*(int*)(container + 40));
         ComRelease(*(int*)(container + 28));
@@ -3431,7 +3431,7 @@ internal unsafe partial class Module {
         D3DXMESHCONTAINER_DERIVED* container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)frame + 68);
 
         while (container != null) {
-            bhz(self, container, frame);
+            DrawMeshContainer(self, container, frame);
             container = (D3DXMESHCONTAINER_DERIVED*)*(int*)((nint)container + 32);
         }
 
@@ -3609,7 +3609,7 @@ internal unsafe partial class Module {
         }
 
         int keys = *(int*)((nint)table + 4);
-        int newKeys = (int)bhu((uint)((count + 1) * 128));
+        int newKeys = (int)NewArray((uint)((count + 1) * 128));
         memcpy((void*)newKeys, (void*)keys, (uint)(Index * 128));
         memcpy((void*)(newKeys + (Index + 1) * 128), (void*)(keys + Index * 128), (uint)((count - Index) * 128));
 
@@ -3619,7 +3619,7 @@ internal unsafe partial class Module {
             memcpy((void*)(newKeys + Index * 128), (void*)(keys + (Index < count ? Index : count - 1) * 128), 128);
         }
 
-        bhs((void*)keys);
+        DeleteArray((void*)keys);
         *(int*)((nint)table + 4) = newKeys;
         *(int*)table = count + 1;
     }
@@ -3661,8 +3661,8 @@ internal unsafe partial class Module {
     /// </summary>
     public static void CreateKeys(CTreeNode* self, int AnimeIndex, int Cnt) {
         int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
-        bhs((void*)*(int*)(table + 4));
-        *(int*)(table + 4) = (int)bhu((uint)(Cnt * 128));
+        DeleteArray((void*)*(int*)(table + 4));
+        *(int*)(table + 4) = (int)NewArray((uint)(Cnt * 128));
         *(int*)table = Cnt;
 
         for (int i = 0; i < Cnt; i++) {
@@ -3677,14 +3677,14 @@ internal unsafe partial class Module {
     public static void ResizeKeys(CTreeNode* self, int AnimeIndex, int Cnt) {
         int table = *(int*)((nint)self + 500) + AnimeIndex * 8;
         int kept = *(int*)table < Cnt ? *(int*)table : Cnt;
-        int keys = (int)bhu((uint)(Cnt * 128));
+        int keys = (int)NewArray((uint)(Cnt * 128));
         memcpy((void*)keys, (void*)*(int*)(table + 4), (uint)(kept * 128));
 
         for (int i = kept; i < Cnt; i++) {
             NewKey((MatData*)(keys + i * 128));
         }
 
-        bhs((void*)*(int*)(table + 4));
+        DeleteArray((void*)*(int*)(table + 4));
         *(int*)(table + 4) = keys;
         *(int*)table = Cnt;
     }

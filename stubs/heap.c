@@ -1,7 +1,8 @@
 /* Stands in for the C runtime heap of a 32-bit Windows process: malloc, free, operator new and
-   delete, and new[] / delete[] (bhu, bhs). Every block lies in one region mapped below 2 GB, so
-   that the 4-byte pointers the module keeps hold them. Blocks come in power-of-two sizes with a
-   16-byte header, and freed blocks wait in a list of their size; one lock makes it thread-safe. */
+   delete, and new[] / delete[] (NewArray, DeleteArray). Every block lies in one region mapped
+   below 2 GB, so that the 4-byte pointers the module keeps hold them. Blocks come in power-of-two
+   sizes with a 16-byte header, and freed blocks wait in a list of their size; one lock makes it
+   thread-safe. */
 #define _GNU_SOURCE
 #include <pthread.h>
 #include <stdio.h>
@@ -71,5 +72,5 @@ void *malloc(unsigned size) { return low_alloc(size); }
 void free(void *memory) { low_free(memory); }
 void *new(unsigned size) { return low_alloc(size); }
 void delete(void *memory) { low_free(memory); }
-void *bhu(unsigned size) { return low_alloc(size); }
-void bhs(void *memory) { low_free(memory); }
+void *NewArray(unsigned size) { return low_alloc(size); }
+void DeleteArray(void *memory) { low_free(memory); }

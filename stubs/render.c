@@ -1,17 +1,17 @@
-/* Renderer stand-ins for the module's native drawing routines. bha (the game scene's set-up of its
-   camera and matrices) sets the scene's flag at +0 and counts its calls; bhq (a hierarchy object's
-   drawing of a node's tree with a matrix) and bhz (a skin file's drawing of one mesh container in
-   a frame) record what they were given, in order, and draw nothing. avr does the arithmetic of
-   projecting a world matrix's origin onto the viewport. Tests read the records through bhaCalls,
-   bhqCall and bhzCall. */
+/* Renderer stand-ins for the module's native drawing routines. SetUp (the game scene's set-up of
+   its camera and matrices) sets the scene's flag at +0 and counts its calls; DrawTree (a hierarchy
+   object's drawing of a node's tree with a matrix) and DrawMeshContainer (a skin file's drawing of
+   one mesh container in a frame) record what they were given, in order, and draw nothing.
+   WorldToScreen does the arithmetic of projecting a world matrix's origin onto the viewport. Tests
+   read the records through SetUpCalls, DrawTreeCall and DrawMeshContainerCall. */
 #include <pthread.h>
 #include <stdint.h>
 
 #define MAX_CALLS 256
 
 static pthread_mutex_t calls_lock = PTHREAD_MUTEX_INITIALIZER;
-static int bha_calls, bhq_calls, bhz_calls;
-static void *bhq_given[MAX_CALLS][3], *bhz_given[MAX_CALLS][3];
+static int set_up_calls, draw_tree_calls, draw_mesh_container_calls;
+static void *draw_tree_given[MAX_CALLS][3], *draw_mesh_container_given[MAX_CALLS][3];
 
 static void record(void *given[][3], int *calls, void *first, void *second, void *third)
 {
@@ -36,23 +36,23 @@ static int recorded(void *calls_given[][3], int calls, int index, void **given)
     return calls;
 }
 
-void bha(int *scene)
+void SetUp(int *scene)
 {
     scene[0] = 1;
-    __atomic_add_fetch(&bha_calls, 1, __ATOMIC_SEQ_CST);
+    __atomic_add_fetch(&set_up_calls, 1, __ATOMIC_SEQ_CST);
 }
 
-int bhaCalls(void) { return bha_calls; }
+int SetUpCalls(void) { return set_up_calls; }
 
-void bhq(void *object, void *node, void *matrix) { record(bhq_given, &bhq_calls, object, node, matrix); }
-int bhqCall(int index, void **given) { return recorded(bhq_given, bhq_calls, index, given); }
+void DrawTree(void *object, void *node, void *matrix) { record(draw_tree_given, &draw_tree_calls, object, node, matrix); }
+int DrawTreeCall(int index, void **given) { return recorded(draw_tree_given, draw_tree_calls, index, given); }
 
-void bhz(void *skin_file, void *container, void *frame) { record(bhz_given, &bhz_calls, skin_file, container, frame); }
-int bhzCall(int index, void **given) { return recorded(bhz_given, bhz_calls, index, given); }
+void DrawMeshContainer(void *skin_file, void *container, void *frame) { record(draw_mesh_container_given, &draw_mesh_container_calls, skin_file, container, frame); }
+int DrawMeshContainerCall(int index, void **given) { return recorded(draw_mesh_container_given, draw_mesh_container_calls, index, given); }
 
 /* The origin of world through view and projection (row vectors), divided by w and mapped to the
    width x height viewport: x to the right, y down, z the depth. */
-void avr(void *graphics, float *out, int width, int height, const float *world, const float *view, const float *projection)
+void WorldToScreen(void *graphics, float *out, int width, int height, const float *world, const float *view, const float *projection)
 {
     float viewed[4], projected[4];
     int column;

@@ -115,8 +115,8 @@ public unsafe class HierarchyTests {
 
         Module.Draw(hierarchy);
         nint* given = stackalloc nint[3];
-        int calls = bhqCall(0, given);
-        Assert.True(bhqCall(calls - 1, given) > 0);
+        int calls = DrawTreeCall(0, given);
+        Assert.True(DrawTreeCall(calls - 1, given) > 0);
         Assert.Equal((nint)hierarchy, given[0]);
         Assert.Equal((nint)nodes[0], given[1]);
         Assert.Equal((nint)hierarchy + 80, given[2]);

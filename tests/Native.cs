@@ -34,9 +34,9 @@ internal static unsafe class Native {
     [DllImport("native")] public static extern int ImmSetCompositionStringA(void* context, uint index, void* composition, uint length, void* reading, uint readingLength);
     [DllImport("native")] public static extern void InitializeCriticalSection(void* section);
     [DllImport("native")] public static extern ushort RegisterClassA(int* windowClass);
-    [DllImport("native")] public static extern int bhaCalls();
-    [DllImport("native")] public static extern int bhqCall(int index, nint* given);
-    [DllImport("native")] public static extern int bhzCall(int index, nint* given);
+    [DllImport("native")] public static extern int SetUpCalls();
+    [DllImport("native")] public static extern int DrawTreeCall(int index, nint* given);
+    [DllImport("native")] public static extern int DrawMeshContainerCall(int index, nint* given);
     [DllImport("native")] public static extern int rand();
     [DllImport("native")] public static extern int dup(int fd);
     [DllImport("native")] public static extern int dup2(int fd, int to);

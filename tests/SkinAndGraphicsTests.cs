@@ -126,14 +126,14 @@ public unsafe class SkinAndGraphicsTests {
         Assert.Equal(0, Com.References(firstBlend));
         Assert.Equal((int)blended, I(first, 8));
 
-        int calls = bhzCall(-1, null);
+        int calls = DrawMeshContainerCall(-1, null);
         Module.Draw(skin);
         nint* given = stackalloc nint[3];
         D3DXMESHCONTAINER_DERIVED*[] drawn = { first, second, third };
         _D3DXFRAME*[] drawnIn = { frames[0], frames[0], frames[2] };
 
         for (int i = 0; i < 3; i++) {
-            Assert.True(bhzCall(calls + i, given) >= calls + 3);
+            Assert.True(DrawMeshContainerCall(calls + i, given) >= calls + 3);
             Assert.Equal((nint)skin, given[0]);
             Assert.Equal((nint)drawn[i], given[1]);
             Assert.Equal((nint)drawnIn[i], given[2]);
@@ -159,7 +159,7 @@ public unsafe class SkinAndGraphicsTests {
         var projection = (float*)((nint)graphics + 1024);
         projection[0] = projection[5] = projection[10] = projection[11] = 1;
         var screen = (D3DXVECTOR3*)Alloc(12);
-        Module.avr(graphics, screen, 640, 480, (_D3DXMATRIXA16*)Translation(2, 1, 2));
+        Module.WorldToScreen(graphics, screen, 640, 480, (_D3DXMATRIXA16*)Translation(2, 1, 2));
         Assert.Equal(480.0f, F(screen, 0), 3);
         Assert.Equal(180.0f, F(screen, 4), 3);
     }

@@ -86,12 +86,12 @@ public unsafe class WindowTests {
     [Fact]
     public void ScenesAreSetUpOnce() {
         var game = (CGameScene*)Alloc(16);
-        int calls = bhaCalls();
+        int calls = SetUpCalls();
         Module.EnsureSetUp(game);
-        Assert.Equal(calls + 1, bhaCalls());
+        Assert.Equal(calls + 1, SetUpCalls());
         Assert.Equal(1, Module.IsSetUp(game));
         Module.EnsureSetUp(game);
-        Assert.Equal(calls + 1, bhaCalls());
+        Assert.Equal(calls + 1, SetUpCalls());
 
         var title = (CTitleScene*)Alloc(16);
         Module.EnsureSetUp(title);
