@@ -1064,19 +1064,19 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ATL.u* Construct(ATL.u* self, ATL.u* lp) {
-        Construct((ATL.ax*)self, *(int*)lp);
+    public static ATL.CComPtr* Construct(ATL.CComPtr* self, ATL.CComPtr* lp) {
+        Construct((ATL.CComPtrBase*)self, *(int*)lp);
         return self;
     }
 
     [SpecialName]
-    public static ATL.ab* Construct(ATL.ab* self, ATL.ab* lp) {
-        Construct((ATL.ac*)self, (IUnknown*)*(int*)lp);
+    public static ATL.CComQIPtrIUnknown* Construct(ATL.CComQIPtrIUnknown* self, ATL.CComQIPtrIUnknown* lp) {
+        Construct((ATL.CComPtrIUnknown*)self, (IUnknown*)*(int*)lp);
         return self;
     }
 
-    public static void Destruct(ATL.ac* self) {
-        Destruct((ATL.ay*)self);
+    public static void Destruct(ATL.CComPtrIUnknown* self) {
+        Destruct((ATL.CComPtrBaseIUnknown*)self);
     }
 
     /// <summary>
@@ -1161,12 +1161,12 @@ internal unsafe partial class Module {
     [SpecialName]
     public static ATL._ATL_WIN_MODULE70* Construct(ATL._ATL_WIN_MODULE70* self) {
         Construct((ATL.CComCriticalSection*)((nint)self + 4));
-        Construct((ATL.ba*)((nint)self + 32));
+        Construct((ATL.CSimpleArray*)((nint)self + 32));
         return self;
     }
 
     public static void Destruct(ATL._ATL_WIN_MODULE70* self) {
-        Destruct((ATL.ba*)((nint)self + 32));
+        Destruct((ATL.CSimpleArray*)((nint)self + 32));
     }
 
     [SpecialName]
@@ -1201,11 +1201,11 @@ internal unsafe partial class Module {
         } else if (*(int*)pWinModule != 44) {
             result = -2147024809;
         } else {
-            for (int i = 0; i < GetSize((ATL.ba*)((nint)pWinModule + 32)); i++) {
-                UnregisterClassA((sbyte*)*ElementAt((ATL.ba*)((nint)pWinModule + 32), i), hInst);
+            for (int i = 0; i < GetSize((ATL.CSimpleArray*)((nint)pWinModule + 32)); i++) {
+                UnregisterClassA((sbyte*)*ElementAt((ATL.CSimpleArray*)((nint)pWinModule + 32), i), hInst);
             }
 
-            RemoveAll((ATL.ba*)((nint)pWinModule + 32));
+            RemoveAll((ATL.CSimpleArray*)((nint)pWinModule + 32));
             Term((ATL.CComCriticalSection*)((nint)pWinModule + 4));
             *(int*)pWinModule = 0;
             result = 0;
@@ -1271,7 +1271,7 @@ internal unsafe partial class Module {
     }
 
     [SpecialName]
-    public static ATL._ATL_SAFE_ALLOCA_IMPL.l* Construct(ATL._ATL_SAFE_ALLOCA_IMPL.l* self) {
+    public static ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager* Construct(ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager* self) {
         *(int*)self = 0;
         return self;
     }
@@ -1280,62 +1280,62 @@ internal unsafe partial class Module {
     /// CComPtr from a raw pointer: keeps lp at +0 and AddRefs it when it is not null.
     /// </summary>
     [SpecialName]
-    public static ATL.ax* Construct(ATL.ax* self, int lp) {
+    public static ATL.CComPtrBase* Construct(ATL.CComPtrBase* self, int lp) {
         *(int*)self = lp;
         ComAddRef(lp);
         return self;
     }
 
     [SpecialName]
-    public static ATL.ac* Construct(ATL.ac* self, IUnknown* lp) {
-        Construct((ATL.ay*)self, lp);
+    public static ATL.CComPtrIUnknown* Construct(ATL.CComPtrIUnknown* self, IUnknown* lp) {
+        Construct((ATL.CComPtrBaseIUnknown*)self, lp);
         return self;
     }
 
-    public static void Destruct(ATL.ay* self) {
+    public static void Destruct(ATL.CComPtrBaseIUnknown* self) {
         ComRelease(*(int*)self);
     }
 
     [SpecialName]
-    public static ATL.ad* Construct(ATL.ad* self) {
+    public static ATL.CTempBuffer* Construct(ATL.CTempBuffer* self) {
         *(int*)self = 0;
         return self;
     }
 
-    public static void Destruct(ATL.ad* self) {
+    public static void Destruct(ATL.CTempBuffer* self) {
         if (*(int*)self != (int)((nint)self + 4)) {
             FreeHeap(self);
         }
     }
 
-    public static sbyte* ToPointer(ATL.ad* self) {
+    public static sbyte* ToPointer(ATL.CTempBuffer* self) {
         int buffer = *(int*)self;
         return (sbyte*)buffer;
     }
 
-    public static sbyte* Allocate(ATL.ad* self, uint nElements) {
+    public static sbyte* Allocate(ATL.CTempBuffer* self, uint nElements) {
         sbyte* buffer = AllocateBytes(self, nElements);
         return buffer;
     }
 
     [SpecialName]
-    public static ATL.ba* Construct(ATL.ba* self) {
+    public static ATL.CSimpleArray* Construct(ATL.CSimpleArray* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
         *(int*)((nint)self + 8) = 0;
         return self;
     }
 
-    public static void Destruct(ATL.ba* self) {
+    public static void Destruct(ATL.CSimpleArray* self) {
         RemoveAll(self);
     }
 
-    public static int GetSize(ATL.ba* self) {
+    public static int GetSize(ATL.CSimpleArray* self) {
         int count = *(int*)((nint)self + 4);
         return count;
     }
 
-    public static void RemoveAll(ATL.ba* self) {
+    public static void RemoveAll(ATL.CSimpleArray* self) {
         if (*(int*)self != 0) {
             free((void*)*(int*)self);
             *(int*)self = 0;
@@ -1348,13 +1348,13 @@ internal unsafe partial class Module {
     /// <summary>
     /// The address of atom i. The array keeps its data pointer at +0, count at +4, capacity at +8.
     /// </summary>
-    public static ushort* ElementAt(ATL.ba* self, int i) {
+    public static ushort* ElementAt(ATL.CSimpleArray* self, int i) {
         nint atom = *(int*)self + i * 2;
         return (ushort*)atom;
     }
 
     [SpecialName]
-    public static ATL.aw* Construct(ATL.aw* self, ushort* psz) {
+    public static ATL.CW2AEX* Construct(ATL.CW2AEX* self, ushort* psz) {
         *(int*)self = (int)((nint)self + 4);
         Init(self, psz, _AtlGetConversionACP());
         return self;
@@ -1364,19 +1364,19 @@ internal unsafe partial class Module {
     /// Memory is freed only when the pointer has moved to the heap. The inline buffer belongs to
     /// the object itself.
     /// </summary>
-    public static void Destruct(ATL.aw* self) {
+    public static void Destruct(ATL.CW2AEX* self) {
         if (*(int*)self != (int)((nint)self + 4)) {
             free((void*)*(int*)self);
         }
     }
 
-    public static sbyte* ToPointer(ATL.aw* self) {
+    public static sbyte* ToPointer(ATL.CW2AEX* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
     [SpecialName]
-    public static ATL.ay* Construct(ATL.ay* self, IUnknown* lp) {
+    public static ATL.CComPtrBaseIUnknown* Construct(ATL.CComPtrBaseIUnknown* self, IUnknown* lp) {
         *(int*)self = (int)lp;
         ComAddRef((nint)lp);
         return self;
@@ -1386,7 +1386,7 @@ internal unsafe partial class Module {
     /// CTempBuffer&lt;char, 128&gt;::Allocate. Up to 128 bytes use the inline buffer at +4, and more go
     /// to the heap through AllocateHeap, which Destruct frees.
     /// </summary>
-    public static sbyte* AllocateBytes(ATL.ad* self, uint nElements) {
+    public static sbyte* AllocateBytes(ATL.CTempBuffer* self, uint nElements) {
         if (nElements > 128) {
             AllocateHeap(self, nElements);
         } else {
@@ -1397,7 +1397,7 @@ internal unsafe partial class Module {
         return (sbyte*)buffer;
     }
 
-    public static void FreeHeap(ATL.ad* self) {
+    public static void FreeHeap(ATL.CTempBuffer* self) {
         Free((void*)*(int*)self);
     }
 
@@ -1406,7 +1406,7 @@ internal unsafe partial class Module {
     /// buffer at +4, and anything longer is allocated on the heap, raising E_OUTOFMEMORY if that
     /// fails. Two bytes per wide character is the budget for multibyte output.
     /// </summary>
-    public static void Init(ATL.aw* self, ushort* psz, uint nCodePage) {
+    public static void Init(ATL.CW2AEX* self, ushort* psz, uint nCodePage) {
         if (psz == null) {
             *(int*)self = 0;
         } else {
@@ -1427,12 +1427,12 @@ internal unsafe partial class Module {
         }
     }
 
-    public static void* GetData(ATL._ATL_SAFE_ALLOCA_IMPL.l.CAtlSafeAllocBufferNode* self) {
+    public static void* GetData(ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager.CAtlSafeAllocBufferNode* self) {
         nint data = (nint)self + 8;
         return (void*)data;
     }
 
-    public static void AllocateHeap(ATL.ad* self, uint nBytes) {
+    public static void AllocateHeap(ATL.CTempBuffer* self, uint nBytes) {
         sbyte* buffer = (sbyte*)Allocate(nBytes);
 
         if (buffer == null) {
@@ -2475,8 +2475,8 @@ internal unsafe partial class Module {
     public static int GetCharCount(CIme* self) {
         int count = 0;
         int index = 0;
-        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
-        int length = GetLength((ATL.bm*)((nint)self + 20));
+        sbyte* text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
+        int length = GetLength((ATL.CSimpleStringT*)((nint)self + 20));
 
         while (length > index) {
             int isLeadByte;
@@ -2503,7 +2503,7 @@ internal unsafe partial class Module {
     }
 
     public static int GetLength(CIme* self) {
-        int length = GetLength((ATL.bm*)((nint)self + 20));
+        int length = GetLength((ATL.CSimpleStringT*)((nint)self + 20));
         return length;
     }
 
@@ -2515,7 +2515,7 @@ internal unsafe partial class Module {
     public static int ByteToCharIndex(CIme* self, int Byte) {
         int count = 0;
         int index = 0;
-        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+        sbyte* text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
 
         if (Byte > 0) {
             int isLeadByte;
@@ -2567,7 +2567,7 @@ internal unsafe partial class Module {
     public static int CharToByteIndex(CIme* self, int MojiIndex) {
         int index = 0;
         int count = 0;
-        sbyte* text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+        sbyte* text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
 
         while (MojiIndex != count) {
             if (text[index] == 0) {
@@ -2624,7 +2624,7 @@ internal unsafe partial class Module {
 
         switch (KeyCode - 35) {
             case 0:
-                *(int*)((nint)self + 24) = GetLength((ATL.bm*)((nint)self + 20));
+                *(int*)((nint)self + 24) = GetLength((ATL.CSimpleStringT*)((nint)self + 20));
                 break;
 
             case 1:
@@ -2632,7 +2632,7 @@ internal unsafe partial class Module {
                 break;
 
             case 2:
-                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
                 // Stepping left checks the byte two positions back. If that byte is a lead byte,
                 // the cursor moves back 2 so that it skips the whole double-byte character.
                 // Otherwise it moves back 1, and the result is clamped at 0.
@@ -2658,7 +2658,7 @@ internal unsafe partial class Module {
                 break;
 
             case 4:
-                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
                 // Stepping right moves 2 bytes when the cursor sits on a lead byte, and 1 byte
                 // otherwise. The result is clamped to strlen, so moving right at the end of the
                 // text stays at the end.
@@ -2681,11 +2681,11 @@ internal unsafe partial class Module {
             case 11:
                 // Delete does nothing at the end of the text. Otherwise it removes the whole
                 // character under the cursor, which is 2 bytes for a double-byte character.
-                if (*(int*)((nint)self + 24) == GetLength((ATL.bm*)((nint)self + 20))) {
+                if (*(int*)((nint)self + 24) == GetLength((ATL.CSimpleStringT*)((nint)self + 20))) {
                     break;
                 }
 
-                text = GetBuffer((ATL.bm*)((nint)self + 20), 0);
+                text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
                 value = (byte)text[*(int*)((nint)self + 24)];
 
                 if ((value >= 129 && value <= 159) || (value >= 224 && value <= 252)) {
@@ -2694,7 +2694,7 @@ internal unsafe partial class Module {
                     isLeadByte = 0;
                 }
 
-                Delete((ATL.bh*)((nint)self + 20), *(int*)((nint)self + 24), isLeadByte + 1);
+                Delete((ATL.CStringT*)((nint)self + 20), *(int*)((nint)self + 24), isLeadByte + 1);
                 break;
         }
 
@@ -2704,23 +2704,23 @@ internal unsafe partial class Module {
         sbyte* composition = (sbyte*)NewArray((uint)(compositionLength + 1));
         ImmGetCompositionStringA((HIMC__*)*(int*)self, 8, composition, (uint)compositionLength);
         composition[compositionLength] = 0;
-        SetString((ATL.bm*)((nint)self + 28), composition, (int)strlen(composition));
+        SetString((ATL.CSimpleStringT*)((nint)self + 28), composition, (int)strlen(composition));
         *(int*)((nint)self + 32) = GetCompositionCursor(self);
         DeleteArray(composition);
     }
 
     [SpecialName]
-    public static ATL.bh* Construct(ATL.bh* self) {
-        Construct((ATL.bm*)self, GetDefaultManager());
+    public static ATL.CStringT* Construct(ATL.CStringT* self) {
+        Construct((ATL.CSimpleStringT*)self, GetDefaultManager());
         return self;
     }
 
-    public static void Destruct(ATL.bh* self) {
-        Destruct((ATL.bm*)self);
+    public static void Destruct(ATL.CStringT* self) {
+        Destruct((ATL.CSimpleStringT*)self);
     }
 
-    public static ATL.bh* Assign(ATL.bh* self, sbyte* pszSrc) {
-        Assign((ATL.bm*)self, pszSrc);
+    public static ATL.CStringT* Assign(ATL.CStringT* self, sbyte* pszSrc) {
+        Assign((ATL.CSimpleStringT*)self, pszSrc);
         return self;
     }
 
@@ -2729,7 +2729,7 @@ internal unsafe partial class Module {
     /// range to the end of the string. Removing nothing leaves the buffer untouched. Returns the
     /// new length.
     /// </summary>
-    public static int Delete(ATL.bh* self, int iIndex, int nCount) {
+    public static int Delete(ATL.CStringT* self, int iIndex, int nCount) {
         if (iIndex < 0) {
             iIndex = 0;
         }
@@ -2738,7 +2738,7 @@ internal unsafe partial class Module {
             nCount = 0;
         }
 
-        int length = GetLength((ATL.bm*)self);
+        int length = GetLength((ATL.CSimpleStringT*)self);
 
         if (nCount + iIndex > length) {
             nCount = length - iIndex;
@@ -2749,12 +2749,12 @@ internal unsafe partial class Module {
             // The +1 also moves the terminating NUL. For example, with length 10, iIndex 2 and
             // nCount 3, 6 bytes are moved, and byte 10 ends up at position 7.
             int copyLength = length - (iIndex + nCount) + 1;
-            sbyte* buffer = GetBuffer((ATL.bm*)self);
+            sbyte* buffer = GetBuffer((ATL.CSimpleStringT*)self);
             memmove(buffer + iIndex, buffer + iIndex + nCount, (uint)copyLength);
-            SetLength((ATL.bm*)self, newLength);
+            SetLength((ATL.CSimpleStringT*)self, newLength);
         }
 
-        int result = GetLength((ATL.bm*)self);
+        int result = GetLength((ATL.CSimpleStringT*)self);
         return result;
     }
 
@@ -2762,43 +2762,43 @@ internal unsafe partial class Module {
     /// Inserts psz at iIndex, after clamping iIndex into the range 0 to length. A null or empty psz
     /// changes nothing. Returns the new length.
     /// </summary>
-    public static int Insert(ATL.bh* self, int iIndex, sbyte* psz) {
+    public static int Insert(ATL.CStringT* self, int iIndex, sbyte* psz) {
         if (iIndex < 0) {
             iIndex = 0;
         }
 
-        if (iIndex > GetLength((ATL.bm*)self)) {
-            iIndex = GetLength((ATL.bm*)self);
+        if (iIndex > GetLength((ATL.CSimpleStringT*)self)) {
+            iIndex = GetLength((ATL.CSimpleStringT*)self);
         }
 
         int insertLength = SafeStringLen(psz);
-        int newLength = GetLength((ATL.bm*)self);
+        int newLength = GetLength((ATL.CSimpleStringT*)self);
 
         if (insertLength > 0) {
             newLength = newLength + insertLength;
-            sbyte* buffer = GetBuffer((ATL.bm*)self, newLength);
+            sbyte* buffer = GetBuffer((ATL.CSimpleStringT*)self, newLength);
             // The tail is moved before the copy, so that the bytes at iIndex are not overwritten
             // before they are shifted. The count includes the terminating NUL. GetBuffer may move the
             // buffer, so psz must not point into this same string.
             memmove(buffer + iIndex + insertLength, buffer + iIndex, (uint)(newLength - iIndex - insertLength + 1));
             memcpy(buffer + iIndex, psz, (uint)insertLength);
-            SetLength((ATL.bm*)self, newLength);
+            SetLength((ATL.CSimpleStringT*)self, newLength);
         }
 
         return newLength;
     }
 
-    public static sbyte* ToPointer(ATL.bm* self) {
+    public static sbyte* ToPointer(ATL.CSimpleStringT* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
-    public static sbyte* GetBuffer(ATL.bm* self, int nMinBufferLength) {
+    public static sbyte* GetBuffer(ATL.CSimpleStringT* self, int nMinBufferLength) {
         sbyte* buffer = PrepareWrite(self, nMinBufferLength);
         return buffer;
     }
 
-    public static int GetLength(ATL.bm* self) {
+    public static int GetLength(ATL.CSimpleStringT* self) {
         int length = *(int*)((nint)GetData(self) + 4);
         return length;
     }
@@ -2807,7 +2807,7 @@ internal unsafe partial class Module {
     /// Assigns nLength characters from pszSrc. A length of 0 empties the string without reading
     /// pszSrc. Any other length requires a non-null source, otherwise E_INVALIDARG is raised.
     /// </summary>
-    public static void SetString(ATL.bm* self, sbyte* pszSrc, int nLength) {
+    public static void SetString(ATL.CSimpleStringT* self, sbyte* pszSrc, int nLength) {
         if (nLength == 0) {
             Empty(self);
             return;
@@ -2840,18 +2840,18 @@ internal unsafe partial class Module {
     /// when it hands the nil string out.
     /// </summary>
     [SpecialName]
-    public static ATL.bm* Construct(ATL.bm* self, void* pStringMgr) {
+    public static ATL.CSimpleStringT* Construct(ATL.CSimpleStringT* self, void* pStringMgr) {
         System.Threading.Interlocked.Increment(ref *(int*)((nint)pStringMgr + 12));
         Attach(self, (ATL.CStringData*)pStringMgr);
         return self;
     }
 
-    public static void Destruct(ATL.bm* self) {
+    public static void Destruct(ATL.CSimpleStringT* self) {
         ATL.CStringData* data = GetData(self);
         Release(data);
     }
 
-    public static ATL.bm* Assign(ATL.bm* self, sbyte* pszSrc) {
+    public static ATL.CSimpleStringT* Assign(ATL.CSimpleStringT* self, sbyte* pszSrc) {
         SetString(self, pszSrc);
         return self;
     }
@@ -2860,7 +2860,7 @@ internal unsafe partial class Module {
     /// Empties the string. Locked data keeps its buffer and is cut to length 0; otherwise the data
     /// is released and the manager's nil string attached.
     /// </summary>
-    public static void Empty(ATL.bm* self) {
+    public static void Empty(ATL.CSimpleStringT* self) {
         ATL.CStringData* data = GetData(self);
 
         if (*(int*)((nint)data + 4) == 0) {
@@ -2876,7 +2876,7 @@ internal unsafe partial class Module {
         }
     }
 
-    public static sbyte* GetBuffer(ATL.bm* self) {
+    public static sbyte* GetBuffer(ATL.CSimpleStringT* self) {
         ATL.CStringData* data = GetData(self);
 
         if (IsShared(data)) {
@@ -2887,12 +2887,12 @@ internal unsafe partial class Module {
         return (sbyte*)buffer;
     }
 
-    public static sbyte* GetString(ATL.bm* self) {
+    public static sbyte* GetString(ATL.CSimpleStringT* self) {
         int text = *(int*)self;
         return (sbyte*)text;
     }
 
-    public static void SetLength(ATL.bm* self, int nLength) {
+    public static void SetLength(ATL.CSimpleStringT* self, int nLength) {
         *(int*)((nint)GetData(self) + 4) = nLength;
         *(sbyte*)(*(int*)self + nLength) = 0;
     }
@@ -2909,7 +2909,7 @@ internal unsafe partial class Module {
     /// The string header (CStringData) sits 16 bytes before the character pointer. The offsets used
     /// are: +4 length, +8 allocated capacity, +12 reference count.
     /// </summary>
-    public static ATL.CStringData* GetData(ATL.bm* self) {
+    public static ATL.CStringData* GetData(ATL.CSimpleStringT* self) {
         int data = *(int*)self - 16;
         return (ATL.CStringData*)data;
     }
@@ -2920,7 +2920,7 @@ internal unsafe partial class Module {
     /// at +8 is less than nLength. OR-ing the two differences lets a single sign test cover both
     /// cases.
     /// </summary>
-    public static sbyte* PrepareWrite(ATL.bm* self, int nLength) {
+    public static sbyte* PrepareWrite(ATL.CSimpleStringT* self, int nLength) {
         ATL.CStringData* data = GetData(self);
         int shared = 1 - *(int*)((nint)data + 12);
         int shortfall = *(int*)((nint)data + 8) - nLength;
@@ -2967,12 +2967,12 @@ internal unsafe partial class Module {
         return (int)length;
     }
 
-    public static void SetString(ATL.bm* self, sbyte* pszSrc) {
+    public static void SetString(ATL.CSimpleStringT* self, sbyte* pszSrc) {
         int length = StringLength(pszSrc);
         SetString(self, pszSrc, length);
     }
 
-    public static void Attach(ATL.bm* self, ATL.CStringData* pData) {
+    public static void Attach(ATL.CSimpleStringT* self, ATL.CStringData* pData) {
         *(int*)self = (int)GetChars(pData);
     }
 
@@ -2980,7 +2980,7 @@ internal unsafe partial class Module {
     /// Fork: copies the data out into a new block of nLength characters with a reference count of
     /// 1, keeping the old length, and releases the old data.
     /// </summary>
-    public static void Fork(ATL.bm* self, int nLength) {
+    public static void Fork(ATL.CSimpleStringT* self, int nLength) {
         ATL.CStringData* oldData = GetData(self);
         int oldLength = *(int*)((nint)oldData + 4);
         int newData = (int)malloc((uint)(16 + nLength + 1));
@@ -3003,7 +3003,7 @@ internal unsafe partial class Module {
     /// through Fork. For unshared data, a capacity of 1024 or less doubles, and anything larger
     /// grows by 1024. For example, 600 grows to 1200, and 2000 grows to 3024.
     /// </summary>
-    public static void PrepareWrite2(ATL.bm* self, int nLength) {
+    public static void PrepareWrite2(ATL.CSimpleStringT* self, int nLength) {
         ATL.CStringData* data = GetData(self);
 
         if (*(int*)((nint)data + 4) > nLength) {
@@ -3058,7 +3058,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Moves this unshared data into a block of nLength characters, keeping its contents.
     /// </summary>
-    public static void Reallocate(ATL.bm* self, int nLength) {
+    public static void Reallocate(ATL.CSimpleStringT* self, int nLength) {
         ATL.CStringData* oldData = GetData(self);
         int newData = (int)malloc((uint)(16 + nLength + 1));
 
@@ -4013,7 +4013,7 @@ internal unsafe partial class Module {
         }
 
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 48));
-        Release((bo*)((nint)self + 4));
+        Release((RECV_BUFFER*)((nint)self + 4));
     }
 
     /// <summary>
@@ -4045,8 +4045,8 @@ internal unsafe partial class Module {
 
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41068));
-        Release((bo*)((nint)self + 41000));
-        Clear((bq*)((nint)self + 41024));
+        Release((RECV_BUFFER*)((nint)self + 41000));
+        Clear((SEND_QUEUE*)((nint)self + 41024));
 
         if (*(int*)((nint)self + 4) != 0) {
             free((void*)*(int*)((nint)self + 4));
@@ -4070,7 +4070,7 @@ internal unsafe partial class Module {
 
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
 
-        Push((bq*)((nint)self + 41024), (uint)(*(int*)((nint)lpClient + 28)), lpSendData);
+        Push((SEND_QUEUE*)((nint)self + 41024), (uint)(*(int*)((nint)lpClient + 28)), lpSendData);
 
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41044));
         return 0;
@@ -4158,8 +4158,8 @@ internal unsafe partial class Module {
             Sleep(100);
         }
 
-        Release((bo*)((nint)self + 40996));
-        Clear((bq*)((nint)self + 41020));
+        Release((RECV_BUFFER*)((nint)self + 40996));
+        Clear((SEND_QUEUE*)((nint)self + 41020));
         *(int*)((nint)self + 41352) = 0;
 
         // Bit 2 of the state flags means connected. It is cleared here only if it is set, because
@@ -4248,7 +4248,7 @@ internal unsafe partial class Module {
                 int size;
 
                 while ((size = recv(sock, received, 4096, 0)) > 0) {
-                    Append((bo*)((nint)self + 40996), received, size);
+                    Append((RECV_BUFFER*)((nint)self + 40996), received, size);
                 }
 
                 if (size == 0 || WSAGetLastError() != 10035) {
@@ -4280,7 +4280,7 @@ internal unsafe partial class Module {
 
         EnterCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
 
-        Push((bq*)((nint)self + 41020), (uint)(*(int*)((nint)self + 4)), lpSendData);
+        Push((SEND_QUEUE*)((nint)self + 41020), (uint)(*(int*)((nint)self + 4)), lpSendData);
 
         LeaveCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41040));
         return 0;
@@ -4336,7 +4336,7 @@ internal unsafe partial class Module {
     /// null or empty input, 2 when the first allocation fails, 3 when the second allocation fails,
     /// and 0 on success.
     /// </summary>
-    public static int Append(bo* self, sbyte* lpData, int Size) {
+    public static int Append(RECV_BUFFER* self, sbyte* lpData, int Size) {
         if (lpData == null || Size <= 0) {
             return 1;
         }
@@ -4376,7 +4376,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Frees the buffer at +16 and sets its length at +20 to 0.
     /// </summary>
-    public static void Release(bo* self) {
+    public static void Release(RECV_BUFFER* self) {
         free((void*)*(int*)((nint)self + 16));
         *(int*)((nint)self + 16) = 0;
         *(int*)((nint)self + 20) = 0;
@@ -4386,7 +4386,7 @@ internal unsafe partial class Module {
     /// Appends a copy of the packet for sock to the queue (+0 head, +4 tail, +8 count). A waiting
     /// packet is +0 next, +4 socket, then a PACKET_DATA at +8 with its own copy of the data.
     /// </summary>
-    public static void Push(bq* self, uint sock, PACKET_DATA* lpSendData) {
+    public static void Push(SEND_QUEUE* self, uint sock, PACKET_DATA* lpSendData) {
         int packet = (int)malloc(16);
         *(int*)packet = 0;
         *(uint*)(packet + 4) = sock;
@@ -4407,7 +4407,7 @@ internal unsafe partial class Module {
     /// <summary>
     /// Frees every waiting packet and empties the queue.
     /// </summary>
-    public static void Clear(bq* self) {
+    public static void Clear(SEND_QUEUE* self) {
         while (*(int*)self != 0) {
             int packet = *(int*)self;
             *(int*)self = *(int*)packet;

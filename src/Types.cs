@@ -19,9 +19,9 @@ struct _RTL_CRITICAL_SECTION { }
 struct _s__ThrowInfo { }
 struct _SECURITY_ATTRIBUTES { }
 struct _TREEITEM { }
-struct bo { }
+struct RECV_BUFFER { }
 // Chosen layout (20 bytes): +0 head, +4 tail, +8 count of waiting packets; each packet is +0 next, +4 socket, +8 size, +12 data.
-struct bq { }
+struct SEND_QUEUE { }
 struct CAllocateHierarchy { }
 struct CBillBoard { }
 struct CClient { }
@@ -116,19 +116,19 @@ namespace ATL {
     struct CTraceCategory { }
     struct CTraceFileAndLineInfo { }
     struct _ATL_WIN_MODULE70 { }
-    struct ab { }
-    struct ac { }
-    struct ad { }
-    struct aw { }
-    struct ax { }
-    struct ay { }
-    struct ba { }
-    struct bh { }
-    struct bm { }
-    struct u { }
+    struct CComQIPtrIUnknown { }
+    struct CComPtrIUnknown { }
+    struct CTempBuffer { }
+    struct CW2AEX { }
+    struct CComPtrBase { }
+    struct CComPtrBaseIUnknown { }
+    struct CSimpleArray { }
+    struct CStringT { }
+    struct CSimpleStringT { }
+    struct CComPtr { }
 
     static class _ATL_SAFE_ALLOCA_IMPL {
-        public struct l {
+        public struct CAtlSafeAllocBufferManager {
             public struct CAtlSafeAllocBufferNode { }
         }
     }

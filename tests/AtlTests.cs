@@ -62,7 +62,7 @@ public unsafe class AtlTests {
 
     [Fact]
     public void WideTextIsConvertedIntoTheInlineOrAHeapBuffer() {
-        var converted = (ATL.aw*)Alloc(132);
+        var converted = (ATL.CW2AEX*)Alloc(132);
 
         fixed (char* text = "\u65E5\u672C") {
             Module.Construct(converted, (ushort*)text);
@@ -93,11 +93,11 @@ public unsafe class AtlTests {
 
     [Fact]
     public void TemporaryBuffersUseTheInlineBufferUpTo128Bytes() {
-        var buffer = (ATL.ad*)Alloc(132);
+        var buffer = (ATL.CTempBuffer*)Alloc(132);
         Module.Construct(buffer);
         Assert.Equal((nint)buffer + 4, (nint)Module.Allocate(buffer, 128));
         Module.Destruct(buffer);
-        var large = (ATL.ad*)Alloc(132);
+        var large = (ATL.CTempBuffer*)Alloc(132);
         Module.Construct(large);
         sbyte* heap = Module.Allocate(large, 129);
         Assert.NotEqual((nint)large + 4, (nint)heap);
@@ -138,21 +138,21 @@ public unsafe class AtlTests {
     [Fact]
     public void ComPointersAddRefAndRelease() {
         nint unknown = Com.Object();
-        var source = (ATL.u*)Alloc(4);
-        var pointer = (ATL.u*)Alloc(4);
+        var source = (ATL.CComPtr*)Alloc(4);
+        var pointer = (ATL.CComPtr*)Alloc(4);
         *(int*)source = (int)unknown;
         Module.Construct(pointer, source);
         Assert.Equal((int)unknown, I(pointer, 0));
         Assert.Equal(2, Com.References(unknown));
-        var other = (ATL.ab*)Alloc(4);
-        Module.Construct(other, (ATL.ab*)source);
+        var other = (ATL.CComQIPtrIUnknown*)Alloc(4);
+        Module.Construct(other, (ATL.CComQIPtrIUnknown*)source);
         Assert.Equal(3, Com.References(unknown));
-        Module.Destruct((ATL.ac*)other);
-        Module.Destruct((ATL.ac*)pointer);
+        Module.Destruct((ATL.CComPtrIUnknown*)other);
+        Module.Destruct((ATL.CComPtrIUnknown*)pointer);
         Assert.Equal(1, Com.References(unknown));
         *(int*)source = 0;
         Module.Construct(pointer, source);
-        Module.Destruct((ATL.ac*)pointer);
+        Module.Destruct((ATL.CComPtrIUnknown*)pointer);
     }
 
     [Fact]

@@ -112,7 +112,7 @@ public unsafe class NetworkTests {
 
     [Fact]
     public void ReceiveBufferAppendsInOrder() {
-        var buffer = (bo*)Alloc(24);
+        var buffer = (RECV_BUFFER*)Alloc(24);
         Assert.Equal(1, Module.Append(buffer, null, 3));
         Assert.Equal(1, Module.Append(buffer, Text("abc"), 0));
         Assert.Equal(0, Module.Append(buffer, Text("abc"), 3));

@@ -4,22 +4,22 @@ using static Native;
 
 /// <summary>The module's ATL string, and IME text input in Shift-JIS.</summary>
 public unsafe class TextTests {
-    private static ATL.bh* String(string text = null) {
-        var s = (ATL.bh*)Alloc(4);
+    private static ATL.CStringT* String(string text = null) {
+        var s = (ATL.CStringT*)Alloc(4);
         Module.Construct(s);
         if (text != null) Module.Assign(s, Text(text));
         return s;
     }
 
-    private static string Of(ATL.bh* s) => Read(Module.ToPointer((ATL.bm*)s));
+    private static string Of(ATL.CStringT* s) => Read(Module.ToPointer((ATL.CSimpleStringT*)s));
 
-    private static int Length(ATL.bh* s) => Module.GetLength((ATL.bm*)s);
+    private static int Length(ATL.CStringT* s) => Module.GetLength((ATL.CSimpleStringT*)s);
 
-    private static ATL.CStringData* Data(ATL.bh* s) => Module.GetData((ATL.bm*)s);
+    private static ATL.CStringData* Data(ATL.CStringT* s) => Module.GetData((ATL.CSimpleStringT*)s);
 
     [Fact]
     public void StringHoldsAssignsInsertsAndDeletes() {
-        ATL.bh* s = String();
+        ATL.CStringT* s = String();
         Assert.Equal("", Of(s));
         Assert.Equal((long)Module.GetDefaultManager(), (long)Data(s));
         Module.Assign(s, Text("hello"));
@@ -32,7 +32,7 @@ public unsafe class TextTests {
 
     [Fact]
     public void InsertAndDeleteClampTheirRanges() {
-        ATL.bh* s = String("abc");
+        ATL.CStringT* s = String("abc");
         Module.Insert(s, -5, Text("<"));
         Module.Insert(s, 100, Text(">"));
         Assert.Equal("<abc>", Of(s));
@@ -48,7 +48,7 @@ public unsafe class TextTests {
 
     [Fact]
     public void BufferGrowsByDoublingThenBy1024() {
-        ATL.bh* s = String(new string('a', 600));
+        ATL.CStringT* s = String(new string('a', 600));
         Assert.Equal(600, I(Data(s), 8));
         Module.Insert(s, 0, Text(new string('b', 500)));
         Assert.Equal(1200, I(Data(s), 8));
@@ -56,19 +56,19 @@ public unsafe class TextTests {
         Module.Insert(s, 1100, Text(new string('c', 900)));
         Assert.Equal(2224, I(Data(s), 8));
         Assert.Equal(2000, Length(s));
-        Assert.Equal('c', (char)Module.ToPointer((ATL.bm*)s)[1999]);
+        Assert.Equal('c', (char)Module.ToPointer((ATL.CSimpleStringT*)s)[1999]);
     }
 
     [Fact]
     public void SharedDataForksOnWriteAndReleasesAreCounted() {
         int nilReferences = I(Module.GetDefaultManager(), 12);
-        ATL.bh* empty = String();
+        ATL.CStringT* empty = String();
         Assert.Equal(nilReferences + 1, I(Module.GetDefaultManager(), 12));
         Module.Destruct(empty);
         Assert.Equal(nilReferences, I(Module.GetDefaultManager(), 12));
 
-        ATL.bh* s = String("shared");
-        var copy = (ATL.bh*)Alloc(4);
+        ATL.CStringT* s = String("shared");
+        var copy = (ATL.CStringT*)Alloc(4);
         *(int*)copy = *(int*)s;
         *(int*)((nint)Data(s) + 12) = 2;
         Module.Insert(s, 0, Text("un"));
@@ -77,7 +77,7 @@ public unsafe class TextTests {
         Assert.Equal(1, I(Data(copy), 12));
         Assert.Equal(1, I(Data(s), 12));
 
-        Module.SetString((ATL.bm*)s, Module.ToPointer((ATL.bm*)s), 0);
+        Module.SetString((ATL.CSimpleStringT*)s, Module.ToPointer((ATL.CSimpleStringT*)s), 0);
         Assert.Equal((long)Module.GetDefaultManager(), (long)Data(s));
         Module.Destruct(s);
         Module.Destruct(copy);
@@ -85,10 +85,10 @@ public unsafe class TextTests {
 
     [Fact]
     public void AssigningFromItsOwnBufferAndFromNull() {
-        ATL.bh* s = String("hello world");
-        Module.SetString((ATL.bm*)s, Module.ToPointer((ATL.bm*)s) + 6, 5);
+        ATL.CStringT* s = String("hello world");
+        Module.SetString((ATL.CSimpleStringT*)s, Module.ToPointer((ATL.CSimpleStringT*)s) + 6, 5);
         Assert.Equal("world", Of(s));
-        var error = Assert.Throws<COMException>(() => Module.SetString((ATL.bm*)s, null, 3));
+        var error = Assert.Throws<COMException>(() => Module.SetString((ATL.CSimpleStringT*)s, null, 3));
         Assert.Equal(-2147024809, error.HResult);
         Assert.Equal("world", Of(s));
     }
@@ -101,9 +101,9 @@ public unsafe class TextTests {
         var ime = (CIme*)Alloc(36);
         Module.Init(ime, (HWND__*)window);
         *(int*)((nint)ime + 4) = (int)window;
-        Module.Construct((ATL.bh*)((nint)ime + 20));
-        Module.Construct((ATL.bh*)((nint)ime + 28));
-        Module.Assign((ATL.bh*)((nint)ime + 20), Text(Typed));
+        Module.Construct((ATL.CStringT*)((nint)ime + 20));
+        Module.Construct((ATL.CStringT*)((nint)ime + 28));
+        Module.Assign((ATL.CStringT*)((nint)ime + 20), Text(Typed));
         return ime;
     }
 
@@ -126,7 +126,7 @@ public unsafe class TextTests {
         Module.InputKey(ime, 36);
         Module.InputKey(ime, 39);
         Module.InputKey(ime, 46);
-        Assert.Equal("ab", Read(Module.ToPointer((ATL.bm*)((nint)ime + 20))));
+        Assert.Equal("ab", Read(Module.ToPointer((ATL.CSimpleStringT*)((nint)ime + 20))));
         Module.Release(ime);
     }
 
@@ -152,7 +152,7 @@ public unsafe class TextTests {
         Assert.Equal((long)ImmGetContext(window), I(ime, 0));
         ImmSetCompositionStringA((void*)I(ime, 0), 9, kana, 4, null, 0);
         Module.InputKey(ime, 0);
-        Assert.Equal("\u304B\u306A", Read(Module.ToPointer((ATL.bm*)((nint)ime + 28))));
+        Assert.Equal("\u304B\u306A", Read(Module.ToPointer((ATL.CSimpleStringT*)((nint)ime + 28))));
         Assert.Equal(4, I(ime, 32));
         Assert.Equal(4, Module.GetCompositionCursor(ime));
     }
