@@ -953,13 +953,11 @@ internal unsafe partial class Module {
         *(float*)((nint)pOut + 40) = 1.0f;
         *(float*)((nint)pOut + 20) = 1.0f;
         *(float*)pOut = 1.0f;
-        D3DXMATRIX* result = pOut;
-        return result;
+        return pOut;
     }
 
     public static void* Allocate(uint nBytes) {
-        var ptr = malloc(nBytes);
-        return ptr;
+        return malloc(nBytes);
     }
 
     public static void Free(void* p) {
@@ -968,13 +966,11 @@ internal unsafe partial class Module {
 
     public static void* InterlockedExchangePointer(void** pp, void* pNew) {
         // The pointer is narrowed to int, which only works where pointers are 32 bits wide.
-        void* outOld = (void*)InterlockedExchange((int*)pp, (int)pNew);
-        return outOld;
+        return (void*)InterlockedExchange((int*)pp, (int)pNew);
     }
 
     public static uint _AtlGetConversionACP() {
-        int num = 3;
-        return (uint)num;
+        return 3;
     }
 
     public static void TraceV(ATL.CTrace* self, sbyte* pszFileName, int nLine, uint dwCategory, uint nLevel, sbyte* pszFmt, sbyte* args) {
@@ -989,8 +985,7 @@ internal unsafe partial class Module {
     }
 
     public static uint GetCategory(ATL.CTraceCategory* self) {
-        uint category = (uint)(*(int*)self);
-        return category;
+        return *(uint*)self;
     }
 
     public static void _AtlRaiseException(uint dwExceptionCode, uint dwExceptionFlags) {
@@ -1054,13 +1049,11 @@ internal unsafe partial class Module {
 
     public static int Term(ATL.CComCriticalSection* self) {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)self);
-        int result = 0;
-        return result;
+        return 0;
     }
 
     public static HINSTANCE__* GetModuleInstance(ATL.CAtlBaseModule* self) {
-        int instance = *(int*)((nint)self + 4);
-        return (HINSTANCE__*)instance;
+        return (HINSTANCE__*)*(int*)((nint)self + 4);
     }
 
     [SpecialName]
@@ -1102,8 +1095,7 @@ internal unsafe partial class Module {
             return null;
         }
 
-        ushort* copy = SysAllocStringByteLen((sbyte*)*(int*)self, SysStringByteLen((ushort*)*(int*)self));
-        return copy;
+        return SysAllocStringByteLen((sbyte*)*(int*)self, SysStringByteLen((ushort*)*(int*)self));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1120,8 +1112,7 @@ internal unsafe partial class Module {
     }
 
     public static int Copy(ATL.CComVariant* self, tagVARIANT* pSrc) {
-        int hr = VariantCopy((tagVARIANT*)self, pSrc);
-        return hr;
+        return VariantCopy((tagVARIANT*)self, pSrc);
     }
 
     /// <summary>
@@ -1249,8 +1240,7 @@ internal unsafe partial class Module {
     }
 
     public static ID3DXSprite* GetSprite(CDirectGraphics* self) {
-        int sprite = *(int*)((nint)self + 12);
-        return (ID3DXSprite*)sprite;
+        return (ID3DXSprite*)*(int*)((nint)self + 12);
     }
 
     [SpecialName]
@@ -1309,13 +1299,11 @@ internal unsafe partial class Module {
     }
 
     public static sbyte* ToPointer(ATL.CTempBuffer* self) {
-        int buffer = *(int*)self;
-        return (sbyte*)buffer;
+        return (sbyte*)*(int*)self;
     }
 
     public static sbyte* Allocate(ATL.CTempBuffer* self, uint nElements) {
-        sbyte* buffer = AllocateBytes(self, nElements);
-        return buffer;
+        return AllocateBytes(self, nElements);
     }
 
     [SpecialName]
@@ -1331,8 +1319,7 @@ internal unsafe partial class Module {
     }
 
     public static int GetSize(ATL.CSimpleArray* self) {
-        int count = *(int*)((nint)self + 4);
-        return count;
+        return *(int*)((nint)self + 4);
     }
 
     public static void RemoveAll(ATL.CSimpleArray* self) {
@@ -1349,8 +1336,7 @@ internal unsafe partial class Module {
     /// The address of atom i. The array keeps its data pointer at +0, count at +4, capacity at +8.
     /// </summary>
     public static ushort* ElementAt(ATL.CSimpleArray* self, int i) {
-        nint atom = *(int*)self + i * 2;
-        return (ushort*)atom;
+        return (ushort*)(*(int*)self + i * 2);
     }
 
     [SpecialName]
@@ -1371,8 +1357,7 @@ internal unsafe partial class Module {
     }
 
     public static sbyte* ToPointer(ATL.CW2AEX* self) {
-        int text = *(int*)self;
-        return (sbyte*)text;
+        return (sbyte*)*(int*)self;
     }
 
     [SpecialName]
@@ -1393,8 +1378,7 @@ internal unsafe partial class Module {
             *(int*)self = (int)((nint)self + 4);
         }
 
-        int buffer = *(int*)self;
-        return (sbyte*)buffer;
+        return (sbyte*)*(int*)self;
     }
 
     public static void FreeHeap(ATL.CTempBuffer* self) {
@@ -1428,8 +1412,7 @@ internal unsafe partial class Module {
     }
 
     public static void* GetData(ATL._ATL_SAFE_ALLOCA_IMPL.CAtlSafeAllocBufferManager.CAtlSafeAllocBufferNode* self) {
-        nint data = (nint)self + 8;
-        return (void*)data;
+        return (void*)((nint)self + 8);
     }
 
     public static void AllocateHeap(ATL.CTempBuffer* self, uint nBytes) {
@@ -1458,8 +1441,7 @@ internal unsafe partial class Module {
     }
 
     public static IDirect3DDevice9* GetDevice(CDirectGraphics* self) {
-        int device = *(int*)((nint)self + 4);
-        return (IDirect3DDevice9*)device;
+        return (IDirect3DDevice9*)*(int*)((nint)self + 4);
     }
 
     public static void EnsureSetUp(CGameScene* self) {
@@ -1472,8 +1454,7 @@ internal unsafe partial class Module {
     /// The scene's "set up" flag at +0, which SetUp sets.
     /// </summary>
     public static int IsSetUp(CGameScene* self) {
-        int setUp = *(int*)self;
-        return setUp;
+        return *(int*)self;
     }
 
     public static bool LeftButtonHeld;
@@ -1515,18 +1496,15 @@ internal unsafe partial class Module {
     }
 
     public static float sqrtf(float _X) {
-        float result = (float)sqrt((double)_X);
-        return result;
+        return (float)sqrt((double)_X);
     }
 
     public static double pow(int _X, int _Y) {
-        double result = _Pow_int(_X, _Y);
-        return result;
+        return _Pow_int(_X, _Y);
     }
 
     public static float sqrt(float _X) {
-        float result = sqrtf(_X);
-        return result;
+        return sqrtf(_X);
     }
 
     [SpecialName]
@@ -1547,8 +1525,7 @@ internal unsafe partial class Module {
     }
 
     public static float D3DXVec3Length(D3DXVECTOR3* pV) {
-        float length = sqrtf((*(float*)pV) * (*(float*)pV) + (*(float*)((nint)pV + 4)) * (*(float*)((nint)pV + 4)) + (*(float*)((nint)pV + 8)) * (*(float*)((nint)pV + 8)));
-        return length;
+        return sqrtf((*(float*)pV) * (*(float*)pV) + (*(float*)((nint)pV + 4)) * (*(float*)((nint)pV + 4)) + (*(float*)((nint)pV + 8)) * (*(float*)((nint)pV + 8)));
     }
 
     [SpecialName]
@@ -1573,8 +1550,7 @@ internal unsafe partial class Module {
             ratio = 1.0f;
         }
 
-        double result = ratio;
-        return result;
+        return ratio;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -1751,8 +1727,7 @@ internal unsafe partial class Module {
     }
 
     public static int IsSetUp(CTitleScene* self) {
-        int setUp = *(int*)self;
-        return setUp;
+        return *(int*)self;
     }
 
     public static void SetUp(CTitleScene* self) {
@@ -1917,8 +1892,7 @@ internal unsafe partial class Module {
     }
 
     public static int Reset(CWaveSoundRead* self) {
-        int hr = WaveStartDataRead((HMMIO__**)((nint)self + 4), (_MMCKINFO*)((nint)self + 8), (_MMCKINFO*)((nint)self + 28));
-        return hr;
+        return WaveStartDataRead((HMMIO__**)((nint)self + 4), (_MMCKINFO*)((nint)self + 8), (_MMCKINFO*)((nint)self + 28));
     }
 
     /// <summary>
@@ -1926,16 +1900,14 @@ internal unsafe partial class Module {
     /// read is returned through pnSizeRead.
     /// </summary>
     public static int Read(CWaveSoundRead* self, uint nSizeToRead, byte* pbData, uint* pnSizeRead) {
-        int hr = WaveReadFile((HMMIO__*)*(int*)((nint)self + 4), nSizeToRead, pbData, (_MMCKINFO*)((nint)self + 8), pnSizeRead);
-        return hr;
+        return WaveReadFile((HMMIO__*)*(int*)((nint)self + 4), nSizeToRead, pbData, (_MMCKINFO*)((nint)self + 8), pnSizeRead);
     }
 
     public static int Close(CWaveSoundRead* self) {
         // This closes whatever handle is stored at +4, and the field is not cleared afterwards.
         // Calling it again closes the same handle value again.
         mmioClose((HMMIO__*)*(int*)((nint)self + 4), 0);
-        int result = 0;
-        return result;
+        return 0;
     }
 
     public static _D3DXMATRIXA16* Assign(_D3DXMATRIXA16* self, D3DXMATRIX* matrix) {
@@ -2072,8 +2044,7 @@ internal unsafe partial class Module {
     }
 
     public static _D3DCOLORVALUE* ToColorValue(D3DXCOLOR* self) {
-        var color = self;
-        return (_D3DCOLORVALUE*)color;
+        return (_D3DCOLORVALUE*)self;
     }
 
     public static void WorldToScreen(CDirectGraphics* self, D3DXVECTOR3* lpvOut, int Wnd_W, int Wnd_H, _D3DXMATRIXA16* lpMat) {
@@ -2153,8 +2124,7 @@ internal unsafe partial class Module {
         *(float*)((nint)pOut + 4) = 0.0f;
         *(float*)pOut = 0.0f;
         *(float*)((nint)pOut + 12) = 1.0f;
-        D3DXQUATERNION* result = pOut;
-        return result;
+        return pOut;
     }
 
     [SpecialName]
@@ -2164,13 +2134,11 @@ internal unsafe partial class Module {
     }
 
     public static ID3DXEffect* GetEffect(CDirectGraphics* self) {
-        int effect = *(int*)((nint)self + 728);
-        return (ID3DXEffect*)effect;
+        return (ID3DXEffect*)*(int*)((nint)self + 728);
     }
 
     public static uint GetFps(CDirectGraphics* self) {
-        int fps = *(int*)((nint)self + 772);
-        return (uint)fps;
+        return *(uint*)((nint)self + 772);
     }
 
     [SpecialName]
@@ -2338,13 +2306,11 @@ internal unsafe partial class Module {
             delete((void*)self);
         }
 
-        var result = self;
-        return (void*)result;
+        return self;
     }
 
     public static CTreeNode* FindNode(CHierarchyObject* self, sbyte* FileName) {
-        CTreeNode* node = FindNodeFrom(self, (CTreeNode*)*(int*)((nint)self + 216), FileName);
-        return node;
+        return FindNodeFrom(self, (CTreeNode*)*(int*)((nint)self + 216), FileName);
     }
 
     /// <summary>
@@ -2396,8 +2362,7 @@ internal unsafe partial class Module {
     }
 
     public static void* GetChars(ATL.CStringData* self) {
-        nint data = (nint)self + 16;
-        return (void*)data;
+        return (void*)((nint)self + 16);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -2443,8 +2408,7 @@ internal unsafe partial class Module {
         *(int*)((nint)self + 12) = (int)font;
         void* oldFont = SelectObject((HDC__*)*(int*)((nint)self + 8), font);
         *(int*)((nint)self + 16) = (int)oldFont;
-        int result = 1;
-        return result;
+        return 1;
     }
 
     public static void SetDC(CIme* self, HDC__* hdcFont) {
@@ -2503,8 +2467,7 @@ internal unsafe partial class Module {
     }
 
     public static int GetLength(CIme* self) {
-        int length = GetLength((ATL.CSimpleStringT*)((nint)self + 20));
-        return length;
+        return GetLength((ATL.CSimpleStringT*)((nint)self + 20));
     }
 
     /// <summary>
@@ -2596,20 +2559,17 @@ internal unsafe partial class Module {
     }
 
     public static int GetCursor(CIme* self) {
-        int cursor = *(int*)((nint)self + 24);
-        return cursor;
+        return *(int*)((nint)self + 24);
     }
 
     public static int GetCursorCharIndex(CIme* self) {
-        int position = ByteToCharIndex(self, *(int*)((nint)self + 24));
-        return position;
+        return ByteToCharIndex(self, *(int*)((nint)self + 24));
     }
 
     public static int GetCompositionCursor(CIme* self) {
         // Index 128 is GCS_CURSORPOS. With a null buffer the return value is the cursor position
         // within the composition string.
-        int cursor = ImmGetCompositionStringA((HIMC__*)*(int*)self, 128, null, 0);
-        return cursor;
+        return ImmGetCompositionStringA((HIMC__*)*(int*)self, 128, null, 0);
     }
 
     /// <summary>
@@ -2754,8 +2714,7 @@ internal unsafe partial class Module {
             SetLength((ATL.CSimpleStringT*)self, newLength);
         }
 
-        int result = GetLength((ATL.CSimpleStringT*)self);
-        return result;
+        return GetLength((ATL.CSimpleStringT*)self);
     }
 
     /// <summary>
@@ -2789,18 +2748,15 @@ internal unsafe partial class Module {
     }
 
     public static sbyte* ToPointer(ATL.CSimpleStringT* self) {
-        int text = *(int*)self;
-        return (sbyte*)text;
+        return (sbyte*)*(int*)self;
     }
 
     public static sbyte* GetBuffer(ATL.CSimpleStringT* self, int nMinBufferLength) {
-        sbyte* buffer = PrepareWrite(self, nMinBufferLength);
-        return buffer;
+        return PrepareWrite(self, nMinBufferLength);
     }
 
     public static int GetLength(ATL.CSimpleStringT* self) {
-        int length = *(int*)((nint)GetData(self) + 4);
-        return length;
+        return *(int*)((nint)GetData(self) + 4);
     }
 
     /// <summary>
@@ -2883,13 +2839,11 @@ internal unsafe partial class Module {
             Fork(self, *(int*)((nint)data + 4));
         }
 
-        int buffer = *(int*)self;
-        return (sbyte*)buffer;
+        return (sbyte*)*(int*)self;
     }
 
     public static sbyte* GetString(ATL.CSimpleStringT* self) {
-        int text = *(int*)self;
-        return (sbyte*)text;
+        return (sbyte*)*(int*)self;
     }
 
     public static void SetLength(ATL.CSimpleStringT* self, int nLength) {
@@ -2910,8 +2864,7 @@ internal unsafe partial class Module {
     /// are: +4 length, +8 allocated capacity, +12 reference count.
     /// </summary>
     public static ATL.CStringData* GetData(ATL.CSimpleStringT* self) {
-        int data = *(int*)self - 16;
-        return (ATL.CStringData*)data;
+        return (ATL.CStringData*)(*(int*)self - 16);
     }
 
     /// <summary>
@@ -2929,8 +2882,7 @@ internal unsafe partial class Module {
             PrepareWrite2(self, nLength);
         }
 
-        int buffer = *(int*)self;
-        return (sbyte*)buffer;
+        return (sbyte*)*(int*)self;
     }
 
     public static int StringManager;
@@ -3030,13 +2982,11 @@ internal unsafe partial class Module {
     }
 
     public static int GetFormattedLength(sbyte* pszFormat, sbyte* args) {
-        int length = _vscprintf(pszFormat, args);
-        return length;
+        return _vscprintf(pszFormat, args);
     }
 
     public static int Format(sbyte* pszBuffer, sbyte* pszFormat, sbyte* args) {
-        int length = vsprintf(pszBuffer, pszFormat, args);
-        return length;
+        return vsprintf(pszBuffer, pszFormat, args);
     }
 
     public static int StringLength(sbyte* psz) {
@@ -3073,13 +3023,11 @@ internal unsafe partial class Module {
     }
 
     public static float acosf(float _X) {
-        float result = (float)acos((double)_X);
-        return result;
+        return (float)acos((double)_X);
     }
 
     public static float acos(float _X) {
-        float result = acosf(_X);
-        return result;
+        return acosf(_X);
     }
 
     public static D3DXMATRIX* MultiplyAssign(D3DXMATRIX* self, D3DXMATRIX* other) {
@@ -3088,8 +3036,7 @@ internal unsafe partial class Module {
     }
 
     public static float D3DXVec3Dot(D3DXVECTOR3* pV1, D3DXVECTOR3* pV2) {
-        float dot = (*(float*)pV1) * (*(float*)pV2) + (*(float*)((nint)pV1 + 4)) * (*(float*)((nint)pV2 + 4)) + (*(float*)((nint)pV1 + 8)) * (*(float*)((nint)pV2 + 8));
-        return dot;
+        return (*(float*)pV1) * (*(float*)pV2) + (*(float*)((nint)pV1 + 4)) * (*(float*)((nint)pV2 + 4)) + (*(float*)((nint)pV1 + 8)) * (*(float*)((nint)pV2 + 8));
     }
 
     public static D3DXVECTOR3* D3DXVec3Subtract(D3DXVECTOR3* pOut, D3DXVECTOR3* pV1, D3DXVECTOR3* pV2) {
@@ -3105,13 +3052,11 @@ internal unsafe partial class Module {
     }
 
     public static _D3DXFRAME* GetFrameRoot(CSkinXFile* self) {
-        int frameRoot = *(int*)((nint)self + 4);
-        return (_D3DXFRAME*)frameRoot;
+        return (_D3DXFRAME*)*(int*)((nint)self + 4);
     }
 
     public static ID3DXAnimationController* GetAnimationController(CSkinXFile* self) {
-        int controller = *(int*)((nint)self + 8);
-        return (ID3DXAnimationController*)controller;
+        return (ID3DXAnimationController*)*(int*)((nint)self + 8);
     }
 
     [SpecialName]
@@ -3285,8 +3230,7 @@ internal unsafe partial class Module {
             pFrameToFree = null;
         }
 
-        int result = 0;
-        return result;
+        return 0;
     }
 
     [SpecialName]
@@ -3551,8 +3495,7 @@ internal unsafe partial class Module {
             alpha = (uint)(double)((*(float*)((nint)self + 12)) * 255.0f + 0.5f);
         }
 
-        uint color = alpha << 24 | red << 16 | green << 8 | blue;
-        return color;
+        return alpha << 24 | red << 16 | green << 8 | blue;
     }
 
     [SpecialName]
@@ -3710,8 +3653,7 @@ internal unsafe partial class Module {
     }
 
     public static int DeleteItem(CTreeView* self, _TREEITEM* hItem) {
-        int result = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4353, 0, (int)hItem);
-        return result;
+        return SendMessageA((HWND__*)*(int*)((nint)self + 4), 4353, 0, (int)hItem);
     }
 
     public static void DeleteAllItems(CTreeView* self) {
@@ -3722,33 +3664,27 @@ internal unsafe partial class Module {
     public static _TREEITEM* GetRootItem(CTreeView* self) {
         // 4362 is TVM_GETNEXTITEM. Flag 0 asks for the root here, 9 for the current selection, 3
         // for the parent, 4 for the first child, and 1/2 for the next and previous siblings.
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0, 0);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0, 0);
     }
 
     public static _TREEITEM* GetSelectedItem(CTreeView* self) {
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x9, 0);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x9, 0);
     }
 
     public static _TREEITEM* GetParentItem(CTreeView* self, _TREEITEM* hItem) {
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x3, (int)hItem);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x3, (int)hItem);
     }
 
     public static _TREEITEM* GetChildItem(CTreeView* self, _TREEITEM* hItem) {
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x4, (int)hItem);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x4, (int)hItem);
     }
 
     public static _TREEITEM* GetNextSiblingItem(CTreeView* self, _TREEITEM* hItem) {
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x1, (int)hItem);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x1, (int)hItem);
     }
 
     public static _TREEITEM* GetPrevSiblingItem(CTreeView* self, _TREEITEM* hItem) {
-        int item = SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x2, (int)hItem);
-        return (_TREEITEM*)item;
+        return (_TREEITEM*)SendMessageA((HWND__*)*(int*)((nint)self + 4), 4362, 0x2, (int)hItem);
     }
 
     public static void GetEditControl(CTreeView* self) {
@@ -3764,13 +3700,11 @@ internal unsafe partial class Module {
     }
 
     public static float tanf(float _X) {
-        float result = (float)tan((double)_X);
-        return result;
+        return (float)tan((double)_X);
     }
 
     public static float tan(float _X) {
-        float result = tanf(_X);
-        return result;
+        return tanf(_X);
     }
 
     /// <summary>
@@ -3889,8 +3823,7 @@ internal unsafe partial class Module {
             FpsCount = 0;
         }
 
-        uint fps = FpsLastCount;
-        return fps;
+        return FpsLastCount;
     }
 
     public static int CheckBoxToBox(D3DXVECTOR3* min1, D3DXVECTOR3* max1, D3DXVECTOR3* min2, D3DXVECTOR3* max2) {
@@ -3911,13 +3844,11 @@ internal unsafe partial class Module {
     /// The message that the socket's events are posted with, at +28.
     /// </summary>
     public static uint GetNotifyMessage(CClient* self) {
-        uint message = *(uint*)((nint)self + 28);
-        return message;
+        return *(uint*)((nint)self + 28);
     }
 
     public static void* GetNotifyWindow(CClient* self) {
-        int window = *(int*)((nint)self + 32);
-        return (void*)window;
+        return (void*)*(int*)((nint)self + 32);
     }
 
     public static int CheckState(CClient* self, uint StateFlag) {
@@ -4054,8 +3985,7 @@ internal unsafe partial class Module {
         }
 
         WSACleanup();
-        int result = 1;
-        return result;
+        return 1;
     }
 
     /// <summary>
@@ -4174,8 +4104,7 @@ internal unsafe partial class Module {
         DeleteCriticalSection((_RTL_CRITICAL_SECTION*)((nint)self + 41064));
         WSACleanup();
         *(int*)self = 0;
-        int result = 1;
-        return result;
+        return 1;
     }
 
     /// <summary>
