@@ -1100,8 +1100,7 @@ internal unsafe partial class Module {
 
     [return: MarshalAs(UnmanagedType.U1)]
     public static bool IsNull(ATL.CComBSTR* self) {
-        byte comparisonResult = (byte)((*(int*)self == 0) ? 1 : 0);
-        return comparisonResult != 0;
+        return *(int*)self == 0;
     }
 
     [SpecialName]
@@ -1911,7 +1910,7 @@ internal unsafe partial class Module {
     }
 
     public static _D3DXMATRIXA16* Assign(_D3DXMATRIXA16* self, D3DXMATRIX* matrix) {
-        memcpy((void*)self, (void*)matrix, 64);
+        memcpy(self, matrix, 64);
         return self;
     }
 
@@ -2033,7 +2032,7 @@ internal unsafe partial class Module {
 
     [SpecialName]
     public static D3DXMATRIX* Construct(D3DXMATRIX* self, _D3DMATRIX* matrix) {
-        memcpy((void*)self, (void*)matrix, 64);
+        memcpy(self, matrix, 64);
         return self;
     }
 
@@ -2303,7 +2302,7 @@ internal unsafe partial class Module {
         Destruct(self);
 
         if ((flags & 1) != 0) {
-            delete((void*)self);
+            delete(self);
         }
 
         return self;
@@ -2369,16 +2368,14 @@ internal unsafe partial class Module {
     public static bool IsLocked(ATL.CStringData* self) {
         // A negative reference count marks data that is locked, meaning its buffer is in exclusive
         // use.
-        byte comparisonResult = (byte)((*(int*)((nint)self + 12) < 0) ? 1 : 0);
-        return comparisonResult != 0;
+        return *(int*)((nint)self + 12) < 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public static bool IsShared(ATL.CStringData* self) {
         // A reference count above 1 means other strings share this data, so the buffer must be
         // copied before any write.
-        byte comparisonResult = (byte)((*(int*)((nint)self + 12) > 1) ? 1 : 0);
-        return comparisonResult != 0;
+        return *(int*)((nint)self + 12) > 1;
     }
 
     /// <summary>
@@ -2404,7 +2401,7 @@ internal unsafe partial class Module {
         DeleteFont(self);
         // 0x190 is weight 400 (FW_NORMAL) and 0x80 is SHIFTJIS_CHARSET, which matches the
         // double-byte handling used in the text routines.
-        void* font = (void*)CreateFontA(Size, 0, 0, 0, 0x190, 0, 0, 0, 0x80, 0, 0, 0x2, 0x1, FontName);
+        void* font = CreateFontA(Size, 0, 0, 0, 0x190, 0, 0, 0, 0x80, 0, 0, 0x2, 0x1, FontName);
         *(int*)((nint)self + 12) = (int)font;
         void* oldFont = SelectObject((HDC__*)*(int*)((nint)self + 8), font);
         *(int*)((nint)self + 16) = (int)oldFont;
@@ -2777,7 +2774,7 @@ internal unsafe partial class Module {
         // The offset is computed before GetBuffer can reallocate, because pszSrc may point inside this
         // string's own buffer. If that buffer moves, the source is found again by offset. The
         // unsigned compare also sends sources that lie before the buffer to the memcpy path.
-        uint offset = (uint)(int)((nint)pszSrc - (nint)GetString(self));
+        uint offset = (uint)((nint)pszSrc - (nint)GetString(self));
         sbyte* buffer = GetBuffer(self, nLength);
 
         if (offset <= oldLength) {
@@ -2852,11 +2849,11 @@ internal unsafe partial class Module {
     }
 
     public static void CopyChars(sbyte* pchDest, sbyte* pchSrc, int nChars) {
-        memcpy((void*)pchDest, (void*)pchSrc, (uint)nChars);
+        memcpy(pchDest, pchSrc, (uint)nChars);
     }
 
     public static void CopyCharsOverlapped(sbyte* pchDest, sbyte* pchSrc, int nChars) {
-        memmove((void*)pchDest, (void*)pchSrc, (uint)nChars);
+        memmove(pchDest, pchSrc, (uint)nChars);
     }
 
     /// <summary>
@@ -3113,7 +3110,7 @@ internal unsafe partial class Module {
             *(buffer - 1) = offset;
         }
 
-        return (void*)buffer;
+        return buffer;
     }
 
     /// <summary>
@@ -3462,7 +3459,7 @@ internal unsafe partial class Module {
         } else if (*(float*)self <= 0.0f) {
             red = 0;
         } else {
-            red = (uint)(double)((*(float*)self) * 255.0f + 0.5f);
+            red = (uint)((*(float*)self) * 255.0f + 0.5f);
         }
 
         uint green;
@@ -3472,7 +3469,7 @@ internal unsafe partial class Module {
         } else if (*(float*)((nint)self + 4) <= 0.0f) {
             green = 0;
         } else {
-            green = (uint)(double)((*(float*)((nint)self + 4)) * 255.0f + 0.5f);
+            green = (uint)((*(float*)((nint)self + 4)) * 255.0f + 0.5f);
         }
 
         uint blue;
@@ -3482,7 +3479,7 @@ internal unsafe partial class Module {
         } else if (*(float*)((nint)self + 8) <= 0.0f) {
             blue = 0;
         } else {
-            blue = (uint)(double)((*(float*)((nint)self + 8)) * 255.0f + 0.5f);
+            blue = (uint)((*(float*)((nint)self + 8)) * 255.0f + 0.5f);
         }
 
         uint alpha;
@@ -3492,7 +3489,7 @@ internal unsafe partial class Module {
         } else if (*(float*)((nint)self + 12) <= 0.0f) {
             alpha = 0;
         } else {
-            alpha = (uint)(double)((*(float*)((nint)self + 12)) * 255.0f + 0.5f);
+            alpha = (uint)((*(float*)((nint)self + 12)) * 255.0f + 0.5f);
         }
 
         return alpha << 24 | red << 16 | green << 8 | blue;
@@ -4279,7 +4276,7 @@ internal unsafe partial class Module {
         }
 
         if (*(int*)((nint)self + 16) != 0) {
-            memcpy((void*)buffer, (void*)*(int*)((nint)self + 16), (uint)(*(int*)((nint)self + 20)));
+            memcpy(buffer, (void*)*(int*)((nint)self + 16), (uint)(*(int*)((nint)self + 20)));
             free((void*)*(int*)((nint)self + 16));
             *(int*)((nint)self + 16) = 0;
         }
@@ -4287,18 +4284,18 @@ internal unsafe partial class Module {
         // The old buffer has already been freed here, so the combined data exists only in this
         // temporary block. If the next malloc fails, the stored data is lost and the length is
         // left at 0.
-        memcpy((void*)(buffer + oldSize), (void*)lpData, (uint)Size);
+        memcpy(buffer + oldSize, lpData, (uint)Size);
         *(int*)((nint)self + 20) = 0;
         *(int*)((nint)self + 16) = (int)malloc((uint)newSize);
 
         if (*(int*)((nint)self + 16) == 0) {
-            free((void*)buffer);
+            free(buffer);
             return 3;
         }
 
-        memcpy((void*)*(int*)((nint)self + 16), (void*)buffer, (uint)newSize);
+        memcpy((void*)*(int*)((nint)self + 16), buffer, (uint)newSize);
         *(int*)((nint)self + 20) = newSize;
-        free((void*)buffer);
+        free(buffer);
         return 0;
     }
 
