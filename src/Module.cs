@@ -1043,7 +1043,7 @@ internal unsafe partial class Module {
 
     [SpecialName]
     public static ATL.CComCriticalSection* Construct(ATL.CComCriticalSection* self) {
-        memset(self, '\0', 0x18);
+        memset(self, 0, 0x18);
         return self;
     }
 
@@ -1679,8 +1679,8 @@ internal unsafe partial class Module {
         *(int*)((nint)self + 616) = 0;
         // The two 40-byte blocks are cleared explicitly, because the other members are initialised
         // only through no-op constructors.
-        memset((void*)((nint)self + 1156), '\0', 40);
-        memset((void*)((nint)self + 1196), '\0', 40);
+        memset((void*)((nint)self + 1156), 0, 40);
+        memset((void*)((nint)self + 1196), 0, 40);
         return self;
     }
 
@@ -2579,16 +2579,16 @@ internal unsafe partial class Module {
         byte value;
         int isLeadByte;
 
-        switch (KeyCode - 35) {
-            case 0:
+        switch (KeyCode) {
+            case 35:
                 *(int*)((nint)self + 24) = GetLength((ATL.CSimpleStringT*)((nint)self + 20));
                 break;
 
-            case 1:
+            case 36:
                 *(int*)((nint)self + 24) = 0;
                 break;
 
-            case 2:
+            case 37:
                 text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
                 // Stepping left checks the byte two positions back. If that byte is a lead byte,
                 // the cursor moves back 2 so that it skips the whole double-byte character.
@@ -2614,7 +2614,7 @@ internal unsafe partial class Module {
                 }
                 break;
 
-            case 4:
+            case 39:
                 text = GetBuffer((ATL.CSimpleStringT*)((nint)self + 20), 0);
                 // Stepping right moves 2 bytes when the cursor sits on a lead byte, and 1 byte
                 // otherwise. The result is clamped to strlen, so moving right at the end of the
@@ -2635,7 +2635,7 @@ internal unsafe partial class Module {
                 }
                 break;
 
-            case 11:
+            case 46:
                 // Delete does nothing at the end of the text. Otherwise it removes the whole
                 // character under the cursor, which is 2 bytes for a double-byte character.
                 if (*(int*)((nint)self + 24) == GetLength((ATL.CSimpleStringT*)((nint)self + 20))) {
@@ -3499,7 +3499,7 @@ internal unsafe partial class Module {
     public static CTexture* Construct(CTexture* self) {
         *(int*)self = 0;
         *(int*)((nint)self + 4) = 0;
-        memset((void*)((nint)self + 8), '\0', 28);
+        memset((void*)((nint)self + 8), 0, 28);
         SetRect((tagRECT*)((nint)self + 36), 0, 0, 0, 0);
         return self;
     }
@@ -3569,7 +3569,7 @@ internal unsafe partial class Module {
     /// rotation.
     /// </summary>
     public static void NewKey(MatData* key) {
-        memset(key, '\0', 128);
+        memset(key, 0, 128);
         Construct(key);
         D3DXMatrixIdentity((D3DXMATRIX*)((nint)key + 32));
         D3DXQuaternionIdentity((D3DXQUATERNION*)((nint)key + 96));
