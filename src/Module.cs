@@ -1717,8 +1717,7 @@ internal unsafe partial class Module {
     }
 
     public static void SeedRandom(CTitleScene* self) {
-        var seed = (uint)time(null);
-        srand(seed);
+        srand((uint)time(null));
     }
 
     public static void auh(CTitleScene* self) {
