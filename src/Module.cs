@@ -2379,7 +2379,7 @@ internal unsafe partial class Module {
 
     /// <summary>
     /// Releases one reference, and frees the block when the count falls to 0 or below. The nil
-    /// string is never freed, since every string that holds it has added a reference (Construct).
+    /// string is never freed, since every string that holds it added a reference when constructed.
     /// </summary>
     public static void Release(ATL.CStringData* self) {
         if (InterlockedDecrement((int*)((nint)self + 12)) <= 0) {
